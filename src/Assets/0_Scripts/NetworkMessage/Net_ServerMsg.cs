@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace NetworkOperatingMessage
+{
+    [System.Serializable]
+    public class Net_SyncTime : NetMsg
+    {
+        public Net_SyncTime()
+        {
+            OP = 1;
+        }
+
+        //message to be delivered from server
+        public string ServerTime;
+        public string VersionIndex;
+        public bool DisconnectWhenReceived;
+    }
+}

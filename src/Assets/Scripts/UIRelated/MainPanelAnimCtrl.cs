@@ -1,0 +1,64 @@
+using System;
+using UnityEngine;
+
+namespace UIRelated
+{
+	public class MainPanelAnimCtrl : MonoBehaviour
+	{
+		private enum WorkPhase
+		{
+			Hidden,
+			InTransition,
+			Shown
+		}
+
+		[SerializeField]
+		private Animator myAnimCtrl;
+
+		public System.EventHandler onHiddenAnimDoneHandler;
+
+		public System.EventHandler onFadeInAnimDoneHandler;
+
+		public System.EventHandler onFadeOutAnimStartHandler;
+
+		private WorkPhase myWorkPhase;
+
+		private void OnEnable()
+		{
+			myWorkPhase = WorkPhase.Hidden;
+		}
+
+		private void OnDestroy()
+		{
+			onFadeInAnimDoneHandler = null;
+			onFadeOutAnimStartHandler = null;
+		}
+
+		public void StartFadeInOutAnim(bool to_be_visible)
+		{
+			string text = ((!to_be_visible) ? "FadeOut" : "FadeIn");
+			string text2 = ((!to_be_visible) ? "FadeIn" : "FadeOut");
+			myAnimCtrl.ResetTrigger(text2);
+			myAnimCtrl.SetTrigger(text);
+			myWorkPhase = WorkPhase.InTransition;
+			if (!to_be_visible)
+			{
+				onFadeOutAnimStartHandler?.Invoke(this, EventArgs.Empty);
+			}
+		}
+
+		public bool IsShown => myWorkPhase == WorkPhase.Shown;
+
+		public void OnHiddenAnimDone()
+		{
+			myWorkPhase = WorkPhase.Hidden;
+			onHiddenAnimDoneHandler?.Invoke(this, EventArgs.Empty);
+		}
+
+		public void OnShownAnimDone()
+		{
+			myWorkPhase = WorkPhase.Shown;
+			onFadeInAnimDoneHandler?.Invoke(this, EventArgs.Empty);
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+using InventoryRelated;
+
+namespace LoadingPageRelated
+{
+    public class LoadingPageManager : MonoBehaviour
+    {
+        [SerializeField]
+        private SceneLoadingCtrl myLoadingCtrl;
+
+        [SerializeField]
+        private PanelCtrl_ItemDetails panelItemDetail;
+
+        // Start is called before the first frame update
+        void Start()
+        {
+            Item item = ItemPoolManager.Instance.GenerateOneRandomRetailerProduct();
+            bool asAlwaysShowDetailForTestBothDevAndGame = false;
+            panelItemDetail.SmartlySwitchOnOrOffItemDetailPanel(item, asAlwaysShowDetailForTestBothDevAndGame);
+
+            myLoadingCtrl.StartLoadingProcess();
+        }
+    }
+}
