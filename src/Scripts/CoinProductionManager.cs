@@ -101,7 +101,7 @@ namespace CoinRelated
             if (UIRelated.MainUIManager.Instance.IsDecoModeOn)
                 return;
 
-            int coin_id = (int)VirtualStoryDepot.Counter.CoinLastTimeAction;
+            int coin_id = (int)TimeActionIdx.LastCoinCollectionTime;
             // if new coin spawned, reset this time of action so that it can start a new cycle of time counting
             // at last.
             if (GameTimer.Instance.CheckIfCoolDownIsFinished(coin_id, this.CoolDownTimeInSec))
@@ -164,7 +164,7 @@ namespace CoinRelated
         #region helper methods
         void UpdateWaitTimeReminder()
         {
-            int coin_id = (int)VirtualStoryDepot.Counter.CoinLastTimeAction;
+            int coin_id = (int)TimeActionIdx.LastCoinCollectionTime;
             System.DateTime start_time = GameTimer.Instance.GetLastActionTime(coin_id);
             System.TimeSpan coinCooldown = new System.TimeSpan(0, 0, CoolDownTimeInSec);
             System.DateTime current_time = GameTimer.Instance.SystemTimeNow;
@@ -212,13 +212,13 @@ namespace CoinRelated
             PlayerDataManager.Instance.AddCoin(this.CurCoinObj.AmountOfCoins, this.coinSpawnPos);
 
             // play coin-collection sound-efx.
-            SoundEfxManager.Instance.PlaySoundEfx((int)AssetStoryDepot.SoundEfx.CoinCollected);
+            SoundEfxManager.Instance.PlaySoundEfx((int)SoundEfxCode.CollectCoin);
 
             // destory current coin-pack
             Destroy(this.CurCoinObj.gameObject);
             this.CurCoinObj = null;
 
-            int coin_id = (int)VirtualStoryDepot.Counter.CoinLastTimeAction;
+            int coin_id = (int)TimeActionIdx.LastCoinCollectionTime;
             // refresh current time as last time action to record.
             GameTimer.Instance.UpdateLastActionTimeAndSaveIt(coin_id);
             

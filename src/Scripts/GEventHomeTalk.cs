@@ -97,7 +97,7 @@ namespace OpeningRelated
         {
             NPCListManager.Instance.DisableAllNPCsVisually();
             NPCListManager.Instance.AssignAnimationAndPosToSpecifiedNPC((int)VirtualNpcDepot.Person.Tuanzi
-                                , NpcAnims.npcWakeUpInit, transTuanziPos.position, displayFlip: true);
+                                , NpcAnims.npcWakeUpInit, transTuanziPos.position, is_negative_sign: true);
         }
         #region Virtual Code
         // the virtual event below is overriden because this event has a tutorial slot between
@@ -177,7 +177,7 @@ namespace OpeningRelated
             #endregion
             MainManager.Instance.FreezeCamera();
             // deco mode tutorial - bubble is done (event will set up), now start tutorial
-            tutorialStartDecoMode.StartMyTutorial(isTimerOn: false);
+            tutorialStartDecoMode.StartMyTutorial(use_resume_when_done: false);
         }
         void OnTutorialStartDecoModeDone(object sender, System.EventArgs e)
         {
@@ -196,7 +196,7 @@ namespace OpeningRelated
             this.panelInventory.SetEnableScrollable(false);
             // open backpack tutorial - at this state given highlight, clicking backpack btn will 
             // trigger events below.
-            tutorialOpenBackpack.StartMyTutorial(isTimerOn: false);
+            tutorialOpenBackpack.StartMyTutorial(use_resume_when_done: false);
         }
 
         void OnOpenBackpackDone(object sender, System.EventArgs e)
@@ -213,7 +213,7 @@ namespace OpeningRelated
             ObjectMoveManager.Instance.onObjSelectedHandler += tutorialTakeoutFurniture.OnMyTutorialDone;
             this.tutorialTakeoutFurniture.SetScreenSpaceRect(this.panelInventory.GetRectOfFirstSlot());
 
-            tutorialTakeoutFurniture.StartMyTutorial(isTimerOn: false, use_quad_highlight: true);
+            tutorialTakeoutFurniture.StartMyTutorial(use_resume_when_done: false, use_deco_guide: true);
         }
 
         void OnTakeoutFurnitureDone(object sender, System.EventArgs e)

@@ -68,7 +68,7 @@ namespace InventoryRelated
         {
             if (itemID == item.ItemID) {
                 SetEnableMyself(false);
-                if (use_sound_efx) SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxManager.SoundEfx.Button_Close);
+                if (use_sound_efx) SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.CloseSecondaryWindow);
             }
             else {
                 itemID = item.ItemID;
@@ -82,7 +82,7 @@ namespace InventoryRelated
 
                 SetEnableMyself(true);
 
-                if (use_sound_efx) SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxManager.SoundEfx.Button_Normal);
+                if (use_sound_efx) SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.OpenSecondaryWindow);
             }
         }
 

@@ -27,7 +27,7 @@ namespace InventoryRelated
     [SerializeField]
     private int[] timeToRefreshItems = new int[0];
     [SerializeField]
-    private RetailerType myRetailerType = RetailerType.Special;
+    private RetailerType myRetailerType = RetailerType.BeachRetailer;
     private int timeActionType;
 
     [SerializeField]
@@ -67,7 +67,7 @@ namespace InventoryRelated
     {
       switch(myRetailerType)
       {
-        case RetailerType.Special: timeActionType = (int)GameTimeActionType.SpecialRetailerRefreshItem; break;
+        case RetailerType.BeachRetailer: timeActionType = TimeActionIdx.LastBeachRetailerRefreshTime; break;
       }
     }
 
@@ -264,7 +264,7 @@ namespace InventoryRelated
         {
           SpineAnimCtrl_Fog objAddedFogNpc = Instantiate(sampleNpcFog, this.transform);
           objAddedFogNpc.transform.position = goodsSpots[pos_idx].SpotPos;
-          SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundUID.SFX_CLIP_ID_FOG, 1);
+          SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.FogPoof, 1);
           goodsSpots[pos_idx].soldOutTags.SetActive(true);
         }
         UnityEngine.Debug.Log("Payment completed. Retailer current num of items: " + GoodsAtSceneList.Count.ToString());

@@ -234,7 +234,7 @@ namespace AdRelated
             {
                 ServerDataManager.Instance.onServerDataSyncedHandler += new EventHandler(AdsManagerRespondForServerDataSynced);
 
-                if (NetworkClient.Instance.CurConnectionState == NetworkConnectionStatus.Unconnected)
+                if (NetworkClient.Instance.CurConnectionState == NetworkConnectionStatus.Disconnected)
                 {
                     NetworkClient.Instance.ConnectToServer();
                 }

@@ -2,6 +2,8 @@ using UnityEngine;
 
 namespace TouchRelated
 {
+    public interface InteractableObjBase { }
+
     public interface ClickableInterface : InteractableObjBase
     {
         void OnClick();

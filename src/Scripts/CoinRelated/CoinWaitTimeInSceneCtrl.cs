@@ -1,4 +1,3 @@
-using MainRelated;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -22,7 +22,7 @@ namespace FastProtoCodes {
             this.myLocalizableTextList = new List<BlogLocalizableText>();
             List<int> sorting_order_list = new List<int>();
             foreach (BlogContentElem temp_elem in blog_so.myElems) {
-                if (temp_elem.myElemType == (int)BlogContentType.Canvas) {
+                if (temp_elem.myElemType == (int)BlogContentElemType.BlogEntityContainer) {
                     RectTransform my_rect_trans = GetComponent<RectTransform>();
                     temp_elem.ExportRectDataToRectTransform(my_rect_trans);
                 } else {
@@ -46,7 +46,7 @@ namespace FastProtoCodes {
                 if (temp_elem.sortingOrder == sorting_order) {
                     int elem_type = temp_elem.myElemType;
                     switch (elem_type) {
-                        case (int)BlogContentType.LocalizableText:
+                        case (int)BlogContentElemType.LocalizableText:
                             GameObject instantiated_obj = Instantiate(sampleLocalizableText, this.transform);
                             BlogLocalizableText temp_text_ctrl = instantiated_obj.GetComponent<BlogLocalizableText>();
                             temp_text_ctrl.contentId = temp_elem.myLocalizableText.contentId;
@@ -58,12 +58,12 @@ namespace FastProtoCodes {
 
                             AssignCommonProperties(instantiated_obj, temp_elem);
                             return;
-                        case (int)BlogContentType.Image:
+                        case (int)BlogContentElemType.Image:
                             GameObject temp_image_obj = Instantiate(sampleImage, this.transform);
                             temp_image_obj.GetComponent<Image>().sprite = temp_elem.mySprite;
                             AssignCommonProperties(temp_image_obj, temp_elem);
                             return;
-                        case (int)BlogContentType.DateCtrl:
+                        case (int)BlogContentElemType.DateCtrl:
                             GameObject temp_datectrl_obj = Instantiate(sampleDateCtrl, this.transform);
                             AssignCommonProperties(temp_datectrl_obj, temp_elem);
                             myDateCtrl = temp_datectrl_obj.GetComponent<BlogDateCtrl>();

@@ -1,4 +1,3 @@
-using mytool;
 using SoundRelated;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using mytool;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using GameEventRelated;
 using DlgRelated;
-using GameStartRelated;
 
 namespace AdRelated
 {
@@ -26,11 +25,11 @@ namespace AdRelated
         {
             if (myAdType == AdType.ParkAd)
             {
-                myActionIdxForUpdateTimeRecord = (int)GameRefreshActionIdx.AdTalk;
+                myActionIdxForUpdateTimeRecord = TimeActionIdx.LastParkAdPlayedTime;
             }
             else if (myAdType == AdType.DroneAd)
             {
-                myActionIdxForUpdateTimeRecord = (int)GameRefreshActionIdx.AdTalk_Drone;
+                myActionIdxForUpdateTimeRecord = TimeActionIdx.LastDroneAdPlayedTime;
             }
 
             base.Awake();

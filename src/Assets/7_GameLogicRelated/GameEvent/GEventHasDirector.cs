@@ -1,6 +1,5 @@
 using System;
 using DlgRelated;
-using KeyScriptRelated;
 using UIRelated;
 using UnityEngine;
 using UnityEngine.UI;

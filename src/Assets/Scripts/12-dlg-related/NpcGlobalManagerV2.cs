@@ -81,7 +81,7 @@ namespace DlgRelated
             for (int s_id = 0; s_id < total_scene_count; s_id++)
                 NpcAnimAssigner.Instance.AssignNpcAnimForSubscene(s_id, include_item_consuming_anim);
 
-            GameTimer.Instance.UpdateLastActionTimeAndSaveIt(GameTimingTag.TimingEvent.NPC_ANIM_REFRESH);
+            GameTimer.Instance.UpdateLastActionTimeAndSaveIt(TimeActionIdx.LastNpcAnimUpdateTime);
             _needForceRefresh = false;
         }
 
@@ -175,7 +175,7 @@ namespace DlgRelated
                 return true;
 
             return GameTimer.Instance.CheckIfNeedToRefresh(
-                   GameTimingTag.TimingEvent.NPC_ANIM_REFRESH, timeToRefreshNpcAnimInMinute);
+                   TimeActionIdx.LastNpcAnimUpdateTime, timeToRefreshNpcAnimInMinute);
         }
 
         //<dlg-operation>-----------------
@@ -255,7 +255,7 @@ namespace DlgRelated
 
             //the remaining npcs share base setups
             for (int i = total_subscene_count; i < total_initial_npc_count; i++)
-                init_cards[i] = new NpcStateCardV2(i - 2);
+                init_cards[i] = new NpcStateCardV2(i - 2, -1);
 
             LoadNpcStateCardsFromList(init_cards);
         }

@@ -45,7 +45,7 @@ namespace NetworkRelated
                 }
 
                 ServerDataManager.Instance.onServerDataSyncedHandler += PauseManagerRespondToServerDataSynced;
-                if (NetworkClient.Instance.CurConnectionState == NetworkConnectionStatus.NoConnection)
+                if (NetworkClient.Instance.CurConnectionState == NetworkConnectionStatus.Disconnected)
                 {
                     NetworkClient.Instance.ConnectToServer();
                 }

@@ -81,7 +81,7 @@ namespace SaveLoadRelated
             SaveDataInMemory.npcStateCardList = DlgRelated.NpcGlobalManagerV2.Instance.ExportNpcStateCards();
             SaveDataInMemory.itemsConsumedAtCurAnimPeriod = DlgRelated.NpcGlobalManagerV2.Instance.ExportItemsConsumedAtCurAnimPeriod();
             SaveDataInMemory.totalMovObjList = InventoryRelated.HomeDecoManager.Instance.ExportMovObjListForGameSave();
-            SaveDataInMemory.torritiaLaptop = InventoryRelated.HomeDecoManager.Instance.ExportLaptopForGameSave();
+            SaveDataInMemory.tuanLaptop = InventoryRelated.HomeDecoManager.Instance.ExportLaptopForGameSave();
             SaveDataInMemory.staticSurfPaperStates = InventoryRelated.HomeDecoManager.Instance.ExportStaticSurfPaperStatesForGameSave();
         }
 
@@ -107,7 +107,7 @@ namespace SaveLoadRelated
         public void LoadHomeDecoData()
         {
             InventoryRelated.HomeDecoManager.Instance.RecoverMovObjAtSceneFromSaveData(SaveDataInMemory.totalMovObjList);
-            InventoryRelated.HomeDecoManager.Instance.RecoverLaptopFromSaveData(SaveDataInMemory.torritiaLaptop);
+            InventoryRelated.HomeDecoManager.Instance.RecoverLaptopFromSaveData(SaveDataInMemory.tuanLaptop);
             InventoryRelated.HomeDecoManager.Instance.RecoverStaticSurfPapers(SaveDataInMemory.staticSurfPaperStates);
         }
 

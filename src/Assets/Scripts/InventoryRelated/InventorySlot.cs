@@ -160,7 +160,7 @@ namespace InventoryRelated
 			{
 				isDeterminingDecoSelection = false;
 				SetGrayOutItemImage(tobe_grayed: true);
-				UIRelated.MainUIManager.Instance.SetActiveBackgroundBtn(to_be_active: false);
+				UIRelated.MainUIManager.Instance.SetActiveBackgroundBtn(tobe_active: false);
 			}
 		}
 
@@ -197,7 +197,7 @@ namespace InventoryRelated
 				{
 					Debug.Log("finger left on inventory-img in deco mode (already grayed-out)");
 					SetGrayOutItemImage(tobe_grayed: false);
-					UIRelated.MainUIManager.Instance.SetActiveBackgroundBtn(to_be_active: true);
+					UIRelated.MainUIManager.Instance.SetActiveBackgroundBtn(tobe_active: true);
 				}
 			}
 		}

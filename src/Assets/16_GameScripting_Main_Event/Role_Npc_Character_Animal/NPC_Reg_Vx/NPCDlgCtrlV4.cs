@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using FarmRelated;
 using NetworkRelated;
 using TouchRelated;
 

@@ -47,7 +47,7 @@ namespace InventoryRelated
             foreach (TileSetHolder each_holder in staticTileSets)
             {
                 each_holder.SetMyGlobalId(static_id);
-                each_holder.InitAsCarrierTileSet();
+                each_holder.InitAsCarrierTileSet(null);
                 if (each_holder.IsFloorFurniture)
                     ObjMovSortingManager.Instance.AddOneFloorSortListDuringInit(static_id);
 

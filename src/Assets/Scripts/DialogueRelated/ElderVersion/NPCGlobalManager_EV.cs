@@ -216,7 +216,7 @@ namespace DlgRelated_ElderVersion
 
 
             // update data persistence
-            GameTimer.Instance.UpdateLastActionTimeAndSaveIt((int)GameTimer.TimerCheckpointNames.LastNpcRefreshTime);
+            GameTimer.Instance.UpdateLastActionTimeAndSaveIt(TimeActionIdx.LastNpcAnimUpdateTime);
         }
 
         bool CheckIfNeededToRefreshNpcAnimState()
@@ -227,7 +227,7 @@ namespace DlgRelated_ElderVersion
 
             // by table-query 
             bool table_check = GameTimer.Instance.CheckIfNeedToRefresh(
-                (int)GameTimer.TimerCheckpointNames.LastNpcRefreshTime,
+                TimeActionIdx.LastNpcAnimUpdateTime,
                 timeToRefreshNpcAnimInMinute, true);
 
             return table_check;

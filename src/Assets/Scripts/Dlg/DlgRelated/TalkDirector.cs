@@ -30,7 +30,7 @@ namespace DlgRelated
         }
 
         public override int GetHashCode() { return PhaseId; }
-        public override bool Equals(Object obj)
+        public override bool Equals(object obj)
         {
             if (obj == null) return false;
             TalkPhase objAsPhase = obj as TalkPhase;

@@ -48,7 +48,7 @@ namespace TitleRelated
                     myWorkPhase = WorkPhase.Inactive;
                     SceneLevel nextScene 
                         = (GameManagerBtwScenes.Instance.CheckIfOpeningTutorialIsDone())?
-                        SceneLevel.MAIN : SceneLevel.PROLOGUE;
+                        SceneLevel.MainGame : SceneLevel.OpeningCG;
 
                     GameManagerBtwScenes.Instance.LoadToScene(nextScene);
                 }

@@ -15,7 +15,7 @@ namespace LoadingPageRelated
         // Start is called before the first frame update
         void Start()
         {
-            Item item = ItemPoolManager.Instance.GenerateOneRandomRetailerProduct();
+            Item item = ItemPoolManager.Instance.GenerateOneRandomRetailerProduct(null, false);
             bool asAlwaysShowDetailForTestBothDevAndGame = false;
             panelItemDetail.SmartlySwitchOnOrOffItemDetailPanel(item, asAlwaysShowDetailForTestBothDevAndGame);
 
