@@ -36,6 +36,11 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.keptOnLoad = true;
         }
 
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object =>
+            EngineLoop.allObjects.ToArray().Where(g => !g.destroyed && (includeInactive || g.activeInHierarchy))
+                .SelectMany(g => g.components.ToArray()).Where(c => !c.destroyed).OfType<T>().ToArray();
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+
         public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Host.Scenes;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// Does what the Unity player does for this game: registers the scenes by build index, loads scene 0 and runs
+    /// frames; and takes the player's typed commands (a touch, a click, waiting) and prints what the screen shows.
+    /// </summary>
+    public class GameHost
+    {
+        /// <summary>Seconds of frames, paced to the wall clock, that run after each touch or click, as a player looks up.</summary>
+        public float SettleSeconds = 1f;
+
+        public void Start()
+        {
+            // a fresh start of the app: no objects, no open sockets, not signed in
+            EngineLoop.Reset();
+            Resources.Clear();
+            UnityEngine.Networking.NetworkTransport.Shutdown();
+            TapTap.Login.TapLogin.Logout();
+            SceneManager.Register(0, TitleScene.Build);
+            SceneManager.Register(2, OpeningCGScene.Build);
+            SceneManager.LoadNow(0);
+            Wait(SettleSeconds);
+        }
+
+        public void Frames(int n)
+        {
+            for (int i = 0; i < n; i++) EngineLoop.RunFrame();
+        }
+
+        /// <summary>Runs frames paced to the wall clock, so timers on Time.deltaTime and on DateTime.Now both move.</summary>
+        public void Wait(float seconds)
+        {
+            int n = Math.Max(1, (int)Math.Round(seconds / Time.deltaTime));
+            var clock = Stopwatch.StartNew();
+            for (int i = 1; i <= n; i++)
+            {
+                EngineLoop.RunFrame();
+                int ahead = (int)(i * Time.deltaTime * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) Thread.Sleep(ahead);
+            }
+        }
+
+        /// <summary>Runs one typed command and returns what it prints.</summary>
+        public string Run(string line)
+        {
+            string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0) return "";
+            switch (w[0])
+            {
+                case "frames": Frames(int.Parse(w[1])); return "";
+                case "wait": Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); return "";
+                case "show": return Show();
+                case "click": return Click(string.Join(" ", w.Skip(1)));
+                case "tap":
+                    if (w.Length == 1) return TapAt(new Vector2(Screen.width / 2f, Screen.height / 2f));
+                    if (w.Length == 3 && float.TryParse(w[1], out float x) && float.TryParse(w[2], out float y)) return TapAt(new Vector2(x, y));
+                    return TapObject(string.Join(" ", w.Skip(1)));
+                case "hold":
+                    return Touches(w[1], w[1], (int)Math.Round(float.Parse(w[2], CultureInfo.InvariantCulture) / Time.deltaTime), TouchPhase.Stationary);
+                case "drag": return Touches(w[1], w[2], 15, TouchPhase.Moved);
+                case "key": Input.PressKey(Enum.Parse<KeyCode>(w[1], true)); Frames(1); Wait(SettleSeconds); return "";
+                case "pause": EngineLoop.Broadcast("OnApplicationPause", true); Frames(1); return "";
+                case "resume": EngineLoop.Broadcast("OnApplicationPause", false); Wait(SettleSeconds); return "";
+                case "quit": EngineLoop.Broadcast("OnApplicationQuit"); return "quit";
+                default: return "unknown command: " + w[0];
+            }
+        }
+
+        string Click(string name)
+        {
+            var button = Visible<Button>().FirstOrDefault(b => b.gameObject.name == name);
+            if (button == null) return "no button " + name + " on the screen";
+            if (!button.Click()) return "button " + name + " does not respond";
+            Wait(SettleSeconds);
+            return "";
+        }
+
+        string TapAt(Vector2 pixel)
+        {
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = pixel, deltaTime = Time.deltaTime });
+            EngineLoop.RunFrame();
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = pixel, deltaTime = Time.deltaTime });
+            EngineLoop.RunFrame();
+            Wait(SettleSeconds);
+            return "";
+        }
+
+        string TapObject(string name)
+        {
+            Vector2? p = ScreenPointOf(name);
+            return p == null ? "no object " + name + " on the screen" : TapAt(p.Value);
+        }
+
+        /// <summary>Where a world object's collider stands on the screen, through the camera.</summary>
+        static Vector2? ScreenPointOf(string name)
+        {
+            var col = Visible<Collider2D>().FirstOrDefault(c => c.gameObject.name == name);
+            if (col == null || Camera.main == null) return null;
+            Vector3 s = col.transform.lossyScale;
+            Vector3 p = Camera.main.WorldToScreenPoint(col.transform.position + new Vector3(col.offset.x * s.x, col.offset.y * s.y, 0));
+            return new Vector2(p.x, p.y);
+        }
+
+        /// <summary>A touch that begins on one object, stays or moves there over the given frames, and ends.</summary>
+        string Touches(string from, string to, int frames, TouchPhase middle)
+        {
+            Vector2? a = ScreenPointOf(from), b = ScreenPointOf(to);
+            if (a == null || b == null) return "no object " + (a == null ? from : to) + " on the screen";
+            Vector2 last = a.Value;
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = last, deltaTime = Time.deltaTime });
+            EngineLoop.RunFrame();
+            for (int i = 1; i <= frames; i++)
+            {
+                Vector2 next = a.Value + (b.Value - a.Value) * ((float)i / frames);
+                Input.AddTouch(new Touch { fingerId = 0, phase = middle, position = next, deltaPosition = next - last, deltaTime = Time.deltaTime });
+                EngineLoop.RunFrame();
+                last = next;
+            }
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = last, deltaTime = Time.deltaTime });
+            EngineLoop.RunFrame();
+            Wait(SettleSeconds);
+            return "";
+        }
+
+        static IEnumerable<T> Visible<T>() where T : Component =>
+            UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled));
+
+        static bool Hidden(Transform t)
+        {
+            for (; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>() is CanvasGroup g && g.alpha <= 0f) return true;
+            return false;
+        }
+
+        /// <summary>The active scene, and every visible text and interactable button.</summary>
+        public string Show()
+        {
+            var sb = new StringBuilder();
+            int index = SceneManager.GetActiveScene().buildIndex;
+            sb.AppendLine($"scene: {(SceneLevel)index} ({index})");
+            foreach (Text t in Visible<Text>())
+            {
+                if (string.IsNullOrEmpty(t.text) || t.GetComponentInParent<Button>() != null) continue;
+                if (Hidden(t.transform)) continue;
+                sb.AppendLine($"  text {t.gameObject.name}: {t.text}");
+            }
+            foreach (Button b in Visible<Button>().Where(b => b.interactable))
+            {
+                string label = b.GetComponentInChildren<Text>()?.text;
+                sb.AppendLine($"  button {b.gameObject.name}" + (string.IsNullOrEmpty(label) ? "" : $": {label}"));
+            }
+            return sb.ToString().TrimEnd();
+        }
+    }
+}

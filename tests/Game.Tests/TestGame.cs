@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>A fresh start of the game through the host, with its own save folder, driven by typed commands.</summary>
+    public sealed class TestGame
+    {
+        public readonly GameHost Host = new GameHost();
+        public readonly string DataPath;
+
+        public TestGame(string dataPath = null)
+        {
+            UnityEngine.Debug.enabled = false;
+            DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
+            Host.Start();
+        }
+
+        public string Run(params string[] commands) => string.Join("\n", commands.Select(Host.Run));
+        public string Show() => Host.Show();
+    }
+
+    /// <summary>The server stand-in, run as its own program on this machine, with what it prints.</summary>
+    public sealed class TestServer : IDisposable
+    {
+        readonly Process process;
+        readonly List<string> lines = new List<string>();
+
+        public TestServer(params string[] args)
+        {
+            var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+            foreach (string a in args) info.ArgumentList.Add(a);
+            process = Process.Start(info);
+            process.OutputDataReceived += (_, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+            process.BeginOutputReadLine();
+            Assert.True(WaitFor("server listening"), "the server stand-in did not start");
+        }
+
+        public bool WaitFor(string text, int milliseconds = 10000)
+        {
+            var clock = Stopwatch.StartNew();
+            while (clock.ElapsedMilliseconds < milliseconds)
+            {
+                lock (lines) if (lines.Any(l => l.Contains(text))) return true;
+                Thread.Sleep(20);
+            }
+            return false;
+        }
+
+        public void Dispose()
+        {
+            try { process.Kill(); process.WaitForExit(); } catch (InvalidOperationException) { }
+        }
+    }
+}
