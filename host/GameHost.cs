@@ -28,8 +28,11 @@ namespace Host
             Resources.Clear();
             UnityEngine.Networking.NetworkTransport.Shutdown();
             TapTap.Login.TapLogin.Logout();
+            GameAssets.Register();
             SceneManager.Register(0, TitleScene.Build);
+            SceneManager.Register(1, MainGameScene.Build);
             SceneManager.Register(2, OpeningCGScene.Build);
+            SceneManager.Register(3, LoadingPageScene.Build);
             SceneManager.LoadNow(0);
             Wait(SettleSeconds);
         }
@@ -156,6 +159,8 @@ namespace Host
                 if (Hidden(t.transform)) continue;
                 sb.AppendLine($"  text {t.gameObject.name}: {t.text}");
             }
+            foreach (Slider s in Visible<Slider>())
+                sb.AppendLine($"  progress {s.gameObject.name}: {s.normalizedValue:F2}");
             foreach (Button b in Visible<Button>().Where(b => b.interactable))
             {
                 string label = b.GetComponentInChildren<Text>()?.text;

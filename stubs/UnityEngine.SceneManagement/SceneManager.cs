@@ -16,6 +16,8 @@ namespace UnityEngine.SceneManagement
         static int active = -1;
         static int pending = -1;
         static AsyncOperation pendingAsync;
+        /// <summary>How long an asynchronous load takes to reach 0.9, as a large scene would on a phone.</summary>
+        public static float AsyncLoadSeconds = 2f;
 
         public static void Register(int buildIndex, Action builder) => builders[buildIndex] = builder;
         public static Scene GetActiveScene() => new Scene { buildIndex = active };
@@ -44,7 +46,7 @@ namespace UnityEngine.SceneManagement
         {
             if (pendingAsync != null)
             {
-                pendingAsync.progress = Math.Min(0.9f, pendingAsync.progress + 0.3f);
+                pendingAsync.progress = Math.Min(0.9f, pendingAsync.progress + 0.9f * Time.deltaTime / AsyncLoadSeconds);
                 if (pendingAsync.progress >= 0.9f && pendingAsync.allowSceneActivation)
                 {
                     var op = pendingAsync;

@@ -75,12 +75,16 @@ namespace UnityEngine
                     if (File.Exists(baseName + ext)) return new TextAsset(File.ReadAllText(baseName + ext)) { name = Path.GetFileName(path) };
                 return null;
             }
-            return assets.TryGetValue(path, out Object a) && type.IsInstanceOfType(a) ? a : null;
+            return assets.TryGetValue(path, out Object a) ? AsType(a, type) : null;
         }
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object[] LoadAll(string path, Type type) =>
-            assets.Where(p => (p.Key == path || p.Key.StartsWith(path.TrimEnd('/') + "/")) && type.IsInstanceOfType(p.Value))
-                  .OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => p.Value).ToArray();
+            assets.Where(p => p.Key == path || p.Key.StartsWith(path.TrimEnd('/') + "/"))
+                  .OrderBy(p => p.Key, StringComparer.Ordinal).Select(p => AsType(p.Value, type)).Where(a => a != null).ToArray();
+
+        /// <summary>A prefab is asked for as the GameObject or as one of its components.</summary>
+        static Object AsType(Object asset, Type type) =>
+            type.IsInstanceOfType(asset) ? asset : asset is GameObject go && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
     }
 
     // ---- 2D physics ----
