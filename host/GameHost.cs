@@ -72,7 +72,9 @@ namespace Host
                     return TapObject(string.Join(" ", w.Skip(1)));
                 case "hold":
                     return Touches(w[1], w[1], (int)Math.Round(float.Parse(w[2], CultureInfo.InvariantCulture) / Time.deltaTime), TouchPhase.Stationary);
-                case "drag": return Touches(w[1], w[2], 15, TouchPhase.Moved);
+                case "drag":
+                    if (w.Length == 5) return Touches(Pixel(w[1], w[2]), Pixel(w[3], w[4]), 15, TouchPhase.Moved);
+                    return Touches(w[1], w[2], 15, TouchPhase.Moved);
                 case "key": Input.PressKey(Enum.Parse<KeyCode>(w[1], true)); Frames(1); Wait(SettleSeconds); return "";
                 case "pause": EngineLoop.Broadcast("OnApplicationPause", true); Frames(1); return "";
                 case "resume": EngineLoop.Broadcast("OnApplicationPause", false); Wait(SettleSeconds); return "";
@@ -116,11 +118,19 @@ namespace Host
             return new Vector2(p.x, p.y);
         }
 
+        static Vector2? Pixel(string x, string y) => new Vector2(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture));
+
         /// <summary>A touch that begins on one object, stays or moves there over the given frames, and ends.</summary>
         string Touches(string from, string to, int frames, TouchPhase middle)
         {
             Vector2? a = ScreenPointOf(from), b = ScreenPointOf(to);
             if (a == null || b == null) return "no object " + (a == null ? from : to) + " on the screen";
+            return Touches(a, b, frames, middle);
+        }
+
+        /// <summary>A touch that begins at one point, stays or moves toward another over the given frames, and ends there.</summary>
+        string Touches(Vector2? a, Vector2? b, int frames, TouchPhase middle)
+        {
             Vector2 last = a.Value;
             Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = last, deltaTime = Time.deltaTime });
             EngineLoop.RunFrame();
@@ -139,6 +149,25 @@ namespace Host
 
         static IEnumerable<T> Visible<T>() where T : Component =>
             UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled));
+
+        /// <summary>The main game's state as the screen shows it: sub-scene, camera, coins, open panels, map marker, world objects.</summary>
+        static void ShowMainGame(StringBuilder sb)
+        {
+            int sub = MainManager.Instance.CurActiveSubsceneId;
+            sb.AppendLine($"  sub-scene: {sub} ({(sub >= 0 && sub < MainGameScene.SubsceneNames.Length ? MainGameScene.SubsceneNames[sub] : "?")})");
+            sb.AppendLine($"  camera x: {Camera.main.transform.position.x.ToString("F2", CultureInfo.InvariantCulture)}");
+            if (PlayerDataManager.Instance != null) sb.AppendLine($"  coins: {PlayerDataManager.Instance.playerCoin}");
+            var open = UnityEngine.Object.FindObjectsOfType<UIRelated.MainPanelCtrlBase>().Where(p => p.IsPanelOn).Select(p => MainGameScene.GetPanel(p).name)
+                .Concat(UnityEngine.Object.FindObjectsOfType<InventoryRelated.PanelCtrl_ItemDetails>().Where(p => p.IsPanelOn).Select(p => p.gameObject.name));
+            sb.AppendLine("  panels open: " + (open.Any() ? string.Join(", ", open) : "none"));
+            foreach (var marker in Visible<UIRelated.MapCurPosIndicator>())
+            {
+                var node = Visible<UIRelated.MapNodeBtn>().FirstOrDefault(n => (Vector2)n.transform.localPosition + marker.posBias == (Vector2)marker.transform.localPosition);
+                sb.AppendLine("  map marker: " + (node != null ? node.gameObject.name : "none"));
+            }
+            foreach (var col in Visible<Collider2D>().Where(c => c.gameObject.tag != "Untagged"))
+                sb.AppendLine($"  object {col.gameObject.name}");
+        }
 
         static bool Hidden(Transform t)
         {
@@ -161,7 +190,8 @@ namespace Host
             }
             foreach (Slider s in Visible<Slider>())
                 sb.AppendLine($"  progress {s.gameObject.name}: {s.normalizedValue:F2}");
-            foreach (Button b in Visible<Button>().Where(b => b.interactable))
+            if (MainManager.Instance != null) ShowMainGame(sb);
+            foreach (Button b in Visible<Button>().Where(b => b.IsInteractable()))
             {
                 string label = b.GetComponentInChildren<Text>()?.text;
                 sb.AppendLine($"  button {b.gameObject.name}" + (string.IsNullOrEmpty(label) ? "" : $": {label}"));

@@ -1,13 +1,212 @@
+using BlogRelated;
+using CameraRelated;
+using GameEventRelated;
+using InventoryRelated;
+using SceneRelated;
+using TitleRelated;
+using TouchRelated;
+using UIRelated;
+using UnityEngine;
+using UnityEngine.UI;
 using static Host.SceneKit;
 
 namespace Host.Scenes
 {
-    /// <summary>Build index 1: the main game.</summary>
+    /// <summary>Build index 1: the main game, with its four sub-scenes, camera, touch, main UI and panels.</summary>
     public static class MainGameScene
     {
+        public const int InteractableLayer = 8;
+        public const int MovableLayer = 9;
+        public static readonly string[] SubsceneNames = { "Home", "Yard", "Shop", "Beach" };
+        /// <summary>Each sub-scene's camera bounds (x) and its gates to the neighbouring sub-scenes.</summary>
+        static readonly (float left, float right, int[] gates)[] Subscenes =
+        {
+            (-4f, 4f, new[] { 1 }),
+            (-8f, 8f, new[] { 0, 2 }),
+            (-3f, 3f, new[] { 1, 3 }),
+            (-10f, 10f, new[] { 2 }),
+        };
+
         public static void Build()
         {
+            // MainManager first: SceneSwitchCtrl.Awake reads it
+            var main = Add<MainManager>(Obj("MainManager"));
+            Add<GameEventManager>(Obj("GameEventManager"));
+            Add<ItemXMLDataManager>(Obj("ItemXMLDataManager"));
+            Set(Add<ItemPoolManager>(Obj("ItemPoolManager")), "itemNoneOption", GameAssets.ItemNone);
+            Add<PlayerDataManager>(Obj("PlayerDataManager"));
             TitleScene.BuildSoundEfx();
+
+            var camGo = Obj("Main Camera");
+            camGo.tag = "MainCamera";
+            camGo.transform.position = new Vector3(0, 0, -10);
+            Add<Camera>(camGo).orthographicSize = 5f;
+            main.MyCamera = Add<CameraCtrl>(camGo);
+            Add<CameraMover>(camGo);
+
+            var touch = Add<TouchManager>(Obj("TouchManager"));
+            Set(touch, "defaultInteractableLayer", (LayerMask)(1 << InteractableLayer));
+            Set(touch, "movObjLayer", (LayerMask)(1 << MovableLayer));
+            Set(main, "MyTouchManager", touch);
+
+            var world = Obj("WorldSpaceCanvas");
+            Set(main, "WorldSpaceCanvas", world);
+            var screen = UI("ScreenSpaceCanvas");
+            Set(main, "ScreenSpaceCanvas", screen);
+
+            var mask = Add<ScreenMaskCtrl>(UI("ScreenMaskCtrl", screen.transform));
+            var maskImage = Add<Image>(UI("Mask", mask.transform));
+            maskImage.color = Color.black;
+            Set(mask, "myMask", maskImage);
+
+            var switcher = Add<SceneSwitchCtrl>(Obj("SubScenes"));
+            Set(switcher, "myMaskCtrl", mask);
+            Set(main, "MySceneSwitchCtrl", switcher);
+            var subscenes = new SubSceneObj[Subscenes.Length];
+            for (int i = 0; i < Subscenes.Length; i++)
+            {
+                subscenes[i] = Add<SubSceneObj>(Obj("SubScene" + SubsceneNames[i], switcher.transform));
+                subscenes[i].MySubsceneID = i;
+                Obj("xBoundLeft", subscenes[i].transform).transform.position = new Vector3(Subscenes[i].left, 0, 0);
+                Obj("xBoundRight", subscenes[i].transform).transform.position = new Vector3(Subscenes[i].right, 0, 0);
+            }
+            for (int i = 0; i < Subscenes.Length; i++)
+                foreach (int target in Subscenes[i].gates)
+                {
+                    var gate = Clickable("GateTo" + SubsceneNames[target], subscenes[i].transform,
+                        new Vector3(target < i ? Subscenes[i].left + 1f : Subscenes[i].right - 1f, -1f, 0), new Vector2(1.5f, 2.5f));
+                    var btn = Add<SceneSwitchGateBtn>(gate);
+                    btn.IsInteractable = true;
+                    Set(btn, "myTargetSubscene", subscenes[target]);
+                }
+            Set(Add<SceneSwitchSensor>(Obj("SceneSwitchSensor")), "mySceneSwitchCtrl", switcher);
+
+            var init = Add<SceneInitManager>(Obj("SceneInitManager"));
+            init.gameInitMode = SceneInitManager.InitModes.BuildMode;
+            Set(init, "initSubSceneID", 1);
+            init.transCameraOpeningPos = Obj("CameraOpeningPos", subscenes[1].transform).transform;
+            init.transCameraOpeningPos.position = new Vector3(-5f, 0, 0);
+            Set(main, "MySceneInitManager", init);
+
+            BuildMainUI(main, screen.transform, mask);
+        }
+
+        /// <summary>A world object a tap reaches: tag "Clickable" on the interactable layer, with a box collider.</summary>
+        public static GameObject Clickable(string name, Transform parent, Vector3 position, Vector2 size)
+        {
+            var go = Obj(name, parent);
+            go.tag = "Clickable";
+            go.layer = InteractableLayer;
+            go.transform.position = position;
+            Add<BoxCollider2D>(go).size = size;
+            return go;
+        }
+
+        static void BuildMainUI(MainManager main, Transform screen, ScreenMaskCtrl mask)
+        {
+            var uiGo = UI("MainUI", screen);
+            Add<CanvasGroup>(uiGo);
+            var ui = Add<MainUIManager>(uiGo);
+            Set(main, "MyUIManager", ui);
+            Set(ui, "scrMaskCtrl", mask);
+            ui.myItemDetailPanel = LoadingPageScene.ItemDetailPanel(uiGo.transform);
+
+            var background = Btn("BtnBackground", uiGo.transform, null, () => ui.OnPanelSurroundingClicked(true), active: false);
+            Set(ui, "myBackgroundBtn", background.gameObject);
+
+            var money = Add<MoneyDisplayCtrl>(UI("MoneyDisplay", uiGo.transform));
+            Set(money, "moneyTxt", Label("TextCoins", money.transform, "0"));
+            Set(ui, "myMoneyDisplayCtrl", money);
+
+            // the bottom buttons (map, handbook, deco) with their mode ctrl, and the upper buttons (settings)
+            var bottom = ButtonBar("MainBtns", uiGo.transform);
+            var modes = Add<MainBtnModeCtrl>(bottom.gameObject);
+            Set(ui, "myMainBtnAnimCtrl", bottom);
+            var upper = ButtonBar("UpperBtns", uiGo.transform);
+            Set(ui, "myUpperBtnAnimCtrl", upper);
+            Set(modes, "myMaskCtrl", mask);
+
+            var panels = UI("Panels", uiGo.transform);
+            var map = Panel<MainPanelCtrlBase>("BtnMap", bottom.transform, "地图", MainPanelType.MapPanel, panels.transform, "PanelMap");
+            var book = Panel<MainPanelCtrl_Handbook>("BtnHandbook", bottom.transform, "手账", MainPanelType.Handbook, panels.transform, "PanelHandbook");
+            var settings = Panel<MainPanelCtrlBase>("BtnSettings", upper.transform, "设置", MainPanelType.SettingsPanel, panels.transform, "PanelSettings");
+            Set(ui, "myMainPanelCtrls", new MainPanelCtrlBase[] { map, book, settings });
+            Set(modes, "btnMap", map.gameObject);
+            Set(modes, "btnHandbook", book.gameObject);
+            Set(modes, "btnDecoMode", Btn("BtnDecoMode", bottom.transform, "装修", modes.OnClickDecorationMode).gameObject);
+            Set(modes, "btnDecoDone", Btn("BtnDecoDone", bottom.transform, "完成", modes.OnClickDecorationDone).gameObject);
+
+            // the handbook's reminder dot, kept in event 13
+            var marker = UI("ReminderMarker", book.transform);
+            Set(book, "myReminderMarker", marker);
+            var reminder = Add<BlogReminderCtrl>(Obj("BlogReminderCtrl"));
+            var reminderEvent = Add<GameSingleEventV3>(reminder.gameObject);
+            reminderEvent.EventID = 13;
+            Set(reminder, "myReminderState", reminderEvent);
+            Set(reminder, "blogMenuCtrl", book);
+
+            BuildMap(GetPanel(map));
+
+            var resume = Add<TitlePanelCtrl_FadeText>(Obj("ResumePageCtrl", screen));
+            var resumePage = UI("PanelResumeWaiting", screen, active: false);
+            var resumeText = Label("Text", resumePage.transform, "正在重新连接服务器");
+            Add<CanvasGroup>(resumeText.gameObject);
+            Set(resume, "MyPanelParent", resumePage);
+            Set(resume, "myTextFadeCtrl", Add<TitleTextFadeInOutCtrl>(resumeText.gameObject));
+            Set(main, "MyResumePageCtrl", resume);
+        }
+
+        static MainUIBtnAnimCtrl ButtonBar(string name, Transform parent)
+        {
+            var go = UI(name, parent);
+            var bar = Add<MainUIBtnAnimCtrl>(go);
+            var animator = Add<Animator>(go);
+            animator.controller = new AnimatorController()
+                .On("FadeIn", 0.3f, ("OnAnimDone", MainUIBtnAnimCtrl.AnimState.Shown))
+                .On("FadeOut", 0.3f, ("OnAnimDone", MainUIBtnAnimCtrl.AnimState.Hidden))
+                .On("InstantlyShown", 0f)
+                .On("InstantlyHidden", 0f);
+            Set(bar, "myAnimCtrl", animator);
+            Set(bar, "myCanvasGroup", Add<CanvasGroup>(go));
+            return bar;
+        }
+
+        /// <summary>A main button and its panel: the button's onClick asks MainUIManager to open or close it.</summary>
+        public static T Panel<T>(string button, Transform bar, string label, MainPanelType type, Transform panels, string panelName) where T : MainPanelCtrlBase
+        {
+            var btn = Btn(button, bar, label, null);
+            var ctrl = Add<T>(btn.gameObject);
+            btn.onClick.AddListener(ctrl.OnMyUIButtonClicked);
+            ctrl.MyPanelType = type;
+            Set(ctrl, "btnImage", btn.GetComponent<Image>());
+            Set(ctrl, "btnImageUnclicked", Art(button + "_unclicked"));
+            Set(ctrl, "btnImageClicked", Art(button + "_clicked"));
+            var panel = UI(panelName, panels);
+            var anim = Add<MainPanelAnimCtrl>(panel);
+            Set(anim, "myAnimCtrl", TitleScene.PanelAnimator(panel));
+            Set(ctrl, "MyPanelParent", panel);
+            Set(ctrl, "myPanelAnimCtrl", anim);
+            return ctrl;
+        }
+
+        public static GameObject GetPanel(MainPanelCtrlBase ctrl) => (GameObject)typeof(MainPanelCtrlBase)
+            .GetField("MyPanelParent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ctrl);
+
+        static void BuildMap(GameObject panel)
+        {
+            var nodes = UI("MapNodes", panel.transform);
+            string[] labels = { "家", "院子", "商店", "海滩" };
+            for (int i = 0; i < SubsceneNames.Length; i++)
+            {
+                var btn = Btn("MapNode" + SubsceneNames[i], nodes.transform, labels[i], null);
+                btn.transform.localPosition = new Vector3(-300 + 200 * i, 100 * (i % 2), 0);
+                var node = Add<MapNodeBtn>(btn.gameObject);
+                node.targetSubsceneID = i;
+                btn.onClick.AddListener(node.OnMyAssociatedButtonIsClicked);
+            }
+            var marker = Add<MapCurPosIndicator>(UI("MapCurPos", panel.transform));
+            Set(marker, "transNodesParent", nodes.transform);
+            marker.posBias = new Vector2(0, 60);
         }
     }
 }

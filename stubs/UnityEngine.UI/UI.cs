@@ -30,6 +30,15 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
+
+        /// <summary>As Unity's: interactable, and no CanvasGroup above it turns interaction or raycasts off.</summary>
+        public bool IsInteractable()
+        {
+            if (!interactable) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>() is CanvasGroup g && (!g.interactable || !g.blocksRaycasts)) return false;
+            return true;
+        }
     }
 
     public class Button : Selectable
@@ -40,7 +49,7 @@ namespace UnityEngine.UI
         /// <summary>A click as the player's finger gives it: only on an active, enabled, interactable button.</summary>
         public bool Click()
         {
-            if (!isActiveAndEnabled || !interactable) return false;
+            if (!isActiveAndEnabled || !IsInteractable()) return false;
             onClick.Invoke();
             return true;
         }

@@ -33,6 +33,9 @@ namespace Game.Tests
 
             game.Run("wait 2");
             Assert.Equal((int)SceneLevel.MainGame, SceneManager.GetActiveScene().buildIndex);
+            screen = game.Show();
+            Assert.Contains("sub-scene: 1 (Yard)", screen);
+            Assert.Contains("camera x: -5.00", screen);
         }
 
         [Fact]

@@ -63,3 +63,21 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    public static class Saves
+    {
+        /// <summary>A save file with the opening tutorial done (event 30 at 10), in the game's own format.</summary>
+        public static void WriteOpeningDone(string dataPath, int coins = 500)
+        {
+            var data = new SaveLoadRelated.GameSaveData();
+            data.InitSaveData(400);
+            data.eventStatusList[30] = 10;
+            data.playerCoin = coins;
+            Directory.CreateDirectory(dataPath);
+            File.WriteAllBytes(Path.Combine(dataPath, "savedGames.pd"),
+                EncryptionRelated.EncryptionHelper.EncryptByteToByte(EncryptionRelated.EncryptionHelper.SerializeToByte(data), false));
+        }
+    }
+}
