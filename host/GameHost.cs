@@ -70,6 +70,7 @@ namespace Host
                     if (w.Length == 1) return TapAt(new Vector2(Screen.width / 2f, Screen.height / 2f));
                     if (w.Length == 3 && float.TryParse(w[1], out float x) && float.TryParse(w[2], out float y)) return TapAt(new Vector2(x, y));
                     return TapObject(string.Join(" ", w.Skip(1)));
+                case "slide": return Slide(w[1], float.Parse(w[2], CultureInfo.InvariantCulture));
                 case "hold":
                     return Touches(w[1], w[1], (int)Math.Round(float.Parse(w[2], CultureInfo.InvariantCulture) / Time.deltaTime), TouchPhase.Stationary);
                 case "drag":
@@ -88,6 +89,15 @@ namespace Host
             var button = Visible<Button>().FirstOrDefault(b => b.gameObject.name == name);
             if (button == null) return "no button " + name + " on the screen";
             if (!button.Click()) return "button " + name + " does not respond";
+            Wait(SettleSeconds);
+            return "";
+        }
+
+        string Slide(string name, float value)
+        {
+            var slider = Visible<Slider>().FirstOrDefault(s => s.gameObject.name == name && s.IsInteractable());
+            if (slider == null) return "no slider " + name + " on the screen";
+            slider.value = value;
             Wait(SettleSeconds);
             return "";
         }
@@ -165,9 +175,26 @@ namespace Host
                 var node = Visible<UIRelated.MapNodeBtn>().FirstOrDefault(n => (Vector2)n.transform.localPosition + marker.posBias == (Vector2)marker.transform.localPosition);
                 sb.AppendLine("  map marker: " + (node != null ? node.gameObject.name : "none"));
             }
+            if (GameTimer.Instance != null)
+                sb.AppendLine($"  clock: {GameTimer.Instance.SystemTimeNow:HH:mm}, section {GameTimer.Instance.CurTimeSection} ({SectionNames[GameTimer.Instance.CurTimeSection + 1]}), day {GameTimer.Instance.XdayInGame}");
+            if (LightRelated.SunLightSystem.Instance != null)
+            {
+                var light = UnityEngine.Object.FindObjectOfType<UnityEngine.Experimental.Rendering.Universal.Light2D>();
+                sb.AppendLine($"  light: section {LightRelated.SunLightSystem.Instance.DisplayedTimeSection}, colour {light?.color}");
+            }
+            var time = Visible<LightRelated.ObjBasedOnTimeSec>().Select(o => o.gameObject.name)
+                .Concat(Visible<LightRelated.FurnitureLight>().SelectMany(f => f.GetComponentsInChildren<Transform>()).Where(t => t.gameObject.name.EndsWith("Light")).Select(t => t.gameObject.name));
+            sb.AppendLine("  time objects: " + (time.Any() ? string.Join(", ", time) : "none"));
+            var music = Visible<SoundRelated.BgmManager>().SelectMany(b => b.GetComponentsInChildren<AudioSource>()).Where(a => a.isPlaying).Select(a => a.clip.name);
+            sb.AppendLine("  music: " + (music.Any() ? string.Join(", ", music) : "none"));
+            var bgmManager = UnityEngine.Object.FindObjectOfType<SoundRelated.BgmManager>();
+            if (bgmManager != null && SoundRelated.SoundEfxManager.Instance != null)
+                sb.AppendLine($"  volumes: music {bgmManager.BgmSliderVolume.ToString("F2", CultureInfo.InvariantCulture)}, sound effects {SoundRelated.SoundEfxManager.Instance.SoundExfVolume.ToString("F2", CultureInfo.InvariantCulture)}");
             foreach (var col in Visible<Collider2D>().Where(c => c.gameObject.tag != "Untagged"))
                 sb.AppendLine($"  object {col.gameObject.name}");
         }
+
+        static readonly string[] SectionNames = { "none", "night", "sunrise", "day", "sunset" };
 
         static bool Hidden(Transform t)
         {
@@ -189,7 +216,7 @@ namespace Host
                 sb.AppendLine($"  text {t.gameObject.name}: {t.text}");
             }
             foreach (Slider s in Visible<Slider>())
-                sb.AppendLine($"  progress {s.gameObject.name}: {s.normalizedValue:F2}");
+                sb.AppendLine($"  {(s.interactable ? "slider" : "progress")} {s.gameObject.name}: {s.normalizedValue.ToString("F2", CultureInfo.InvariantCulture)}");
             if (MainManager.Instance != null) ShowMainGame(sb);
             foreach (Button b in Visible<Button>().Where(b => b.IsInteractable()))
             {

@@ -20,6 +20,7 @@ namespace Host.Scenes
             var canvas = UI("Canvas");
             var loading = Add<SceneLoadingCtrl>(Obj("SceneLoadingCtrl"));
             var slider = Add<Slider>(UI("LoadingProgress", canvas.transform));
+            slider.interactable = false;
             Set(loading, "myProgressSlider", slider);
 
             var manager = Add<LoadingPageManager>(Obj("LoadingPageManager"));

@@ -2,6 +2,10 @@ using BlogRelated;
 using CameraRelated;
 using GameEventRelated;
 using InventoryRelated;
+using LightRelated;
+using SoundRelated;
+using UnityEngine.Audio;
+using UnityEngine.Experimental.Rendering.Universal;
 using SceneRelated;
 using TitleRelated;
 using TouchRelated;
@@ -27,15 +31,37 @@ namespace Host.Scenes
             (-10f, 10f, new[] { 2 }),
         };
 
+        /// <summary>Ids of the story events the scene's objects carry (the save keeps them in its event list).</summary>
+        public const int EventTimeSection = 11, EventHandbookReminder = 13;
+        /// <summary>The music schedule: name, start hour and minute, end hour and minute (inclusive); the last is the opening piece.</summary>
+        public static readonly (string clip, int h0, int m0, int h1, int m1)[] Music =
+        {
+            ("bgm_night", 0, 0, 5, 59), ("bgm_morning", 6, 0, 11, 59), ("bgm_afternoon", 12, 0, 17, 59), ("bgm_evening", 18, 0, 23, 59), ("bgm_opening", 24, 0, 24, 0),
+        };
+        public static readonly Color[] LightColors = { new Color(0.35f, 0.4f, 0.7f), new Color(1f, 0.85f, 0.7f), Color.white, new Color(1f, 0.65f, 0.45f) };
+
         public static void Build()
         {
-            // MainManager first: SceneSwitchCtrl.Awake reads it
+            // MainManager first: SceneSwitchCtrl.Awake reads it; GameEventManager and the clock before the light that reads them
             var main = Add<MainManager>(Obj("MainManager"));
             Add<GameEventManager>(Obj("GameEventManager"));
+            var timer = Add<GameTimer>(Obj("GameTimer"));
+            var section = Add<GameSingleEventV3>(timer.gameObject);
+            section.EventID = EventTimeSection;
+            Set(timer, "eventCurTimeSection", section);
+            var sun = Add<SunLightSystem>(Obj("SunLightSystem"));
+            sun.mySunLightMode = SunLightMode.UseRealTime;
+            Set(sun, "globalLight", Add<Light2D>(Obj("GlobalLight")));
+            Set(sun, "colorNight", LightColors[0]);
+            Set(sun, "colorSunrise", LightColors[1]);
+            Set(sun, "colorDaytime", LightColors[2]);
+            Set(sun, "colorSunset", LightColors[3]);
+            var bgm = BuildBgm();
+            Set(main, "MyBgmManager", bgm);
             Add<ItemXMLDataManager>(Obj("ItemXMLDataManager"));
             Set(Add<ItemPoolManager>(Obj("ItemPoolManager")), "itemNoneOption", GameAssets.ItemNone);
             Add<PlayerDataManager>(Obj("PlayerDataManager"));
-            TitleScene.BuildSoundEfx();
+            var sfx = TitleScene.BuildSoundEfx();
 
             var camGo = Obj("Main Camera");
             camGo.tag = "MainCamera";
@@ -81,6 +107,13 @@ namespace Host.Scenes
                 }
             Set(Add<SceneSwitchSensor>(Obj("SceneSwitchSensor")), "mySceneSwitchCtrl", switcher);
 
+            // what shows only at some times of day, and a lamp that lights at night
+            TimeObject("Fireflies", subscenes[1].transform, SunLightMode.Night);
+            TimeObject("Butterflies", subscenes[1].transform, SunLightMode.Sunrise, SunLightMode.Daytime);
+            TimeObject("SunsetGlow", subscenes[3].transform, SunLightMode.Sunset);
+            var lamp = Add<FurnitureLight>(Obj("StreetLamp", subscenes[1].transform));
+            Set(lamp, "myLight", Obj("StreetLampLight", lamp.transform));
+
             var init = Add<SceneInitManager>(Obj("SceneInitManager"));
             init.gameInitMode = SceneInitManager.InitModes.BuildMode;
             Set(init, "initSubSceneID", 1);
@@ -88,7 +121,28 @@ namespace Host.Scenes
             init.transCameraOpeningPos.position = new Vector3(-5f, 0, 0);
             Set(main, "MySceneInitManager", init);
 
-            BuildMainUI(main, screen.transform, mask);
+            BuildMainUI(main, screen.transform, mask, bgm, sfx);
+        }
+
+        static void TimeObject(string name, Transform parent, params SunLightMode[] when) =>
+            Set(Add<ObjBasedOnTimeSec>(Obj(name, parent)), "presenceSchedule", when);
+
+        static BgmManager BuildBgm()
+        {
+            var bgm = Add<BgmManager>(Obj("BgmManager"));
+            var pieces = new BgmManager.BgmSchedulePiece[Music.Length];
+            for (int i = 0; i < Music.Length; i++)
+            {
+                var source = Add<AudioSource>(Obj(Music[i].clip, bgm.transform));
+                source.clip = Clip(Music[i].clip, 180f);
+                source.loop = true;
+                source.playOnAwake = false;
+                pieces[i] = new BgmManager.BgmSchedulePiece { StartHour = Music[i].h0, StartMin = Music[i].m0, EndHour = Music[i].h1, EndMin = Music[i].m1, bgmAtThisTime = source };
+            }
+            Set(bgm, "MyBgmSchedule", pieces);
+            Set(bgm, "openingBgmIdx", Music.Length - 1);
+            bgm.myBGMOutput = new AudioMixerGroup { name = "BGM", audioMixer = new AudioMixer { name = "MainMixer" } };
+            return bgm;
         }
 
         /// <summary>A world object a tap reaches: tag "Clickable" on the interactable layer, with a box collider.</summary>
@@ -102,7 +156,7 @@ namespace Host.Scenes
             return go;
         }
 
-        static void BuildMainUI(MainManager main, Transform screen, ScreenMaskCtrl mask)
+        static void BuildMainUI(MainManager main, Transform screen, ScreenMaskCtrl mask, BgmManager bgm, SoundEfxManager sfx)
         {
             var uiGo = UI("MainUI", screen);
             Add<CanvasGroup>(uiGo);
@@ -130,6 +184,11 @@ namespace Host.Scenes
             var map = Panel<MainPanelCtrlBase>("BtnMap", bottom.transform, "地图", MainPanelType.MapPanel, panels.transform, "PanelMap");
             var book = Panel<MainPanelCtrl_Handbook>("BtnHandbook", bottom.transform, "手账", MainPanelType.Handbook, panels.transform, "PanelHandbook");
             var settings = Panel<MainPanelCtrlBase>("BtnSettings", upper.transform, "设置", MainPanelType.SettingsPanel, panels.transform, "PanelSettings");
+            var settingsPanel = GetPanel(settings).transform;
+            Label("TextBgmVolume", settingsPanel, "音乐");
+            VolumeSlider("SliderBgmVolume", settingsPanel, bgm.UpdateBGMVolume);
+            Label("TextSoundEfxVolume", settingsPanel, "音效");
+            VolumeSlider("SliderSoundEfxVolume", settingsPanel, sfx.UpdateSoundEfxVolume);
             Set(ui, "myMainPanelCtrls", new MainPanelCtrlBase[] { map, book, settings });
             Set(modes, "btnMap", map.gameObject);
             Set(modes, "btnHandbook", book.gameObject);
@@ -154,6 +213,13 @@ namespace Host.Scenes
             Set(resume, "MyPanelParent", resumePage);
             Set(resume, "myTextFadeCtrl", Add<TitleTextFadeInOutCtrl>(resumeText.gameObject));
             Set(main, "MyResumePageCtrl", resume);
+        }
+
+        static void VolumeSlider(string name, Transform parent, UnityEngine.Events.UnityAction<float> onChanged)
+        {
+            var slider = Add<Slider>(UI(name, parent));
+            slider.value = 1f;
+            slider.onValueChanged.AddListener(onChanged);
         }
 
         static MainUIBtnAnimCtrl ButtonBar(string name, Transform parent)

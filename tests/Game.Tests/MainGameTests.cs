@@ -11,25 +11,14 @@ namespace Game.Tests
     {
         static readonly float[] RightBound = { 4f, 8f, 3f, 10f };
 
-        /// <summary>A player whose opening tutorial is done, signed in and tapped into the main game.</summary>
-        static TestGame StartInMainGame(TestServer server)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-            Saves.WriteOpeningDone(dir);
-            var game = new TestGame(dir);
-            game.Run("click BtnTapLogin", "tap", "wait 1");
-            Assert.Contains("scene: MainGame (1)", game.Show());
-            return game;
-        }
-
-        static int Subscene(string screen) => int.Parse(Regex.Match(screen, @"sub-scene: (\d)").Groups[1].Value);
+        internal static int Subscene(string screen) => int.Parse(Regex.Match(screen, @"sub-scene: (\d)").Groups[1].Value);
         static float CameraX(string screen) => float.Parse(Regex.Match(screen, @"camera x: (-?[\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
 
         [Fact]
         public void ADragMovesTheCameraWhichStaysWithinTheSubscenesBounds()
         {
             using var server = new TestServer();
-            var game = StartInMainGame(server);
+            var game = TestGame.InMainGame();
             string screen = game.Show();
             Assert.Equal(0f, CameraX(screen));
             float right = RightBound[Subscene(screen)];
@@ -49,7 +38,7 @@ namespace Game.Tests
         public void MapPanelOpensWithTheMarkerAndTheBackgroundClosesIt()
         {
             using var server = new TestServer();
-            var game = StartInMainGame(server);
+            var game = TestGame.InMainGame();
             string[] names = { "Home", "Yard", "Shop", "Beach" };
             int here = Subscene(game.Show());
 
@@ -71,7 +60,7 @@ namespace Game.Tests
         public void TravelByMapNodeAndBackByGate()
         {
             using var server = new TestServer();
-            var game = StartInMainGame(server);
+            var game = TestGame.InMainGame();
             string[] names = { "Home", "Yard", "Shop", "Beach" };
             int here = Subscene(game.Show());
             int next = here == 1 ? 0 : 1;

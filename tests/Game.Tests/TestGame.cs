@@ -14,6 +14,20 @@ namespace Game.Tests
     /// <summary>A fresh start of the game through the host, with its own save folder, driven by typed commands.</summary>
     public sealed class TestGame
     {
+        /// <summary>A player whose opening tutorial is done (the save edited as given), signed in and tapped into the main game.</summary>
+        public static TestGame InMainGame(int coins = 500, Action<SaveLoadRelated.GameSaveData> edit = null, string dataPath = null)
+        {
+            if (dataPath == null)
+            {
+                dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+                Saves.WriteOpeningDone(dataPath, coins, edit);
+            }
+            var game = new TestGame(dataPath);
+            game.Run("click BtnTapLogin", "tap", "wait 1");
+            Assert.Contains("scene: MainGame (1)", game.Show());
+            return game;
+        }
+
         public readonly GameHost Host = new GameHost();
         public readonly string DataPath;
 
@@ -69,12 +83,13 @@ namespace Game.Tests
     public static class Saves
     {
         /// <summary>A save file with the opening tutorial done (event 30 at 10), in the game's own format.</summary>
-        public static void WriteOpeningDone(string dataPath, int coins = 500)
+        public static void WriteOpeningDone(string dataPath, int coins = 500, Action<SaveLoadRelated.GameSaveData> edit = null)
         {
             var data = new SaveLoadRelated.GameSaveData();
             data.InitSaveData(400);
             data.eventStatusList[30] = 10;
             data.playerCoin = coins;
+            edit?.Invoke(data);
             Directory.CreateDirectory(dataPath);
             File.WriteAllBytes(Path.Combine(dataPath, "savedGames.pd"),
                 EncryptionRelated.EncryptionHelper.EncryptByteToByte(EncryptionRelated.EncryptionHelper.SerializeToByte(data), false));

@@ -74,6 +74,8 @@ namespace SoundRelated
 
         private void Start()
         {
+            UpdateBGMVolume(SaveLoadRelated.GameSaveManager.Instance.SysPrefData.bgmVolumePref);
+            SoundEfxManager.Instance.UpdateSoundEfxVolume(SaveLoadRelated.GameSaveManager.Instance.SysPrefData.soundEfxVolumePref);
             if(GameTimer.Instance != null)
             {
                 GameTimer.Instance.onCurMinuteChangedHandler += OnSystemMinuteChanged;

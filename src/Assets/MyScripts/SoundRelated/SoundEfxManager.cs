@@ -44,6 +44,7 @@ namespace SoundRelated
 
         public void UpdateSoundEfxVolume(float slider_volume)
         {
+            SoundExfVolume = slider_volume;
             float new_volume = 20 * Mathf.Log10(slider_volume);
             if (new_volume < -80)
             {

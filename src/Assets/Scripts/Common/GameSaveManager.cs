@@ -66,6 +66,7 @@ namespace SaveLoadRelated
         }
 
         public bool HasLoadedGameData { get; private set; } = false;
+        public GameSystemPrefSaveData SysPrefData { get { return SavedPrefDataInMemory; } }
         #endregion init and load
 
         #region save data to device
