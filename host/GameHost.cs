@@ -86,9 +86,12 @@ namespace Host
 
         string Click(string name)
         {
-            var button = Visible<Button>().FirstOrDefault(b => b.gameObject.name == name);
-            if (button == null) return "no button " + name + " on the screen";
-            if (!button.Click()) return "button " + name + " does not respond";
+            int nth = 1;
+            if (name.Contains('#')) { nth = int.Parse(name.Substring(name.IndexOf('#') + 1)); name = name.Substring(0, name.IndexOf('#')); }
+            var button = Visible<Button>().Where(b => b.gameObject.name == name && b.IsInteractable()).Skip(nth - 1).FirstOrDefault();
+            if (button == null)
+                return Visible<Button>().Any(b => b.gameObject.name == name) ? "button " + name + " does not respond" : "no button " + name + " on the screen";
+            button.Click();
             Wait(SettleSeconds);
             return "";
         }
@@ -218,10 +221,15 @@ namespace Host
             foreach (Slider s in Visible<Slider>())
                 sb.AppendLine($"  {(s.interactable ? "slider" : "progress")} {s.gameObject.name}: {s.normalizedValue.ToString("F2", CultureInfo.InvariantCulture)}");
             if (MainManager.Instance != null) ShowMainGame(sb);
-            foreach (Button b in Visible<Button>().Where(b => b.IsInteractable()))
+            foreach (var group in Visible<Button>().Where(b => b.IsInteractable()).GroupBy(b => b.gameObject.name))
             {
-                string label = b.GetComponentInChildren<Text>()?.text;
-                sb.AppendLine($"  button {b.gameObject.name}" + (string.IsNullOrEmpty(label) ? "" : $": {label}"));
+                int n = 0;
+                foreach (Button b in group)
+                {
+                    string label = b.GetComponentInChildren<Text>()?.text;
+                    string art = b.GetComponentsInChildren<Image>().FirstOrDefault(i => i.gameObject != b.gameObject && i.enabled && i.sprite != null)?.sprite.name;
+                    sb.AppendLine($"  button {b.gameObject.name}{(group.Count() > 1 ? "#" + ++n : "")}" + (string.IsNullOrEmpty(label) ? "" : $": {label}") + (art == null ? "" : $" [{art}]"));
+                }
             }
             return sb.ToString().TrimEnd();
         }

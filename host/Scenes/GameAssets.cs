@@ -1,5 +1,7 @@
+using CoinRelated;
 using InventoryRelated;
 using UnityEngine;
+using UnityEngine.UI;
 using static Host.SceneKit;
 
 namespace Host.Scenes
@@ -14,6 +16,9 @@ namespace Host.Scenes
         public static Transform PrefabRoot { get; private set; }
 
         public static Item ItemNone;
+        public static InventorySlot InventorySlot;
+        public static CoinInScene CoinPack;
+        public static CoinSceneAnimCtrl CoinAddAnim;
 
         public static void Register()
         {
@@ -27,6 +32,54 @@ namespace Host.Scenes
             NewItem(4, "item_bamboo_rice", ItemTypeTag.Food);
             NewItem(5, "item_potted_plant", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture);
             NewItem(6, "item_wind_bell", ItemTypeTag.Others, ItemTypeTag.NotForSale);
+
+            InventorySlot = BuildInventorySlot();
+            CoinPack = BuildCoinPack();
+            CoinAddAnim = BuildCoinAddAnim();
+        }
+
+        /// <summary>A bag slot: the item image, its count, the button (tap: details; press in deco mode: take out) and its animations.</summary>
+        static InventorySlot BuildInventorySlot()
+        {
+            var go = UI("InventorySlot", PrefabRoot);
+            var slot = Add<InventorySlot>(go);
+            var btn = Btn("BtnSlot", go.transform, null, null);
+            btn.onClick.AddListener(slot.OnItemImageClicked);
+            Add<Listener_BtnOnPress>(btn.gameObject);
+            var btnAnimator = Add<Animator>(btn.gameObject);
+            btnAnimator.controller = new AnimatorController().On("InstantIdle", 0f).On("Disabled", 0f).On("SelectFadingIn", 0.2f).On("DeselectFadingOut", 0.2f);
+            Set(slot, "myBtn", btn);
+            Set(slot, "myBtnAC", btnAnimator);
+            Set(slot, "itemImage", Add<Image>(UI("ItemImage", btn.transform)));
+            var counter = UI("ItemCounter", go.transform);
+            Set(slot, "itemCounter", counter);
+            Set(slot, "itemCountTxt", Label("ItemCount", counter.transform, ""));
+            var deco = Add<SlotDecoAnimCtrl>(UI("SlotDecoAnim", go.transform));
+            var decoAnimator = Add<Animator>(deco.gameObject);
+            decoAnimator.controller = new AnimatorController().On("FadeIn", 0.5f, ("OnConfirmingAnimDone_UsedByAnimEvent", null)).On("FadeOut", 0.2f);
+            Set(deco, "myAnimCtrl", decoAnimator);
+            Set(slot, "mySlotDecoAnimCtrl", deco);
+            return slot;
+        }
+
+        /// <summary>The coin pack that appears at the coin spot: a world object a tap reaches.</summary>
+        static CoinInScene BuildCoinPack()
+        {
+            var go = MainGameScene.Clickable("CoinPack", PrefabRoot, Vector3.zero, new Vector2(1f, 1f));
+            return Add<CoinInScene>(go);
+        }
+
+        /// <summary>The "+N" coin animation: shown when it starts, gone when it ends.</summary>
+        static CoinSceneAnimCtrl BuildCoinAddAnim()
+        {
+            var go = UI("CoinAddAnim", PrefabRoot);
+            var anim = Add<CoinSceneAnimCtrl>(go);
+            Set(anim, "myCanvasGroup", Add<CanvasGroup>(go));
+            Set(anim, "coinNum1", Label("CoinNum", go.transform, ""));
+            Set(anim, "coinNum2", Label("CoinNumShadow", go.transform, ""));
+            Add<Animator>(go).controller = new AnimatorController()
+                .On(AnimatorController.Entry, 1.5f, g => g.GetComponent<CanvasGroup>().alpha = 1f, ("OnAnimDone", null));
+            return anim;
         }
 
         public static Item NewItem(int id, string name, params ItemTypeTag[] tags)

@@ -1,5 +1,6 @@
 using BlogRelated;
 using CameraRelated;
+using CoinRelated;
 using GameEventRelated;
 using InventoryRelated;
 using LightRelated;
@@ -60,7 +61,9 @@ namespace Host.Scenes
             Set(main, "MyBgmManager", bgm);
             Add<ItemXMLDataManager>(Obj("ItemXMLDataManager"));
             Set(Add<ItemPoolManager>(Obj("ItemPoolManager")), "itemNoneOption", GameAssets.ItemNone);
-            Add<PlayerDataManager>(Obj("PlayerDataManager"));
+            var player = Add<PlayerDataManager>(Obj("PlayerDataManager"));
+            Set(player, "sampleCoinSceneAnimCtrl", GameAssets.CoinAddAnim);
+            Add<BlogPoolManager>(Obj("BlogPoolManager"));
             var sfx = TitleScene.BuildSoundEfx();
 
             var camGo = Obj("Main Camera");
@@ -77,6 +80,7 @@ namespace Host.Scenes
 
             var world = Obj("WorldSpaceCanvas");
             Set(main, "WorldSpaceCanvas", world);
+            Set(player, "coinAnimHolder", world.transform);
             var screen = UI("ScreenSpaceCanvas");
             Set(main, "ScreenSpaceCanvas", screen);
 
@@ -111,6 +115,19 @@ namespace Host.Scenes
             TimeObject("Fireflies", subscenes[1].transform, SunLightMode.Night);
             TimeObject("Butterflies", subscenes[1].transform, SunLightMode.Sunrise, SunLightMode.Daytime);
             TimeObject("SunsetGlow", subscenes[3].transform, SunLightMode.Sunset);
+            var coins = Add<CoinProductionManager>(Obj("CoinProductionManager"));
+            Set(coins, "sampleCoinObj", GameAssets.CoinPack);
+            Set(coins, "transCoinStorage", Obj("CoinStorage", subscenes[0].transform).transform);
+            Set(coins, "CoolDownTimeInSec", 3600);
+            var coinSpot = Add<CoinSpawnPlaceCtrl>(Obj("CoinSpot", subscenes[0].transform));
+            coinSpot.transform.position = new Vector3(1.5f, -1f, 0);
+            var waitInScene = Add<CoinWaitTimeInSceneCtrl>(Obj("CoinWaitTime", world.transform));
+            var waitReminder = Obj("CoinWaitReminder", waitInScene.transform);
+            Set(waitInScene, "reminderObj", waitReminder);
+            Set(waitInScene, "myText", Label("TextCoinWaitTime", waitReminder.transform, ""));
+            Set(coins, "myWaitTimeReminderInScene", waitInScene);
+            coinsForMap = coins;
+
             var lamp = Add<FurnitureLight>(Obj("StreetLamp", subscenes[1].transform));
             Set(lamp, "myLight", Obj("StreetLampLight", lamp.transform));
 
@@ -123,6 +140,8 @@ namespace Host.Scenes
 
             BuildMainUI(main, screen.transform, mask, bgm, sfx);
         }
+
+        static CoinProductionManager coinsForMap;
 
         static void TimeObject(string name, Transform parent, params SunLightMode[] when) =>
             Set(Add<ObjBasedOnTimeSec>(Obj(name, parent)), "presenceSchedule", when);
@@ -189,7 +208,9 @@ namespace Host.Scenes
             VolumeSlider("SliderBgmVolume", settingsPanel, bgm.UpdateBGMVolume);
             Label("TextSoundEfxVolume", settingsPanel, "音效");
             VolumeSlider("SliderSoundEfxVolume", settingsPanel, sfx.UpdateSoundEfxVolume);
-            Set(ui, "myMainPanelCtrls", new MainPanelCtrlBase[] { map, book, settings });
+            var bag = Panel<MainPanelCtrl_Inventory>("BtnBag", bottom.transform, "背包", MainPanelType.InventoryPanel, panels.transform, "PanelInventory");
+            BuildBag(GetPanel(bag));
+            Set(ui, "myMainPanelCtrls", new MainPanelCtrlBase[] { bag, map, book, settings });
             Set(modes, "btnMap", map.gameObject);
             Set(modes, "btnHandbook", book.gameObject);
             Set(modes, "btnDecoMode", Btn("BtnDecoMode", bottom.transform, "装修", modes.OnClickDecorationMode).gameObject);
@@ -205,6 +226,32 @@ namespace Host.Scenes
             Set(reminder, "blogMenuCtrl", book);
 
             BuildMap(GetPanel(map));
+            var mapWait = Add<CoinWaitTimeOnMapCtrl>(UI("CoinWaitOnMap", GetPanel(map).transform));
+            var coinWait = UI("CoinWaiting", mapWait.transform);
+            Set(mapWait, "coinWaitObj", coinWait);
+            Set(mapWait, "myText", Label("TextCoinWaitOnMap", coinWait.transform, ""));
+            var coinReady = UI("CoinReady", mapWait.transform);
+            Label("Text", coinReady.transform, "金币已就绪");
+            Set(mapWait, "coinReadyObj", coinReady);
+            Set(coinsForMap, "myWaitTimeReminderOnMap", mapWait);
+
+            // the blog activation the bag and the story report to (its blogs come with the blog's own issue)
+            var blogs = Add<BlogActivationManager>(Obj("BlogActivationManager"));
+            var blogHolder = UI("BlogHolder", GetPanel(book).transform);
+            Set(blogs, "blogHolder", blogHolder.transform);
+            Set(blogs, "myScrollRect", Add<ScrollRect>(blogHolder));
+            Set(blogs, "myReminderCtrl", reminder);
+            Set(blogs, "myAttachedEvents", new GameSingleEventV3[0]);
+            Set(blogs, "dailyBlogOrder", new BlogScrObjEntryV2[0]);
+            var newBlog = Add<NewBlogAnimManager>(Obj("NewBlogAnimManager", screen));
+            Set(newBlog, "mySectionParent", UI("NewBlogSection", newBlog.transform));
+            var newBlogAnim = Add<NewBlogAnimCtrl>(UI("NewBlogAnim", newBlog.transform));
+            var newBlogAnimator = Add<Animator>(newBlogAnim.gameObject);
+            newBlogAnimator.controller = new AnimatorController().On("FadeIn", 0.5f, ("OnFadeInDone_UsedByAnim", null)).On("ToBook", 0.5f, ("OnToBookDone_UsedByAnim", null));
+            Set(newBlogAnim, "myAnimCtrl", newBlogAnimator);
+            Set(newBlog, "myBlogAnimCtrl", newBlogAnim);
+            Set(newBlog, "blogHolder", blogHolder.transform);
+            Set(blogs, "myNewBlogAnimManager", newBlog);
 
             var resume = Add<TitlePanelCtrl_FadeText>(Obj("ResumePageCtrl", screen));
             var resumePage = UI("PanelResumeWaiting", screen, active: false);
@@ -257,6 +304,18 @@ namespace Host.Scenes
 
         public static GameObject GetPanel(MainPanelCtrlBase ctrl) => (GameObject)typeof(MainPanelCtrlBase)
             .GetField("MyPanelParent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ctrl);
+
+        static void BuildBag(GameObject panel)
+        {
+            var inventory = Add<PlayerInventoryUI>(panel);
+            Add<Listener_PanelOnLeave>(panel);
+            var scroll = Add<ScrollRect>(UI("SlotScroll", panel.transform));
+            var grid = UI("SlotGrid", scroll.transform);
+            Add<GridLayoutGroup>(grid);
+            Set(inventory, "rectSlotParent", grid.transform);
+            Set(inventory, "sampleSlot", GameAssets.InventorySlot);
+            Set(inventory, "panelScrollCtrl", scroll);
+        }
 
         static void BuildMap(GameObject panel)
         {

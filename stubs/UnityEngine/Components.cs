@@ -153,11 +153,15 @@ namespace UnityEngine
     /// length and the animation events (method name, optional argument) sent to the object when the clip ends.</summary>
     public class AnimatorController
     {
-        public class Clip { public float length; public List<(string method, object arg)> events = new List<(string, object)>(); }
+        public class Clip { public float length; public Action<GameObject> curves; public List<(string method, object arg)> events = new List<(string, object)>(); }
+        /// <summary>The default state, played when the animator is enabled ("Entry"), as Unity plays a controller's default state.</summary>
+        public const string Entry = "Entry";
         public readonly Dictionary<string, Clip> clips = new Dictionary<string, Clip>();
-        public AnimatorController On(string trigger, float length, params (string method, object arg)[] events)
+        public AnimatorController On(string trigger, float length, params (string method, object arg)[] events) => On(trigger, length, null, events);
+        /// <summary>A clip whose animated values (curves) are set on the object when it starts.</summary>
+        public AnimatorController On(string trigger, float length, Action<GameObject> curves, params (string method, object arg)[] events)
         {
-            clips[trigger] = new Clip { length = length, events = events.ToList() };
+            clips[trigger] = new Clip { length = length, curves = curves, events = events.ToList() };
             return this;
         }
     }
@@ -175,8 +179,14 @@ namespace UnityEngine
             currentState = name;
             playing = clip;
             playingTime = 0f;
+            clip.curves?.Invoke(gameObject);
         }
         public void ResetTrigger(string name) { }
+
+        void OnEnable()
+        {
+            if (controller != null && controller.clips.ContainsKey(AnimatorController.Entry)) SetTrigger(AnimatorController.Entry);
+        }
 
         void Update()
         {

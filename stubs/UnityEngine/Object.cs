@@ -263,7 +263,8 @@ namespace UnityEngine
         {
             for (; t != null && t != typeof(MonoBehaviour) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.Name.Contains("k__BackingField"))
+                    if (!f.IsNotSerialized && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.Name.Contains("k__BackingField")
+                        && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                         yield return f;
         }
 
@@ -296,14 +297,17 @@ namespace UnityEngine
                     var nl = (IList)Activator.CreateInstance(v.GetType());
                     foreach (var e in l) nl.Add(CopyValue(e, map));
                     return nl;
-                case Delegate _: return v;
+                case Delegate d:
+                    // a persistent listener on an object inside the copied tree calls the copy's own object
+                    return d.Target is Object target && map.TryGetValue(target, out var mt) ? Delegate.CreateDelegate(d.GetType(), mt, d.Method) : d;
             }
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || !t.IsSerializable || (t.Namespace?.StartsWith("System") ?? false)) return v;
             object copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
             object boxed = copy;
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                f.SetValue(boxed, CopyValue(f.GetValue(v), map));
+            for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
+                foreach (var f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(boxed, CopyValue(f.GetValue(v), map));
             return boxed;
         }
     }

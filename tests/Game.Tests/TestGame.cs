@@ -33,10 +33,20 @@ namespace Game.Tests
 
         public TestGame(string dataPath = null)
         {
-            UnityEngine.Debug.enabled = false;
+            UnityEngine.Debug.enabled = Environment.GetEnvironmentVariable("GAME_TEST_LOG") == "1";
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
             Host.Start();
+        }
+
+        static readonly string[] Subscenes = { "Home", "Yard", "Shop", "Beach" };
+
+        /// <summary>Travels by the map to a sub-scene, unless the player is there already.</summary>
+        public void GoTo(string subscene)
+        {
+            int target = Array.IndexOf(Subscenes, subscene);
+            if (MainManager.Instance.CurActiveSubsceneId != target) Run("click BtnMap", "click MapNode" + subscene);
+            Assert.Equal(target, MainManager.Instance.CurActiveSubsceneId);
         }
 
         public string Run(params string[] commands) => string.Join("\n", commands.Select(Host.Run));
