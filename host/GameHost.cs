@@ -170,7 +170,7 @@ namespace Host
             sb.AppendLine($"  sub-scene: {sub} ({(sub >= 0 && sub < MainGameScene.SubsceneNames.Length ? MainGameScene.SubsceneNames[sub] : "?")})");
             sb.AppendLine($"  camera x: {Camera.main.transform.position.x.ToString("F2", CultureInfo.InvariantCulture)}");
             if (PlayerDataManager.Instance != null) sb.AppendLine($"  coins: {PlayerDataManager.Instance.playerCoin}");
-            var open = UnityEngine.Object.FindObjectsOfType<UIRelated.MainPanelCtrlBase>().Where(p => p.IsPanelOn).Select(p => MainGameScene.GetPanel(p).name)
+            var open = UnityEngine.Object.FindObjectsOfType<UIRelated.MainPanelCtrlBase>(true).Where(p => p.IsPanelOn).Select(p => MainGameScene.GetPanel(p).name)
                 .Concat(UnityEngine.Object.FindObjectsOfType<InventoryRelated.PanelCtrl_ItemDetails>().Where(p => p.IsPanelOn).Select(p => p.gameObject.name));
             sb.AppendLine("  panels open: " + (open.Any() ? string.Join(", ", open) : "none"));
             foreach (var marker in Visible<UIRelated.MapCurPosIndicator>())
@@ -193,6 +193,10 @@ namespace Host
             var bgmManager = UnityEngine.Object.FindObjectOfType<SoundRelated.BgmManager>();
             if (bgmManager != null && SoundRelated.SoundEfxManager.Instance != null)
                 sb.AppendLine($"  volumes: music {bgmManager.BgmSliderVolume.ToString("F2", CultureInfo.InvariantCulture)}, sound effects {SoundRelated.SoundEfxManager.Instance.SoundExfVolume.ToString("F2", CultureInfo.InvariantCulture)}");
+            var cards = Visible<MiniGameRelated.FlipCardSingleCtrl>().ToList();
+            if (cards.Count > 0)
+                sb.AppendLine("  cards: " + string.Join(" ", cards.Select(c => c.gameObject.name + "=" +
+                    (c.CheckIfCleared() ? "cleared" : c.myFrontImg.enabled ? c.myFrontImg.sprite?.name : "back"))));
             foreach (var col in Visible<Collider2D>().Where(c => c.gameObject.tag != "Untagged"))
                 sb.AppendLine($"  object {col.gameObject.name}");
         }
@@ -214,7 +218,7 @@ namespace Host
             sb.AppendLine($"scene: {(SceneLevel)index} ({index})");
             foreach (Text t in Visible<Text>())
             {
-                if (string.IsNullOrEmpty(t.text) || t.GetComponentInParent<Button>() != null) continue;
+                if (string.IsNullOrEmpty(t.text) || (t.GetComponentInParent<Button>() is Button owner && owner.IsInteractable())) continue;
                 if (Hidden(t.transform)) continue;
                 sb.AppendLine($"  text {t.gameObject.name}: {t.text}");
             }

@@ -4,6 +4,7 @@ using CoinRelated;
 using GameEventRelated;
 using InventoryRelated;
 using LightRelated;
+using MiniGameRelated;
 using SoundRelated;
 using UnityEngine.Audio;
 using UnityEngine.Experimental.Rendering.Universal;
@@ -33,7 +34,7 @@ namespace Host.Scenes
         };
 
         /// <summary>Ids of the story events the scene's objects carry (the save keeps them in its event list).</summary>
-        public const int EventTimeSection = 11, EventHandbookReminder = 13;
+        public const int EventTimeSection = 11, EventHandbookReminder = 13, EventMiniGameLastPlayedDay = 14;
         /// <summary>The music schedule: name, start hour and minute, end hour and minute (inclusive); the last is the opening piece.</summary>
         public static readonly (string clip, int h0, int m0, int h1, int m1)[] Music =
         {
@@ -138,7 +139,7 @@ namespace Host.Scenes
             init.transCameraOpeningPos.position = new Vector3(-5f, 0, 0);
             Set(main, "MySceneInitManager", init);
 
-            BuildMainUI(main, screen.transform, mask, bgm, sfx);
+            BuildMainUI(main, screen.transform, world.transform, mask, bgm, sfx);
         }
 
         static CoinProductionManager coinsForMap;
@@ -175,7 +176,7 @@ namespace Host.Scenes
             return go;
         }
 
-        static void BuildMainUI(MainManager main, Transform screen, ScreenMaskCtrl mask, BgmManager bgm, SoundEfxManager sfx)
+        static void BuildMainUI(MainManager main, Transform screen, Transform world, ScreenMaskCtrl mask, BgmManager bgm, SoundEfxManager sfx)
         {
             var uiGo = UI("MainUI", screen);
             Add<CanvasGroup>(uiGo);
@@ -210,7 +211,12 @@ namespace Host.Scenes
             VolumeSlider("SliderSoundEfxVolume", settingsPanel, sfx.UpdateSoundEfxVolume);
             var bag = Panel<MainPanelCtrl_Inventory>("BtnBag", bottom.transform, "背包", MainPanelType.InventoryPanel, panels.transform, "PanelInventory");
             BuildBag(GetPanel(bag));
-            Set(ui, "myMainPanelCtrls", new MainPanelCtrlBase[] { bag, map, book, settings });
+            var miniGame = Panel<MainPanelCtrlBase>("BtnMiniGame", panels.transform, null, MainPanelType.MiniGamePanel, panels.transform, "PanelMiniGame");
+            miniGame.gameObject.SetActive(false);
+            BuildMiniGame(GetPanel(miniGame), world.transform);
+            var station = Clickable("MiniGameStation", GameObject.Find("SubSceneYard").transform, new Vector3(2f, -1f, 0), new Vector2(1.5f, 1.5f));
+            Set(Add<MiniGameStationCtrl>(station), "panelMiniGame", miniGame);
+            Set(ui, "myMainPanelCtrls", new MainPanelCtrlBase[] { bag, map, book, settings, miniGame });
             Set(modes, "btnMap", map.gameObject);
             Set(modes, "btnHandbook", book.gameObject);
             Set(modes, "btnDecoMode", Btn("BtnDecoMode", bottom.transform, "装修", modes.OnClickDecorationMode).gameObject);
@@ -304,6 +310,67 @@ namespace Host.Scenes
 
         public static GameObject GetPanel(MainPanelCtrlBase ctrl) => (GameObject)typeof(MainPanelCtrlBase)
             .GetField("MyPanelParent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(ctrl);
+
+        public const int CardCount = 8;
+
+        /// <summary>The flip-card mini-game: description and Start, the cards with their flip and clear animations, the reward and Claim.</summary>
+        static void BuildMiniGame(GameObject panel, Transform world)
+        {
+            var manager = Add<MiniGameManager>(panel);
+            Set(manager, "imgBackGround", Add<Image>(panel));
+            var description = UI("PanelDescription", panel.transform);
+            Label("TextDescription", description.transform, "翻开两张相同的卡片就能消除它们，60秒内消除全部卡片吧！");
+            var start = Btn("BtnStartMiniGame", description.transform, "", manager.StartMiniGame);
+            Set(manager, "panelDescription", description);
+            Set(manager, "btnStartMiniGame", start);
+            Set(manager, "txtBtnStartMiniGame", start.GetComponentInChildren<Text>());
+            Set(manager, "strStartGame", "开始游戏");
+            Set(manager, "strWaitTillTomorrow", "今天已经玩过了，明天再来吧");
+            var addCoinPos = Obj("MiniGameCoinPos", world);
+            addCoinPos.transform.position = new Vector3(4f, 0f, 0);
+            Set(manager, "transAddCoinPos", addCoinPos.transform);
+            var lastPlayed = Add<GameSingleEventV3>(Obj("EventMiniGameLastPlayedDay"));
+            lastPlayed.EventID = EventMiniGameLastPlayedDay;
+            Set(manager, "eventLastPlayedXday", lastPlayed);
+
+            var window = UI("PanelGameWindow", panel.transform);
+            var game = Add<FlipCardGameCtrl>(window);
+            Set(manager, "panelGameWindow", window);
+            Set(game, "myMiniGameManager", manager);
+            Set(game, "myTimerText", Label("TextTimer", window.transform, ""));
+            Set(game, "readyText", "记住它们！");
+            Set(game, "startText", "开始！");
+            Set(game, "gamePassText", "全部消除！");
+            Set(game, "gameEndText", "时间到！");
+            var faces = new Sprite[CardCount / 2];
+            for (int i = 0; i < faces.Length; i++) faces[i] = Art("card_face_" + (i + 1));
+            Set(game, "myCardImageList", faces);
+            var cards = new FlipCardSingleCtrl[CardCount];
+            for (int i = 0; i < CardCount; i++)
+            {
+                var btn = Btn("Card" + (i + 1), window.transform, null, null);
+                var card = Add<FlipCardSingleCtrl>(btn.gameObject);
+                btn.onClick.AddListener(card.Flip);
+                card.myFrontImg = Add<Image>(UI("FrontImage", btn.transform));
+                card.myFrontImg.enabled = false;
+                var phase = typeof(FlipCardSingleCtrl).GetField("myCardPhase", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                // the card's animator: the front shows while it turns up and hides while it turns down or clears
+                Add<Animator>(btn.gameObject).controller = new AnimatorController()
+                    .On("Flip", 0.3f, g => card.myFrontImg.enabled = phase.GetValue(card).ToString() == "FlippingToFront", ("OnFlipAnimFinished", null))
+                    .On("Clear", 0.3f, g => card.myFrontImg.enabled = false, ("OnCardFinishClear", null));
+                cards[i] = card;
+            }
+            Set(game, "myCardList", cards);
+
+            var reward = UI("PanelReward", panel.transform);
+            Set(game, "txtEndGame", Label("TextEndGame", reward.transform, ""));
+            Label("TextRewardLabel", reward.transform, "奖励金币");
+            Set(manager, "txtRewardValue", Label("TextRewardValue", reward.transform, ""));
+            Label("TextTimeUsedLabel", reward.transform, "用时（秒）");
+            Set(manager, "txtTimeUsedValue", Label("TextTimeUsedValue", reward.transform, ""));
+            Btn("BtnClaimReward", reward.transform, "领取", manager.ClaimReward);
+            Set(manager, "panelReward", reward);
+        }
 
         static void BuildBag(GameObject panel)
         {
