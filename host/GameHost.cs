@@ -124,10 +124,15 @@ namespace Host
         /// <summary>Where a world object's collider stands on the screen, through the camera.</summary>
         static Vector2? ScreenPointOf(string name)
         {
-            var col = Visible<Collider2D>().FirstOrDefault(c => c.gameObject.name == name);
+            int nth = 1;
+            if (name.Contains('#')) { nth = int.Parse(name.Substring(name.IndexOf('#') + 1)); name = name.Substring(0, name.IndexOf('#')); }
+            var col = Visible<Collider2D>().Where(c => c.gameObject.name == name).Skip(nth - 1).FirstOrDefault();
             if (col == null || Camera.main == null) return null;
             Vector3 s = col.transform.lossyScale;
-            Vector3 p = Camera.main.WorldToScreenPoint(col.transform.position + new Vector3(col.offset.x * s.x, col.offset.y * s.y, 0));
+            Vector2 centre = col.offset;
+            if (col is PolygonCollider2D poly && poly.points.Length > 0)
+                centre += new Vector2(poly.points.Average(q => q.x), poly.points.Average(q => q.y));
+            Vector3 p = Camera.main.WorldToScreenPoint(col.transform.position + new Vector3(centre.x * s.x, centre.y * s.y, 0));
             return new Vector2(p.x, p.y);
         }
 
@@ -197,8 +202,15 @@ namespace Host
             if (cards.Count > 0)
                 sb.AppendLine("  cards: " + string.Join(" ", cards.Select(c => c.gameObject.name + "=" +
                     (c.CheckIfCleared() ? "cleared" : c.myFrontImg.enabled ? c.myFrontImg.sprite?.name : "back"))));
-            foreach (var col in Visible<Collider2D>().Where(c => c.gameObject.tag != "Untagged"))
-                sb.AppendLine($"  object {col.gameObject.name}");
+            foreach (var group in Visible<Collider2D>().Where(c => c.gameObject.tag != "Untagged").GroupBy(c => c.gameObject.name))
+            {
+                int n = 0;
+                foreach (var col in group)
+                {
+                    string art = col.GetComponentsInChildren<SpriteRenderer>().FirstOrDefault(r => r.sprite != null)?.sprite.name;
+                    sb.AppendLine($"  object {col.gameObject.name}{(group.Count() > 1 ? "#" + ++n : "")}" + (art == null ? "" : $" [{art}]"));
+                }
+            }
         }
 
         static readonly string[] SectionNames = { "none", "night", "sunrise", "day", "sunset" };

@@ -1,4 +1,5 @@
 using CoinRelated;
+using SpineAnimRelated;
 using InventoryRelated;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,6 +20,8 @@ namespace Host.Scenes
         public static InventorySlot InventorySlot;
         public static CoinInScene CoinPack;
         public static CoinSceneAnimCtrl CoinAddAnim;
+        public static GoodsForSaleAtScene Goods;
+        public static SpineAnimCtrl_Fog Fog;
 
         public static void Register()
         {
@@ -33,9 +36,58 @@ namespace Host.Scenes
             NewItem(5, "item_potted_plant", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture);
             NewItem(6, "item_wind_bell", ItemTypeTag.Others, ItemTypeTag.NotForSale);
 
+            var goodsItems = new[]
+            {
+                NewItem(7, "item_rice_ball", ItemTypeTag.Food),
+                NewItem(8, "item_shell", ItemTypeTag.Others),
+                NewItem(9, "item_orange_soda", ItemTypeTag.Food),
+                NewItem(10, "item_small_conch", ItemTypeTag.Others),
+                (Item)Resources.Load("ItemPool/item_bamboo_rice", typeof(Item)),
+            };
+            BuildGoodsData("GoodsSmallThings", goodsItems);
+            Goods = BuildGoods();
+            Fog = BuildFog();
+
             InventorySlot = BuildInventorySlot();
             CoinPack = BuildCoinPack();
             CoinAddAnim = BuildCoinAddAnim();
+        }
+
+        /// <summary>How food and small things look on a retailer's spot: a collider shape and a sprite per item.</summary>
+        static void BuildGoodsData(string name, Item[] items)
+        {
+            var go = Obj(name, PrefabRoot);
+            var data = Add<GoodsForSaleData>(go);
+            var col = Add<PolygonCollider2D>(go);
+            col.points = new[] { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f), new Vector2(0.5f, 1f), new Vector2(-0.5f, 1f) };
+            var sprite = Add<SpriteRenderer>(Obj("Sprite", go.transform));
+            Set(data, "myCollider", col);
+            Set(data, "myRenderer", sprite);
+            Set(data, "supportedItems", System.Array.ConvertAll(items, i => new GoodsForSaleData.ItemNode { linkedItem = i, linkedSprite = i.ItemSprite }));
+            Resources.Register("GoodsPool/" + name, go);
+        }
+
+        /// <summary>Goods on a retailer's spot: a world object a tap reaches; its shape and sprite come from the goods data.</summary>
+        static GoodsForSaleAtScene BuildGoods()
+        {
+            var go = Obj("Goods", PrefabRoot);
+            go.tag = "Clickable";
+            go.layer = MainGameScene.InteractableLayer;
+            var goods = Add<GoodsForSaleAtScene>(go);
+            Set(goods, "mySortingGroup", Add<UnityEngine.Rendering.SortingGroup>(go));
+            Set(goods, "myCollider", Add<PolygonCollider2D>(go));
+            return goods;
+        }
+
+        /// <summary>The puff of fog where goods were sold: it plays once and goes.</summary>
+        static SpineAnimCtrl_Fog BuildFog()
+        {
+            var go = Obj("Fog", PrefabRoot);
+            var skeleton = Add<Spine.Unity.SkeletonAnimation>(go);
+            skeleton.animationLengths["fog_poof"] = 0.8f;
+            var fog = Add<SpineAnimCtrl_Fog>(go);
+            fog.animName = "fog_poof";
+            return fog;
         }
 
         /// <summary>A bag slot: the item image, its count, the button (tap: details; press in deco mode: take out) and its animations.</summary>

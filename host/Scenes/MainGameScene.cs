@@ -34,7 +34,7 @@ namespace Host.Scenes
         };
 
         /// <summary>Ids of the story events the scene's objects carry (the save keeps them in its event list).</summary>
-        public const int EventTimeSection = 11, EventHandbookReminder = 13, EventMiniGameLastPlayedDay = 14;
+        public const int EventTimeSection = 11, EventHandbookReminder = 13, EventMiniGameLastPlayedDay = 14, EventFirstRetailerSpot = 21;
         /// <summary>The music schedule: name, start hour and minute, end hour and minute (inclusive); the last is the opening piece.</summary>
         public static readonly (string clip, int h0, int m0, int h1, int m1)[] Music =
         {
@@ -129,6 +129,8 @@ namespace Host.Scenes
             Set(coins, "myWaitTimeReminderInScene", waitInScene);
             coinsForMap = coins;
 
+            BuildRetailer(subscenes[3].transform, screen.transform);
+
             var lamp = Add<FurnitureLight>(Obj("StreetLamp", subscenes[1].transform));
             Set(lamp, "myLight", Obj("StreetLampLight", lamp.transform));
 
@@ -143,6 +145,35 @@ namespace Host.Scenes
         }
 
         static CoinProductionManager coinsForMap;
+
+        /// <summary>The beach retailer: three spots for food and small things, each kept in its own event, refreshed at 0:00 and 12:00.</summary>
+        static void BuildRetailer(Transform beach, Transform screen)
+        {
+            var retailer = Add<RetailerCtrl>(Obj("BeachRetailer", beach));
+            Set(retailer, "sampleGoodsAtScene", GameAssets.Goods);
+            Set(retailer, "sampleNpcFog", GameAssets.Fog);
+            Set(retailer, "timeToRefreshItems", new[] { 0, 12 });
+            var spots = new RetailerCtrl.RetailerGoodsSpot[3];
+            var states = new GameSingleEventV3[3];
+            for (int i = 0; i < spots.Length; i++)
+            {
+                var spot = Obj("GoodsSpot" + (i + 1), retailer.transform);
+                spot.transform.position = new Vector3(-2f + 2f * i, -1.5f, 0);
+                var soldOut = Obj("SoldOut" + (i + 1), spot.transform, active: false);
+                Add<SpriteRenderer>(soldOut).sprite = Art("sold_out_tag");
+                spots[i] = new RetailerCtrl.RetailerGoodsSpot { OrRequirements = new[] { ItemTypeTag.Food, ItemTypeTag.Others }, transSpotPos = spot.transform, soldOutTags = soldOut };
+                states[i] = Add<GameSingleEventV3>(spot);
+                states[i].EventID = EventFirstRetailerSpot + i;
+            }
+            Set(retailer, "goodsSpots", spots);
+            Set(retailer, "myItemsState", states);
+            var purchase = Add<OnPurchaseUIAnimCtrl>(UI("PurchaseAnim", screen));
+            var purchaseAnimator = Add<Animator>(purchase.gameObject);
+            purchaseAnimator.controller = new AnimatorController().On("OnPurchase", 1f, ("OnPurachseUIAnimDone_UsedByAnimEvent", null));
+            Set(purchase, "myAnimCtrl", purchaseAnimator);
+            Set(purchase, "itemImage", Add<Image>(UI("PurchasedItem", purchase.transform)));
+            Set(retailer, "purchaseAnimCtrl", purchase);
+        }
 
         static void TimeObject(string name, Transform parent, params SunLightMode[] when) =>
             Set(Add<ObjBasedOnTimeSec>(Obj(name, parent)), "presenceSchedule", when);

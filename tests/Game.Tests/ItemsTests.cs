@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using InventoryRelated;
 using Xunit;
@@ -66,6 +67,78 @@ namespace Game.Tests
             string screen = game.Show();
             Assert.DoesNotContain("CoinPack", screen);
             Assert.Matches("text TextCoinWaitTime: 3[01]m", screen);
+        }
+    }
+}
+
+namespace Game.Tests
+{
+    /// <summary>The beach retailer. Its goods are put out by the beach story (GEventBeachTalk.LoadRetailerItems), which these tests stand in for.</summary>
+    public class RetailerTests
+    {
+        static readonly int[] SmallThings = { 4, 7, 8, 9, 10 };
+
+        static TestGame AtTheBeach(int coins, System.Action<SaveLoadRelated.GameSaveData> edit = null)
+        {
+            var game = TestGame.InMainGame(coins: coins, edit: edit);
+            game.GoTo("Beach");
+            UnityEngine.Object.FindObjectOfType<RetailerCtrl>().SetToNormallyRefreshItemsBasedOnSchedule();
+            game.Run("frames 2");
+            return game;
+        }
+
+        static int SpotState(int i) => SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(Host.Scenes.MainGameScene.EventFirstRetailerSpot + i);
+
+        [Fact]
+        public void ThreeGoodsAreOnDisplayAndBuyingOneTakesTheCoinsPutsItInTheBagAndSellsOutTheSpot()
+        {
+            using var server = new TestServer();
+            var game = AtTheBeach(coins: 500);
+            string screen = game.Show();
+            Assert.Contains("object Goods(Clone)#3", screen);
+            var ids = new[] { SpotState(0), SpotState(1), SpotState(2) };
+            Assert.All(ids, id => Assert.Contains(id, SmallThings));
+            Assert.Equal(3, ids.Distinct().Count());
+
+            game.Run("tap Goods(Clone)#1");
+            screen = game.Show();
+            var item = ItemPoolManager.Instance.GetOneItemByID(ids[0]);
+            Assert.Contains("text ItemName: " + item.ItemNameInGame, screen);
+            Assert.Contains("button BtnBuy", screen);
+
+            game.Run("click BtnBuy");
+            screen = game.Show();
+            Assert.Contains($"coins: {500 - item.BuyPrice}", screen);
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(item.ItemID));
+            Assert.Equal(-1, SpotState(0));
+            Assert.DoesNotContain("Goods(Clone)#3", screen);
+            Assert.True(UnityEngine.GameObject.Find("SoldOut1") != null);
+        }
+
+        [Fact]
+        public void BuyingWithoutEnoughCoinsIsRefused()
+        {
+            using var server = new TestServer();
+            var game = AtTheBeach(coins: 10);
+            game.Run("tap Goods(Clone)#1");
+            Assert.Contains("金币不够", game.Show());
+            Assert.Equal("button BtnBuy does not respond", game.Run("click BtnBuy"));
+            Assert.Contains("coins: 10", game.Show());
+            Assert.Empty(PlayerDataManager.Instance.MyInventory.MyItemElemList);
+        }
+
+        [Fact]
+        public void GoodsComeBackFromTheirSavedStatesWhenNoRefreshIsDue()
+        {
+            using var server = new TestServer();
+            var game = AtTheBeach(coins: 100, edit: d =>
+            {
+                d.eventStatusList[21] = 9; d.eventStatusList[22] = -1; d.eventStatusList[23] = 4;
+                d.lastActionTimes[TimeActionIdx.LastBeachRetailerRefreshTime] = System.DateTime.Now;
+            });
+            var shown = UnityEngine.Object.FindObjectOfType<RetailerCtrl>().GoodsAtSceneList.Select(g => g.LinkedItem.ItemID);
+            Assert.Equal(new[] { 9, 4 }, shown);
+            Assert.True(UnityEngine.GameObject.Find("SoldOut2") != null);
         }
     }
 }

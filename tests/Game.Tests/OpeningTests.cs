@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using UnityEngine.SceneManagement;
@@ -50,7 +51,8 @@ namespace Game.Tests
             try { Assert.Equal(-2, loader.LoadItemXMLData("BrokenItems")); }
             finally { File.Delete(broken); }
 
-            Assert.Equal(7, loader.LoadItemXMLData("ItemData_CN"));
+            int inFile = XDocument.Load(Path.Combine(System.AppContext.BaseDirectory, "Resources/XMLdata/ItemData_CN.xml")).Root.Elements().Count();
+            Assert.Equal(inFile, loader.LoadItemXMLData("ItemData_CN"));
             Assert.Equal("木椅", loader.GetItemXmlDataByID(1).ItemName);
         }
     }
