@@ -1,4 +1,6 @@
+using System.Linq;
 using CoinRelated;
+using CustomDecorationRelated;
 using SpineAnimRelated;
 using InventoryRelated;
 using UnityEngine;
@@ -21,6 +23,7 @@ namespace Host.Scenes
         public static CoinInScene CoinPack;
         public static CoinSceneAnimCtrl CoinAddAnim;
         public static GoodsForSaleAtScene Goods;
+        public static ScrObjCanCarryTable CanCarryTable;
         public static SpineAnimCtrl_Fog Fog;
 
         public static void Register()
@@ -48,9 +51,62 @@ namespace Host.Scenes
             Goods = BuildGoods();
             Fog = BuildFog();
 
+            CanCarryTable = ScriptableObject.CreateInstance<ScrObjCanCarryTable>();
+            Set(CanCarryTable, "totalCanCarryNodeList", new[]
+            {
+                new ScrObjCanCarryTable.CanCarryNode { myType = CarryGridType.Up_Tile_Indoor, canCarryTypeList = new[] { CarryGridType.Down_General_OnlyOnGround, CarryGridType.Down_General_CanBeOnDesk } },
+                new ScrObjCanCarryTable.CanCarryNode { myType = CarryGridType.Up_Desk_1, canCarryTypeList = new[] { CarryGridType.Down_General_CanBeOnDesk } },
+            });
+            var laptop = NewItem(DecoScene.LaptopItemId, "item_laptop", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture, ItemTypeTag.Laptop, ItemTypeTag.NotForSale);
+            BuildMovable(laptop, CarryGridType.Down_General_CanBeOnDesk, new Vector2Int(0, 0));
+
             InventorySlot = BuildInventorySlot();
             CoinPack = BuildCoinPack();
             CoinAddAnim = BuildCoinAddAnim();
+        }
+
+        public static ObjectMovable MovableOf(int itemId) => (ObjectMovable)Resources.LoadAll("MovableObjPool", typeof(ObjectMovable))
+            .First(o => ((ObjectMovable)o).LinkedItem.ItemID == itemId);
+
+        /// <summary>
+        /// A piece of furniture: its footprint (logic tiles), the display with one end per facing (each a collider tagged
+        /// "Movable" on the movable layer, with its sprite), the two highlighters and where its buttons show.
+        /// </summary>
+        static ObjectMovable BuildMovable(Item item, CarryGridType standsAs, params Vector2Int[] footprint)
+        {
+            var go = Obj(item.name.Replace("item_", "Mov_"), PrefabRoot);
+            var movable = Add<ObjectMovable>(go);
+            Set(movable, "linkedItem", item);
+            Set(movable, "transUiRefPos", Obj("UiRefPos", go.transform).transform);
+            var logic = new LogicTileSetCtrl();
+            Set(logic, "myLogicTiles", System.Array.ConvertAll(footprint, c => new LogicTile { defaultLocalTileCoord = c, carryGridType = standsAs }));
+            Set(movable, "myLogicTileSetCtrl", logic);
+
+            var display = Add<ObjMovableDisplayCtrl>(Obj("Display", go.transform));
+            Set(display, "mySortingGroup", Add<UnityEngine.Rendering.SortingGroup>(display.gameObject));
+            Vector2Int[] facings = { Vector2Int.left, Vector2Int.up, Vector2Int.right, Vector2Int.down };
+            var ends = new EndCtrlNode[facings.Length];
+            for (int i = 0; i < facings.Length; i++)
+            {
+                var end = Obj(go.name, display.transform);
+                end.tag = "Movable";
+                end.layer = MainGameScene.MovableLayer;
+                var endCtrl = Add<ObjMovableEndCtrl>(end);
+                Add<Animator>(end).controller = new AnimatorController().On("Duang", 0.3f);
+                Add<PolygonCollider2D>(end).points = new[] { new Vector2(-0.3f, 0f), new Vector2(0.3f, 0f), new Vector2(0.3f, 0.6f), new Vector2(-0.3f, 0.6f) };
+                Add<SpriteRenderer>(Obj("Pure", end.transform)).sprite = Art(item.name + "_" + i);
+                ends[i] = new EndCtrlNode { myEndCtrl = endCtrl, myDirec = facings[i], isNegativeSign = i >= 2 };
+            }
+            Set(display, "myEndCtrls", ends);
+            Set(movable, "myDisplayCtrl", display);
+            foreach (string h in new[] { "highlightTopCtrl", "highlightBottomCtrl" })
+            {
+                var hl = Obj(h, go.transform);
+                Add<Animator>(hl).controller = new AnimatorController().On("FadeIn", 0.2f).On("FadeOut", 0.2f);
+                Set(movable, h, Add<ObjMovableHighlightCtrl>(hl));
+            }
+            Resources.Register("MovableObjPool/" + go.name, go);
+            return movable;
         }
 
         /// <summary>How food and small things look on a retailer's spot: a collider shape and a sprite per item.</summary>

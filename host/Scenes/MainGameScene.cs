@@ -141,7 +141,8 @@ namespace Host.Scenes
             init.transCameraOpeningPos.position = new Vector3(-5f, 0, 0);
             Set(main, "MySceneInitManager", init);
 
-            BuildMainUI(main, screen.transform, world.transform, mask, bgm, sfx);
+            var bag = BuildMainUI(main, screen.transform, world.transform, mask, bgm, sfx);
+            DecoScene.Build(System.Array.ConvertAll(subscenes, x => x.transform), screen.transform, bag);
         }
 
         static CoinProductionManager coinsForMap;
@@ -207,7 +208,7 @@ namespace Host.Scenes
             return go;
         }
 
-        static void BuildMainUI(MainManager main, Transform screen, Transform world, ScreenMaskCtrl mask, BgmManager bgm, SoundEfxManager sfx)
+        static MainPanelCtrl_Inventory BuildMainUI(MainManager main, Transform screen, Transform world, ScreenMaskCtrl mask, BgmManager bgm, SoundEfxManager sfx)
         {
             var uiGo = UI("MainUI", screen);
             Add<CanvasGroup>(uiGo);
@@ -297,6 +298,7 @@ namespace Host.Scenes
             Set(resume, "MyPanelParent", resumePage);
             Set(resume, "myTextFadeCtrl", Add<TitleTextFadeInOutCtrl>(resumeText.gameObject));
             Set(main, "MyResumePageCtrl", resume);
+            return bag;
         }
 
         static void VolumeSlider(string name, Transform parent, UnityEngine.Events.UnityAction<float> onChanged)

@@ -40,7 +40,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MusicPlaysThePieceForTheCurrentTimeTheSlidersSetVolumesAndSavedPrefsComeBack()
+        public void MusicPlaysThePieceForTheCurrentTimeAndVolumesSetBySlidersAreBackAfterARestart()
         {
             using var server = new TestServer();
             var game = TestGame.InMainGame();
@@ -51,11 +51,9 @@ namespace Game.Tests
             game.Run("click BtnSettings", "slide SliderBgmVolume 0.3", "slide SliderSoundEfxVolume 0.6");
             Assert.Contains("volumes: music 0.30, sound effects 0.60", game.Show());
 
-            var prefs = new SaveLoadRelated.GameSystemPrefSaveData { bgmVolumePref = 0.25f, soundEfxVolumePref = 0.5f };
-            System.IO.File.WriteAllBytes(System.IO.Path.Combine(game.DataPath, "savedGamePrefs.pd"),
-                EncryptionRelated.EncryptionHelper.EncryptByteToByte(EncryptionRelated.EncryptionHelper.SerializeToByte(prefs), false));
+            game.Run("pause");
             var again = TestGame.InMainGame(dataPath: game.DataPath);
-            Assert.Contains("volumes: music 0.25, sound effects 0.50", again.Show());
+            Assert.Contains("volumes: music 0.30, sound effects 0.60", again.Show());
         }
 
         [Fact]

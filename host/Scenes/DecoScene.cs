@@ -1,0 +1,131 @@
+using CustomDecorationRelated;
+using DlgRelated;
+using InventoryRelated;
+using NPCScheduleRelated;
+using SceneRelated;
+using UIRelated;
+using UnityEngine;
+using UnityEngine.Rendering;
+using UnityEngine.UI;
+using static Host.SceneKit;
+
+namespace Host.Scenes
+{
+    /// <summary>
+    /// The main game's decoration side (tile grids, the laptop, the object mover, draw order, HomeDecoManager) and the
+    /// NPC managers the decoration and the save talk to (NpcGlobalManagerV2, NpcAnimAssigner, NPCListManager).
+    /// </summary>
+    public static class DecoScene
+    {
+        public const int FloorTileLayer = 10, CarpetTileLayer = 11, WallTileLayer = 12;
+        public const int LaptopItemId = 11;
+
+        public static void Build(Transform[] subscenes, Transform screen, MainPanelCtrl_Inventory bag)
+        {
+            Add<ObjMovSortingManager>(Obj("ObjMovSortingManager"));
+
+            var mover = Add<ObjectMoveManager>(Obj("ObjectMoveManager"));
+            Set(mover, "tileLayerFloorFurniture", (LayerMask)(1 << FloorTileLayer));
+            Set(mover, "tileLayerCarpet", (LayerMask)(1 << CarpetTileLayer));
+            Set(mover, "tileLayerWallFurniture", (LayerMask)(1 << WallTileLayer));
+            Set(mover, "inventoryPanelCtrl", bag);
+            Set(mover, "sampleFogAnim", GameAssets.Fog);
+            Set(mover, "totalCanCarryTable", GameAssets.CanCarryTable);
+            Set(mover, "uiAtSceneCtrl", AtSceneButtons(screen));
+
+            // the home's and the yard's floors: grids of tiles that carry furniture
+            var homeFloor = FloorTiles("HomeFloor", subscenes[0], new Vector3(-2f, -2.5f, 0), 8, 6, TileFloorType.FirstFloor, CarryGridType.Up_Tile_Indoor);
+            var yardFloor = FloorTiles("YardFloor", subscenes[1], new Vector3(-3f, -2.5f, 0), 10, 6, TileFloorType.OutDoor, CarryGridType.Up_Tile_Earth);
+
+            var deco = Add<HomeDecoManager>(Obj("HomeDecoManager"));
+            Set(deco, "staticTileSets", new[] { homeFloor, yardFloor });
+            var stores = new Transform[subscenes.Length];
+            for (int i = 0; i < subscenes.Length; i++) stores[i] = Obj("MovObjStore", subscenes[i]).transform;
+            Set(deco, "transMovObjStorePlaces", stores);
+            var laptop = Object.Instantiate(GameAssets.MovableOf(LaptopItemId), stores[0]);
+            laptop.name = "Laptop";
+            Set(deco, "tuanLaptop", laptop);
+            Set(deco, "tuanLaptopDefaultTile", homeFloor.transform.GetChild(9).GetComponent<TileContainer>());
+            Set(deco, "staticSurfPapers", new ObjSurfPaper[0]);
+
+            // the NPC managers: the schedule and the NPCs come with the dialogue's issue
+            var npcList = Add<NPCListManager>(Obj("NPCListManager"));
+            npcList.myNpcCtrls = new[] { Npc("Tuanzi", (int)VirtualNpcDepot.Person.Tuanzi) };
+            Set(npcList, "sampleNpcFog", GameAssets.Fog);
+            Set(npcList, "transFogHolder", Obj("NpcFogHolder").transform);
+            var assigner = Add<NpcAnimAssigner>(Obj("NpcAnimAssigner"));
+            Set(assigner, "totalNpcAnimNodes", new NpcAnimAssigner.NpcAnimNode[0]);
+            Set(assigner, "totalStaticAnimSpots", new NpcStaticAnimSpot[0]);
+            var npcs = Add<NpcGlobalManagerV2>(Obj("NpcGlobalManagerV2"));
+            var schedule = ScriptableObject.CreateInstance<NpcGlobalSchedule>();
+            schedule.NpcSchedules = new SingleNpcGlobalSchedule[0];
+            Set(npcs, "npcGlobalSchedule", schedule);
+            Set(npcs, "timeToRefreshNpcAnimInMinute", new[] { 0, 6, 12, 18 });
+            Set(npcs, "animToRemoveItemTable", ScriptableObject.CreateInstance<NpcAnimToRemovItemTable>());
+        }
+
+        /// <summary>An NPC a tap reaches (tag "NPCApproachable"), with its Spine animation control; its animations come with the dialogue's issue.</summary>
+        static NPCDlgCtrlV4 Npc(string name, int id)
+        {
+            var go = Obj(name);
+            go.tag = "NPCApproachable";
+            go.layer = MainGameScene.InteractableLayer;
+            var npc = Add<NPCDlgCtrlV4>(go);
+            npc.NameInEditor = name;
+            npc.NpcId = id;
+            npc.transAnchorNonMain = Obj("BubbleAnchor", go.transform).transform;
+            npc.transAnchorMain = npc.transAnchorNonMain;
+            Add<SortingGroup>(go);
+            var anim = Add<SpineAnimRelated.SpineAnimCtrl_NPC_Single>(go);
+            Set(anim, "myCollider", Add<BoxCollider2D>(go));
+            Set(anim, "animPieces", new SpineAnimRelated.SpineNpcAnimPiece[0]);
+            Set(npc, "myAnimCtrl", anim);
+            return npc;
+        }
+
+        /// <summary>A floor's tile grid: tiles tagged "DecoTile" on the floor-tile layer, each with its grid sprite.</summary>
+        static TileSetHolder FloorTiles(string name, Transform subscene, Vector3 origin, int width, int depth, TileFloorType floor, CarryGridType carry)
+        {
+            var go = Obj(name, subscene);
+            go.transform.position = origin;
+            var holder = Add<TileSetHolder>(go);
+            Set(holder, "mySetFloorType", floor);
+            Set(holder, "myMatchedType", ItemTypeTag.FloorFurniture);
+            Set(holder, "myCarryGridType", carry);
+            Add<SortingGroup>(go);
+            for (int x = 0; x < width; x++)
+                for (int y = 0; y < depth; y++)
+                {
+                    var tile = Obj($"Tile_{x}_{y}", go.transform);
+                    tile.tag = "DecoTile";
+                    tile.layer = FloorTileLayer;
+                    // the isometric grid: a step in x goes right and up, a step in y goes left and up (TileUtilities)
+                    tile.transform.position = origin + new Vector3((x - y) * 0.25f, (x + y) * 0.125f, 0);
+                    Add<BoxCollider2D>(tile).size = new Vector2(0.4f, 0.2f);
+                    var grid = Add<SpriteRenderer>(Obj("Grid", tile.transform, active: false));
+                    grid.sprite = Art("deco_grid");
+                    Set(Add<TileContainer>(tile), "myGridSprite", grid);
+                }
+            return holder;
+        }
+
+        /// <summary>The Rotate / Retrieve / Info buttons shown over a selected piece.</summary>
+        static ObjMoveAtSceneUICtrl AtSceneButtons(Transform screen)
+        {
+            var ui = Add<ObjMoveAtSceneUICtrl>(UI("ObjMoveAtSceneUI", screen));
+            var parent = UI("AtSceneButtons", ui.transform);
+            Set(ui, "btnParent", parent);
+            Set(ui, "btnRotate", Btn("BtnRotate", parent.transform, "旋转", ui.OnClickRotateButton).gameObject);
+            Set(ui, "btnRetrieve", Btn("BtnRetrieve", parent.transform, "收起", ui.OnClickRetrieveButton).gameObject);
+            Set(ui, "btnDetail", Btn("BtnDetailInfo", parent.transform, "详情", ui.OnClickDetailInfoButton).gameObject);
+            var anim = Add<BtnAtSceneAnimCtrl>(parent);
+            var animator = Add<Animator>(parent);
+            animator.controller = new AnimatorController().On("FadeIn", 0.2f, g => g.GetComponent<CanvasGroup>().alpha = 1f)
+                .On("FadeOut", 0.2f, g => g.GetComponent<CanvasGroup>().alpha = 0f);
+            Add<CanvasGroup>(parent).alpha = 0f;
+            Set(anim, "myAnimCtrl", animator);
+            Set(ui, "myBtnAnimCtrl", anim);
+            return ui;
+        }
+    }
+}
