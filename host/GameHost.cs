@@ -28,6 +28,8 @@ namespace Host
             Resources.Clear();
             UnityEngine.Networking.NetworkTransport.Shutdown();
             TapTap.Login.TapLogin.Logout();
+            // the project's script execution order: world touches are dispatched after the touched pieces have read the touch
+            EngineLoop.SetExecutionOrder(typeof(TouchRelated.TouchManager), 100);
             GameAssets.Register();
             SceneManager.Register(0, TitleScene.Build);
             SceneManager.Register(1, MainGameScene.Build);
@@ -72,10 +74,10 @@ namespace Host
                     return TapObject(string.Join(" ", w.Skip(1)));
                 case "slide": return Slide(w[1], float.Parse(w[2], CultureInfo.InvariantCulture));
                 case "hold":
-                    return Touches(w[1], w[1], (int)Math.Round(float.Parse(w[2], CultureInfo.InvariantCulture) / Time.deltaTime), TouchPhase.Stationary);
+                    return Touches(w[1], w.Length > 3 ? w[3] : w[1], 15, TouchPhase.Moved, holdFrames: (int)Math.Round(float.Parse(w[2], CultureInfo.InvariantCulture) / Time.deltaTime));
                 case "drag":
                     if (w.Length == 5) return Touches(Pixel(w[1], w[2]), Pixel(w[3], w[4]), 15, TouchPhase.Moved);
-                    return Touches(w[1], w[2], 15, TouchPhase.Moved);
+                    return Visible<Button>().Any(b => b.gameObject.name == w[1].Split('#')[0]) ? DragOutOfPanel(w[1], w[2]) : Touches(w[1], w[2], 15, TouchPhase.Moved);
                 case "key": Input.PressKey(Enum.Parse<KeyCode>(w[1], true)); Frames(1); Wait(SettleSeconds); return "";
                 case "pause": EngineLoop.Broadcast("OnApplicationPause", true); Frames(1); return "";
                 case "resume": EngineLoop.Broadcast("OnApplicationPause", false); Wait(SettleSeconds); return "";
@@ -91,7 +93,15 @@ namespace Host
             var button = Visible<Button>().Where(b => b.gameObject.name == name && b.IsInteractable()).Skip(nth - 1).FirstOrDefault();
             if (button == null)
                 return Visible<Button>().Any(b => b.gameObject.name == name) ? "button " + name + " does not respond" : "no button " + name + " on the screen";
+            // a click is a finger on the button: down, then up, when the button's onClick runs
+            var at = new Vector2(Screen.width / 2f, Screen.height - 20f);
+            UnityEngine.EventSystems.EventSystem.pointerOverUI = true;
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = at, deltaTime = Time.deltaTime });
+            EngineLoop.RunFrame();
             button.Click();
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = at, deltaTime = Time.deltaTime });
+            EngineLoop.RunFrame();
+            UnityEngine.EventSystems.EventSystem.pointerOverUI = false;
             Wait(SettleSeconds);
             return "";
         }
@@ -122,11 +132,16 @@ namespace Host
         }
 
         /// <summary>Where a world object's collider stands on the screen, through the camera.</summary>
-        static Vector2? ScreenPointOf(string name)
+        static Collider2D ColliderOf(string name)
         {
             int nth = 1;
             if (name.Contains('#')) { nth = int.Parse(name.Substring(name.IndexOf('#') + 1)); name = name.Substring(0, name.IndexOf('#')); }
-            var col = Visible<Collider2D>().Where(c => c.gameObject.name == name).Skip(nth - 1).FirstOrDefault();
+            return Visible<Collider2D>().Where(c => c.gameObject.name == name).Skip(nth - 1).FirstOrDefault();
+        }
+
+        static Vector2? ScreenPointOf(string name)
+        {
+            var col = ColliderOf(name);
             if (col == null || Camera.main == null) return null;
             Vector3 s = col.transform.lossyScale;
             Vector2 centre = col.offset;
@@ -138,27 +153,79 @@ namespace Host
 
         static Vector2? Pixel(string x, string y) => new Vector2(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture));
 
-        /// <summary>A touch that begins on one object, stays or moves there over the given frames, and ends.</summary>
-        string Touches(string from, string to, int frames, TouchPhase middle)
+        /// <summary>A touch that begins on one object, is held there for some frames, moves to another over the given frames, and ends.</summary>
+        string Touches(string from, string to, int frames, TouchPhase middle, int holdFrames = 0)
         {
             Vector2? a = ScreenPointOf(from), b = ScreenPointOf(to);
             if (a == null || b == null) return "no object " + (a == null ? from : to) + " on the screen";
-            return Touches(a, b, frames, middle);
+            // the finger that grabbed the piece moves it by as much as it moves: its base lands on the target
+            if (from != to) b = a + (b - (Vector2)Camera.main.WorldToScreenPoint(ColliderOf(from).transform.position));
+            return Touches(a, b, frames, middle, holdFrames);
         }
 
-        /// <summary>A touch that begins at one point, stays or moves toward another over the given frames, and ends there.</summary>
-        string Touches(Vector2? a, Vector2? b, int frames, TouchPhase middle)
+        /// <summary>A touch that begins at one point, is held, moves toward another over the given frames, and ends there.</summary>
+        string Touches(Vector2? a, Vector2? b, int frames, TouchPhase middle, int holdFrames = 0)
         {
             Vector2 last = a.Value;
             Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = last, deltaTime = Time.deltaTime });
             EngineLoop.RunFrame();
+            for (int i = 0; i < holdFrames; i++)
+            {
+                Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Stationary, position = last, deltaTime = Time.deltaTime });
+                EngineLoop.RunFrame();
+            }
+            if (a.Value != b.Value || middle == TouchPhase.Stationary) MoveFinger(ref last, b.Value, frames, middle);
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = last, deltaTime = Time.deltaTime });
+            EngineLoop.RunFrame();
+            Wait(SettleSeconds);
+            return "";
+        }
+
+        static void MoveFinger(ref Vector2 last, Vector2 to, int frames, TouchPhase phase)
+        {
+            Vector2 from = last;
             for (int i = 1; i <= frames; i++)
             {
-                Vector2 next = a.Value + (b.Value - a.Value) * ((float)i / frames);
-                Input.AddTouch(new Touch { fingerId = 0, phase = middle, position = next, deltaPosition = next - last, deltaTime = Time.deltaTime });
+                Vector2 next = from + (to - from) * ((float)i / frames);
+                Input.AddTouch(new Touch { fingerId = 0, phase = phase, position = next, deltaPosition = next - last, deltaTime = Time.deltaTime });
                 EngineLoop.RunFrame();
                 last = next;
             }
+            // the finger comes to rest where it is
+            if (phase == TouchPhase.Moved)
+            {
+                Input.AddTouch(new Touch { fingerId = 0, phase = phase, position = last, deltaPosition = Vector2.zero, deltaTime = Time.deltaTime });
+                EngineLoop.RunFrame();
+            }
+        }
+
+        /// <summary>
+        /// The finger presses a UI button (the bag's slot), holds it, then slides off its panel and on to a world object,
+        /// where it lifts. UI positions are not laid out here, so the press is taken to be at the target's place on the screen.
+        /// </summary>
+        string DragOutOfPanel(string buttonName, string to)
+        {
+            int nth = buttonName.Contains('#') ? int.Parse(buttonName.Substring(buttonName.IndexOf('#') + 1)) : 1;
+            string name = buttonName.Split('#')[0];
+            var button = Visible<Button>().Where(b => b.gameObject.name == name && b.IsInteractable()).Skip(nth - 1).FirstOrDefault();
+            Vector2? target = ScreenPointOf(to);
+            if (button == null) return "no button " + buttonName + " on the screen";
+            if (target == null) return "no object " + to + " on the screen";
+            Vector2 last = target.Value + new Vector2(0, -120);
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = last, deltaTime = Time.deltaTime });
+            foreach (var handler in button.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>())
+                handler.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
+            EngineLoop.RunFrame();
+            for (int i = 0; i < 20; i++)
+            {
+                Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Stationary, position = last, deltaTime = Time.deltaTime });
+                EngineLoop.RunFrame();
+            }
+            MoveFinger(ref last, last + new Vector2(0, 40), 3, TouchPhase.Moved);
+            foreach (var handler in button.GetComponentsInParent<UnityEngine.EventSystems.IPointerExitHandler>())
+                handler.OnPointerExit(new UnityEngine.EventSystems.PointerEventData());
+            MoveFinger(ref last, last, 12, TouchPhase.Stationary);
+            MoveFinger(ref last, target.Value, 15, TouchPhase.Moved);
             Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = last, deltaTime = Time.deltaTime });
             EngineLoop.RunFrame();
             Wait(SettleSeconds);
@@ -198,6 +265,12 @@ namespace Host
             var bgmManager = UnityEngine.Object.FindObjectOfType<SoundRelated.BgmManager>();
             if (bgmManager != null && SoundRelated.SoundEfxManager.Instance != null)
                 sb.AppendLine($"  volumes: music {bgmManager.BgmSliderVolume.ToString("F2", CultureInfo.InvariantCulture)}, sound effects {SoundRelated.SoundEfxManager.Instance.SoundExfVolume.ToString("F2", CultureInfo.InvariantCulture)}");
+            if (UIRelated.MainUIManager.Instance != null) sb.AppendLine("  deco mode: " + (UIRelated.MainUIManager.Instance.IsDecoModeOn ? "on" : "off"));
+            foreach (var m in Visible<CustomDecorationRelated.ObjectMovable>())
+                sb.AppendLine($"  piece {m.gameObject.name} ({m.LinkedItem.ItemNameInGame}) at tile {m.CurPosTile?.TileCoord} of " +
+                    (m.CurPosTile == null ? "nothing" : m.IsOnFloor ? m.CurPosTile.MySetHolder.gameObject.name : m.CarriedByMovObj.gameObject.name) + $", facing {m.FacingDirec}, order {m.CurSortingOrder}");
+            int grid = Visible<CustomDecorationRelated.TileContainer>().Count(t => t.IsGridDisplayOn && !t.IsOccupied);
+            if (grid > 0) sb.AppendLine($"  deco grid shown on {grid} tiles");
             var cards = Visible<MiniGameRelated.FlipCardSingleCtrl>().ToList();
             if (cards.Count > 0)
                 sb.AppendLine("  cards: " + string.Join(" ", cards.Select(c => c.gameObject.name + "=" +
@@ -237,7 +310,7 @@ namespace Host
             foreach (Slider s in Visible<Slider>())
                 sb.AppendLine($"  {(s.interactable ? "slider" : "progress")} {s.gameObject.name}: {s.normalizedValue.ToString("F2", CultureInfo.InvariantCulture)}");
             if (MainManager.Instance != null) ShowMainGame(sb);
-            foreach (var group in Visible<Button>().Where(b => b.IsInteractable()).GroupBy(b => b.gameObject.name))
+            foreach (var group in Visible<Button>().Where(b => b.IsInteractable() && !Hidden(b.transform)).GroupBy(b => b.gameObject.name))
             {
                 int n = 0;
                 foreach (Button b in group)

@@ -17,8 +17,8 @@ namespace Host.Scenes
     /// </summary>
     public static class DecoScene
     {
-        public const int FloorTileLayer = 10, CarpetTileLayer = 11, WallTileLayer = 12;
-        public const int LaptopItemId = 11;
+        public const int FloorTileLayer = 10, CarpetTileLayer = 11, WallTileLayer = 12, FloorPaperLayer = 13, WallPaperLayer = 14, StairsPaperLayer = 15;
+        public const int LaptopItemId = 11, DeskItemId = 12;
 
         public static void Build(Transform[] subscenes, Transform screen, MainPanelCtrl_Inventory bag)
         {
@@ -32,6 +32,13 @@ namespace Host.Scenes
             Set(mover, "sampleFogAnim", GameAssets.Fog);
             Set(mover, "totalCanCarryTable", GameAssets.CanCarryTable);
             Set(mover, "uiAtSceneCtrl", AtSceneButtons(screen));
+
+            var surf = Add<ObjSurfMoveManager>(Obj("ObjSurfMoveManager"));
+            Set(surf, "layerFloorPaper", (LayerMask)(1 << FloorPaperLayer));
+            Set(surf, "layerWallPaper", (LayerMask)(1 << WallPaperLayer));
+            Set(surf, "layerStairPaper", (LayerMask)(1 << StairsPaperLayer));
+            Set(surf, "inventoryPanelCtrl", bag);
+            Set(surf, "sampleFogAnim", GameAssets.Fog);
 
             // the home's and the yard's floors: grids of tiles that carry furniture
             var homeFloor = FloorTiles("HomeFloor", subscenes[0], new Vector3(-2f, -2.5f, 0), 8, 6, TileFloorType.FirstFloor, CarryGridType.Up_Tile_Indoor);
@@ -109,6 +116,14 @@ namespace Host.Scenes
             return holder;
         }
 
+        /// <summary>A fade's curves: the group's alpha, and whether it takes touches.</summary>
+        static void Fade(GameObject go, bool shown)
+        {
+            var group = go.GetComponent<CanvasGroup>() ?? go.AddComponent<CanvasGroup>();
+            group.alpha = shown ? 1f : 0f;
+            group.interactable = group.blocksRaycasts = shown;
+        }
+
         /// <summary>The Rotate / Retrieve / Info buttons shown over a selected piece.</summary>
         static ObjMoveAtSceneUICtrl AtSceneButtons(Transform screen)
         {
@@ -120,9 +135,8 @@ namespace Host.Scenes
             Set(ui, "btnDetail", Btn("BtnDetailInfo", parent.transform, "详情", ui.OnClickDetailInfoButton).gameObject);
             var anim = Add<BtnAtSceneAnimCtrl>(parent);
             var animator = Add<Animator>(parent);
-            animator.controller = new AnimatorController().On("FadeIn", 0.2f, g => g.GetComponent<CanvasGroup>().alpha = 1f)
-                .On("FadeOut", 0.2f, g => g.GetComponent<CanvasGroup>().alpha = 0f);
-            Add<CanvasGroup>(parent).alpha = 0f;
+            animator.controller = new AnimatorController().On("FadeIn", 0.2f, g => Fade(g, true)).On("FadeOut", 0.2f, g => Fade(g, false));
+            Fade(parent, false);
             Set(anim, "myAnimCtrl", animator);
             Set(ui, "myBtnAnimCtrl", anim);
             return ui;

@@ -58,7 +58,12 @@ namespace Host.Scenes
                 new ScrObjCanCarryTable.CanCarryNode { myType = CarryGridType.Up_Desk_1, canCarryTypeList = new[] { CarryGridType.Down_General_CanBeOnDesk } },
             });
             var laptop = NewItem(DecoScene.LaptopItemId, "item_laptop", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture, ItemTypeTag.Laptop, ItemTypeTag.NotForSale);
-            BuildMovable(laptop, CarryGridType.Down_General_CanBeOnDesk, new Vector2Int(0, 0));
+            BuildMovable(laptop, CarryGridType.Down_General_CanBeOnDesk, null, new Vector2Int(0, 0));
+            var desk = NewItem(DecoScene.DeskItemId, "item_desk", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture);
+            BuildMovable(desk, CarryGridType.Down_General_OnlyOnGround, CarryGridType.Up_Desk_1, new Vector2Int(0, 0), new Vector2Int(1, 0));
+            BuildMovable(ItemOf("item_wooden_chair"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
+            BuildMovable(ItemOf("item_desk_lamp"), CarryGridType.Down_General_CanBeOnDesk, null, new Vector2Int(0, 0));
+            BuildMovable(ItemOf("item_potted_plant"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
 
             InventorySlot = BuildInventorySlot();
             CoinPack = BuildCoinPack();
@@ -72,7 +77,10 @@ namespace Host.Scenes
         /// A piece of furniture: its footprint (logic tiles), the display with one end per facing (each a collider tagged
         /// "Movable" on the movable layer, with its sprite), the two highlighters and where its buttons show.
         /// </summary>
-        static ObjectMovable BuildMovable(Item item, CarryGridType standsAs, params Vector2Int[] footprint)
+        static Item ItemOf(string name) => (Item)Resources.Load("ItemPool/" + name, typeof(Item));
+
+        /// <param name="carries">what its top carries (a tile set over its footprint), or null</param>
+        static ObjectMovable BuildMovable(Item item, CarryGridType standsAs, CarryGridType? carries, params Vector2Int[] footprint)
         {
             var go = Obj(item.name.Replace("item_", "Mov_"), PrefabRoot);
             var movable = Add<ObjectMovable>(go);
@@ -104,6 +112,35 @@ namespace Host.Scenes
                 var hl = Obj(h, go.transform);
                 Add<Animator>(hl).controller = new AnimatorController().On("FadeIn", 0.2f).On("FadeOut", 0.2f);
                 Set(movable, h, Add<ObjMovableHighlightCtrl>(hl));
+            }
+            if (carries != null)
+            {
+                // the carrier's top: tiles over its footprint, half a unit up
+                var top = Obj("Top", go.transform);
+                top.transform.localPosition = new Vector3(0, 0.5f, 0);
+                var holder = Add<TileSetHolder>(top);
+                Set(holder, "myMatchedType", ItemTypeTag.FloorFurniture);
+                Add<UnityEngine.Rendering.SortingGroup>(top);
+                var carrier = Add<CarrierTileSetCtrl>(top);
+                var carrierLogic = new LogicTileSetCtrl();
+                Set(carrierLogic, "myLogicTiles", System.Array.ConvertAll(footprint, c => new LogicTile { defaultLocalTileCoord = c, carryGridType = carries.Value }));
+                Set(carrier, "myCarrierTileSetCtrl", carrierLogic);
+                // tiles for every place its footprint takes in any facing; the carrier enables those of the current one
+                int size = System.Math.Max(footprint.Max(c => c.x), footprint.Max(c => c.y));
+                for (int x = 0; x <= size; x++)
+                for (int y = 0; y <= size; y++)
+                {
+                    var c = new Vector2Int(x, y);
+                    var tile = Obj($"TopTile_{c.x}_{c.y}", top.transform);
+                    tile.tag = "DecoTile";
+                    tile.layer = DecoScene.FloorTileLayer;
+                    tile.transform.localPosition = new Vector3((c.x - c.y) * 0.25f, (c.x + c.y) * 0.125f, 0);
+                    Add<BoxCollider2D>(tile).size = new Vector2(0.4f, 0.2f);
+                    var grid = Add<SpriteRenderer>(Obj("Grid", tile.transform, active: false));
+                    grid.sprite = Art("deco_grid");
+                    Set(Add<TileContainer>(tile), "myGridSprite", grid);
+                }
+                Set(movable, "myCarryingTileSet", holder);
             }
             Resources.Register("MovableObjPool/" + go.name, go);
             return movable;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.EventSystems: the event system (a world tap is never over a UI object here)
-// and the pointer handler interfaces.
+// and the pointer handler interfaces. The host says when a finger is on a UI element.
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour { }
@@ -15,8 +15,10 @@ namespace UnityEngine.EventSystems
                 return fallback;
             }
         }
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
+        /// <summary>Set by the host while a finger is on a UI element; a world tap is never over one.</summary>
+        public static bool pointerOverUI;
+        public bool IsPointerOverGameObject() => pointerOverUI;
+        public bool IsPointerOverGameObject(int pointerId) => pointerOverUI;
     }
 
     public class BaseEventData { }

@@ -130,18 +130,20 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = -5;
-        /// <summary>The nearest enabled collider on the ray (it goes along +z from the camera), on the masked layers.</summary>
+        /// <summary>The first enabled collider along the ray (from the camera along +z, or back toward it), on the masked layers.</summary>
         public static RaycastHit2D GetRayIntersection(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             Collider2D best = null;
+            float bestAlong = float.PositiveInfinity;
+            float sign = ray.direction.z < 0 ? -1f : 1f;
             foreach (GameObject go in EngineLoop.allObjects.ToArray())
             {
                 if (go.destroyed || !go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
                 foreach (Collider2D col in go.GetComponents<Collider2D>())
                 {
-                    float z = col.transform.position.z;
-                    if (!col.enabled || z < ray.origin.z || z - ray.origin.z > distance || !col.Contains(ray.origin)) continue;
-                    if (best == null || z < best.transform.position.z) best = col;
+                    float along = sign * (col.transform.position.z - ray.origin.z);
+                    if (!col.enabled || along < 0 || along > distance || !col.Contains(ray.origin)) continue;
+                    if (along < bestAlong) { best = col; bestAlong = along; }
                 }
             }
             return new RaycastHit2D { collider = best };

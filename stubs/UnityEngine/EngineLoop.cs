@@ -70,8 +70,14 @@ namespace UnityEngine
             SceneManagement.SceneManager.ResetLoads();
         }
 
+        static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
+
+        /// <summary>The project's Script Execution Order: scripts with a higher number run later in each phase (default 0).</summary>
+        public static void SetExecutionOrder(Type script, int order) => executionOrder[script] = order;
+
         static IEnumerable<Behaviour> LiveBehaviours() =>
-            allObjects.ToArray().Where(g => !g.destroyed).SelectMany(g => g.components.ToArray()).OfType<Behaviour>();
+            allObjects.ToArray().Where(g => !g.destroyed).SelectMany(g => g.components.ToArray()).OfType<Behaviour>()
+                .OrderBy(b => executionOrder.TryGetValue(b.GetType(), out int o) ? o : 0);
 
         static void ForEachRunning(string message)
         {

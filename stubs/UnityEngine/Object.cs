@@ -12,7 +12,13 @@ namespace UnityEngine
     public class Object
     {
         internal bool destroyed;
-        public string name { get; set; }
+        string objectName;
+        /// <summary>A component's name is its game object's, as in Unity.</summary>
+        public string name
+        {
+            get => this is Component c && c.attachedObject != null ? c.attachedObject.name : objectName;
+            set { if (this is Component c && c.attachedObject != null) c.attachedObject.name = value; else objectName = value; }
+        }
 
         /// <summary>True while the object lives: Unity's fake null makes a destroyed object compare equal to null.</summary>
         internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
@@ -150,6 +156,12 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return default;
+        }
+        public T[] GetComponentsInParent<T>()
+        {
+            var found = new List<T>();
+            for (Transform t = transform; t != null; t = t.parent) found.AddRange(t.GetComponents<T>());
+            return found.ToArray();
         }
         public void SendMessage(string methodName, object value = null) => EngineLoop.SendMessage(attachedObject, methodName, value);
     }

@@ -1,0 +1,120 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using InventoryRelated;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Decoration at home: take pieces from the bag, place, carry, move, rotate, select, retrieve; kept in the save.</summary>
+    public class DecorationTests
+    {
+        const int Chair = 1, Lamp = 3, Desk = 12;
+        const string Empty = "tap 540 1700"; // a tap on nothing: ends a selection
+
+        static TestGame HomeInDecoMode(params int[] owned)
+        {
+            var game = TestGame.InMainGame(edit: d => d.ownedItemElemList = owned.Select(id => new SaveItemElement { itemId = id, itemCount = 1 }).ToArray());
+            game.GoTo("Home");
+            game.Run("click BtnDecoMode");
+            Assert.Contains("deco mode: on", game.Show());
+            return game;
+        }
+
+        static string Piece(string screen, string name) => Regex.Match(screen, $"piece {Regex.Escape(name)} .*").Value;
+
+        [Fact]
+        public void PlaceADeskFromTheBagPutALampOnItMoveAndRotateItAndFindThemAfterARestart()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Desk, Lamp);
+            game.Run("click BtnBag", "drag BtnSlot#1 Tile_4_2", Empty);
+            Assert.Contains("at tile (4, 2) of HomeFloor, facing (-1, 0)", Piece(game.Show(), "Mov_desk(Clone)"));
+            Assert.Equal(0, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Desk));
+
+            game.Run("click BtnBag", "drag BtnSlot#1 TopTile_0_0", Empty);
+            Assert.Contains("at tile (0, 0) of Mov_desk(Clone)", Piece(game.Show(), "Mov_desk_lamp(Clone)"));
+
+            game.Run("hold Mov_desk 0.6 Tile_5_0");
+            string screen = game.Show();
+            Assert.DoesNotContain("at tile (4, 2)", Piece(screen, "Mov_desk(Clone)"));
+            Assert.Contains("of Mov_desk(Clone)", Piece(screen, "Mov_desk_lamp(Clone)"));
+            var lamp = UnityEngine.GameObject.Find("Mov_desk_lamp(Clone)").transform;
+            var deskTop = UnityEngine.GameObject.Find("Mov_desk(Clone)").transform.Find("Top");
+            Assert.True(lamp.IsChildOf(deskTop) || Math.Abs(lamp.position.x - deskTop.position.x) < 0.6f, "the lamp follows the desk");
+
+            game.Run("click BtnRotate");
+            screen = game.Show();
+            Assert.Contains("facing (0, 1)", Piece(screen, "Mov_desk(Clone)"));
+            Assert.Contains("of Mov_desk(Clone), facing (0, 1)", Piece(screen, "Mov_desk_lamp(Clone)"));
+            string desk = Regex.Match(Piece(screen, "Mov_desk(Clone)"), @"at tile .*, facing \S+ \S+").Value;
+
+            game.Run(Empty, "click BtnDecoDone", "quit");
+            var again = TestGame.InMainGame(dataPath: game.DataPath);
+            again.GoTo("Home");
+            screen = again.Show();
+            Assert.Contains(desk, Piece(screen, "Mov_desk(Clone)"));
+            Assert.Contains("of Mov_desk(Clone), facing (0, 1)", Piece(screen, "Mov_desk_lamp(Clone)"));
+        }
+
+        [Fact]
+        public void ATappedPieceShowsItsButtonsAndGridItsDetailsAndRetrieveSendsItToTheBag()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Chair);
+            game.Run("click BtnBag", "drag BtnSlot#1 Tile_5_1", Empty);
+            Assert.DoesNotContain("deco grid", game.Show());
+
+            game.Run("tap Mov_wooden_chair");
+            string screen = game.Show();
+            Assert.Contains("button BtnRotate", screen);
+            Assert.Contains("button BtnRetrieve", screen);
+            Assert.Contains("button BtnDetailInfo", screen);
+            Assert.Contains("deco grid shown on", screen);
+
+            game.Run("click BtnDetailInfo");
+            Assert.Contains("text ItemName: 木椅", game.Show());
+
+            game.Run("click BtnBackground", "tap Mov_wooden_chair", "click BtnRetrieve");
+            screen = game.Show();
+            Assert.DoesNotContain("Mov_wooden_chair", screen);
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Chair));
+
+            game.Run("tap Mov_laptop");
+            screen = game.Show();
+            Assert.Contains("button BtnRotate", screen);
+            Assert.DoesNotContain("BtnRetrieve", screen);
+        }
+
+        [Fact]
+        public void APieceIsRefusedOnAnOccupiedTileAndOnATileItsTypeCannotStandOn()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Chair, Desk);
+            game.Run("click BtnBag", "drag BtnSlot#2 Tile_4_2", Empty, "click BtnBag", "drag BtnSlot#1 Tile_6_4", Empty);
+            string before = Regex.Match(Piece(game.Show(), "Mov_wooden_chair(Clone)"), @"at tile \S+ \S+ of HomeFloor").Value;
+            Assert.NotEmpty(before);
+
+            game.Run("hold Mov_wooden_chair 0.6 Tile_1_3", Empty);
+            string screen = game.Show();
+            Assert.DoesNotContain("at tile (1, 3)", Piece(screen, "Mov_wooden_chair(Clone)"));
+            Assert.Contains("at tile (1, 3) of HomeFloor", Piece(screen, "Laptop"));
+
+            game.Run("hold Mov_wooden_chair 0.6 TopTile_0_0", Empty);
+            Assert.DoesNotContain("of Mov_desk(Clone)", Piece(game.Show(), "Mov_wooden_chair(Clone)"));
+            game.Run("hold Mov_wooden_chair 0.6 Tile_7_5", Empty);
+            Assert.Contains("at tile (7, 5) of HomeFloor", Piece(game.Show(), "Mov_wooden_chair(Clone)"));
+        }
+
+        [Fact]
+        public void DecoModeIsOfferedOnlyWhereTheSubsceneAllowsIt()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame();
+            game.GoTo("Shop");
+            Assert.DoesNotContain("BtnDecoMode", game.Show());
+            game.GoTo("Yard");
+            Assert.Contains("button BtnDecoMode", game.Show());
+        }
+    }
+}
