@@ -107,6 +107,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACarriedPieceKeepsItsCarrierThroughARotationAndAReload()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Lamp, Desk);
+            // the lamp is placed before the desk, then moved on to it: it must be rebuilt after its carrier
+            game.Run("click BtnBag", "drag BtnSlot#1 Tile_6_4", Empty, "click BtnBag", "drag BtnSlot#1 Tile_3_1", Empty);
+            game.Run("hold Mov_desk_lamp 0.6 TopTile_0_0", Empty);
+            Assert.Contains("at tile (0, 0) of Mov_desk(Clone)", Piece(game.Show(), "Mov_desk_lamp(Clone)"));
+
+            // rotated, the lamp leaves the desk's tile (0, 0) free for another piece
+            game.Run("tap Mov_desk", "click BtnRotate", Empty);
+            Assert.Contains("at tile (0, 1) of Mov_desk(Clone)", Piece(game.Show(), "Mov_desk_lamp(Clone)"));
+            game.Run("hold Mov_laptop 0.6 TopTile_0_0", Empty);
+            Assert.Contains("at tile (0, 0) of Mov_desk(Clone)", Piece(game.Show(), "Laptop"));
+
+            game.Run("click BtnDecoDone", "quit");
+            var again = TestGame.InMainGame(dataPath: game.DataPath);
+            again.GoTo("Home");
+            string screen = again.Show();
+            Assert.Contains("at tile (0, 1) of Mov_desk(Clone)", Piece(screen, "Mov_desk_lamp(Clone)"));
+            Assert.Contains("at tile (0, 0) of Mov_desk(Clone)", Piece(screen, "Laptop"));
+            Assert.Equal(0, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Lamp));
+        }
+
+        [Fact]
         public void DecoModeIsOfferedOnlyWhereTheSubsceneAllowsIt()
         {
             using var server = new TestServer();

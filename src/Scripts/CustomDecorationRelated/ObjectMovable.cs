@@ -174,7 +174,7 @@ namespace CustomDecorationRelated
             {
                 Vector2Int local_coord_tobe_modified = _logic_tile.GetCurLocalTileCoord();
                 Vector2Int global_coord_target_tile = local_coord_tobe_modified + tiles_to_handle.TileCoord;
-                TileContainer tile_container = carry_behaviour.GetTileByTileCoord(global_coord_target_tile);
+                TileContainer tile_container = carry_behaviour.GetTileByTileCoord(global_coord_target_tile, true);
                 if (tile_container == null)
                 {
                     UnityEngine.Debug.LogError("no tile for " + global_coord_target_tile + " in holder " + carry_behaviour.name + ", " + local_coord_tobe_modified + " in obj " + name + " when setting is-occupied to " + attempt_to_place);
@@ -263,6 +263,7 @@ namespace CustomDecorationRelated
                 target_tile.MyCarrierMovObj.AddOneMovObjToMyCarryList(this);
                 CarriedByMovObj = target_tile.MyCarrierMovObj;
             }
+            UpdateCarryLayerOrderOfMyselfAndAllMyChildren();
         }
 
         public void AttemptToPlaceMyselfOnto(TileContainer target_tile, bool highlighter_on = true, 
