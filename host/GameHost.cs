@@ -73,6 +73,8 @@ namespace Host
                     if (w.Length == 3 && float.TryParse(w[1], out float x) && float.TryParse(w[2], out float y)) return TapAt(new Vector2(x, y));
                     return TapObject(string.Join(" ", w.Skip(1)));
                 case "slide": return Slide(w[1], float.Parse(w[2], CultureInfo.InvariantCulture));
+                case "hold" when w.Length == 3 && Visible<Button>().Any(b => b.gameObject.name == w[1].Split('#')[0]):
+                    return PressButton(w[1], (int)Math.Round(float.Parse(w[2], CultureInfo.InvariantCulture) / Time.deltaTime));
                 case "hold":
                     return Touches(w[1], w.Length > 3 ? w[3] : w[1], 15, TouchPhase.Moved, holdFrames: (int)Math.Round(float.Parse(w[2], CultureInfo.InvariantCulture) / Time.deltaTime));
                 case "drag":
@@ -199,15 +201,39 @@ namespace Host
             }
         }
 
+        static Button ButtonOf(string buttonName)
+        {
+            int nth = buttonName.Contains('#') ? int.Parse(buttonName.Substring(buttonName.IndexOf('#') + 1)) : 1;
+            string name = buttonName.Split('#')[0];
+            return Visible<Button>().Where(b => b.gameObject.name == name && b.IsInteractable()).Skip(nth - 1).FirstOrDefault();
+        }
+
+        /// <summary>The finger presses a UI button (such as a bag slot), holds it there and lifts.</summary>
+        string PressButton(string buttonName, int holdFrames)
+        {
+            var button = ButtonOf(buttonName);
+            if (button == null) return "no button " + buttonName + " on the screen";
+            var at = new Vector2(Screen.width / 2f, 200f);
+            UnityEngine.EventSystems.EventSystem.pointerOverUI = true;
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = at, deltaTime = Time.deltaTime });
+            foreach (var handler in button.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>())
+                handler.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
+            EngineLoop.RunFrame();
+            MoveFinger(ref at, at, holdFrames, TouchPhase.Stationary);
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = at, deltaTime = Time.deltaTime });
+            EngineLoop.RunFrame();
+            UnityEngine.EventSystems.EventSystem.pointerOverUI = false;
+            Wait(SettleSeconds);
+            return "";
+        }
+
         /// <summary>
         /// The finger presses a UI button (the bag's slot), holds it, then slides off its panel and on to a world object,
         /// where it lifts. UI positions are not laid out here, so the press is taken to be at the target's place on the screen.
         /// </summary>
         string DragOutOfPanel(string buttonName, string to)
         {
-            int nth = buttonName.Contains('#') ? int.Parse(buttonName.Substring(buttonName.IndexOf('#') + 1)) : 1;
-            string name = buttonName.Split('#')[0];
-            var button = Visible<Button>().Where(b => b.gameObject.name == name && b.IsInteractable()).Skip(nth - 1).FirstOrDefault();
+            var button = ButtonOf(buttonName);
             Vector2? target = ScreenPointOf(to);
             if (button == null) return "no button " + buttonName + " on the screen";
             if (target == null) return "no object " + to + " on the screen";
@@ -268,7 +294,7 @@ namespace Host
             if (UIRelated.MainUIManager.Instance != null) sb.AppendLine("  deco mode: " + (UIRelated.MainUIManager.Instance.IsDecoModeOn ? "on" : "off"));
             foreach (var m in Visible<CustomDecorationRelated.ObjectMovable>())
                 sb.AppendLine($"  piece {m.gameObject.name} ({m.LinkedItem.ItemNameInGame}) at tile {m.CurPosTile?.TileCoord} of " +
-                    (m.CurPosTile == null ? "nothing" : m.IsOnFloor ? m.CurPosTile.MySetHolder.gameObject.name : m.CarriedByMovObj.gameObject.name) + $", facing {m.FacingDirec}, order {m.CurSortingOrder}");
+                    (m.CurPosTile == null ? "nothing" : m.IsOnFloor ? m.CurPosTile.MySetHolder.gameObject.name : m.CarriedByMovObj.gameObject.name) + $", facing {m.FacingDirec}, order {m.CurSortingOrder}, depth {(m.GetComponentInChildren<Collider2D>()?.transform.position.z ?? 0f).ToString("F2", CultureInfo.InvariantCulture)}");
             int grid = Visible<CustomDecorationRelated.TileContainer>().Count(t => t.IsGridDisplayOn && !t.IsOccupied);
             if (grid > 0) sb.AppendLine($"  deco grid shown on {grid} tiles");
             var cards = Visible<MiniGameRelated.FlipCardSingleCtrl>().ToList();

@@ -112,6 +112,12 @@ namespace Game.Tests
             using var server = new TestServer();
             var game = HomeInDecoMode(Lamp, Desk);
             // the lamp is placed before the desk, then moved on to it: it must be rebuilt after its carrier
+            // a piece taken out but released over the bag stays in the bag
+            game.Run("click BtnBag", "hold BtnSlot#1 1");
+            Assert.DoesNotContain("Mov_desk_lamp", game.Show());
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Lamp));
+            game.Run("click BtnBackground");
+
             game.Run("click BtnBag", "drag BtnSlot#1 Tile_6_4", Empty, "click BtnBag", "drag BtnSlot#1 Tile_3_1", Empty);
             game.Run("hold Mov_desk_lamp 0.6 TopTile_0_0", Empty);
             Assert.Contains("at tile (0, 0) of Mov_desk(Clone)", Piece(game.Show(), "Mov_desk_lamp(Clone)"));
@@ -129,6 +135,44 @@ namespace Game.Tests
             Assert.Contains("at tile (0, 1) of Mov_desk(Clone)", Piece(screen, "Mov_desk_lamp(Clone)"));
             Assert.Contains("at tile (0, 0) of Mov_desk(Clone)", Piece(screen, "Laptop"));
             Assert.Equal(0, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Lamp));
+        }
+
+        [Fact]
+        public void RetrievingADeskSendsWhatItCarriesToTheBagButTheLaptopStaysOnTheFloor()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Desk, Lamp);
+            game.Run("click BtnBag", "drag BtnSlot#1 Tile_3_1", Empty, "click BtnBag", "drag BtnSlot#1 TopTile_1_0", Empty);
+            game.Run("hold Mov_laptop 0.6 TopTile_0_0", Empty);
+            Assert.Contains("of Mov_desk(Clone)", Piece(game.Show(), "Laptop"));
+
+            game.Run("tap Mov_desk", "click BtnRetrieve");
+            string screen = game.Show();
+            Assert.DoesNotContain("Mov_desk", screen);
+            Assert.Contains("of HomeFloor", Piece(screen, "Laptop"));
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Desk));
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Lamp));
+        }
+
+        static float Depth(string piece) => float.Parse(Regex.Match(piece, @"depth (-?[\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+
+        [Fact]
+        public void FloorFurnitureIsSortedBackToFront()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Chair);
+            // the laptop stands at (1, 3): a piece at (0, 2) is in front of it, one at (2, 4) behind it; the backmost gets depth 1
+            game.Run("click BtnBag", "drag BtnSlot#1 Tile_6_4", Empty, "hold Mov_wooden_chair 0.6 Tile_0_2", Empty);
+            string screen = game.Show();
+            Assert.Contains("at tile (0, 2)", Piece(screen, "Mov_wooden_chair(Clone)"));
+            Assert.Equal(1f, Depth(Piece(screen, "Laptop")));
+            Assert.NotEqual(1f, Depth(Piece(screen, "Mov_wooden_chair(Clone)")));
+
+            game.Run("hold Mov_wooden_chair 0.6 Tile_2_4", Empty);
+            screen = game.Show();
+            Assert.Contains("at tile (2, 4)", Piece(screen, "Mov_wooden_chair(Clone)"));
+            Assert.Equal(1f, Depth(Piece(screen, "Mov_wooden_chair(Clone)")));
+            Assert.NotEqual(1f, Depth(Piece(screen, "Laptop")));
         }
 
         [Fact]
