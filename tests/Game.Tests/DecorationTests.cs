@@ -87,7 +87,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APieceIsRefusedOnAnOccupiedTileAndOnATileItsTypeCannotStandOn()
+        public void APieceIsRefusedOnAnOccupiedTileOnATileItsTypeCannotStandOnAndWhereItsTurnDoesNotFit()
         {
             using var server = new TestServer();
             var game = HomeInDecoMode(Chair, Desk);
@@ -104,6 +104,10 @@ namespace Game.Tests
             Assert.DoesNotContain("of Mov_desk(Clone)", Piece(game.Show(), "Mov_wooden_chair(Clone)"));
             game.Run("hold Mov_wooden_chair 0.6 Tile_7_5", Empty);
             Assert.Contains("at tile (7, 5) of HomeFloor", Piece(game.Show(), "Mov_wooden_chair(Clone)"));
+
+            // at the grid's far edge the desk's turned footprint would stand off the floor: it does not turn
+            game.Run("hold Mov_desk 0.6 Tile_5_5", Empty, "tap Mov_desk", "click BtnRotate");
+            Assert.Contains("at tile (5, 5) of HomeFloor, facing (-1, 0)", Piece(game.Show(), "Mov_desk(Clone)"));
         }
 
         [Fact]
