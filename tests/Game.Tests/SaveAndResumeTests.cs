@@ -1,0 +1,71 @@
+using System.Linq;
+using InventoryRelated;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The save written on pause and quit and loaded at the next start; pause and resume with the server.</summary>
+    public class SaveAndResumeTests
+    {
+        [Fact]
+        public void APauseSavesCoinsBagDecorationAndTimesAndTheNextStartLoadsThem()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame(coins: 200, edit: d => d.ownedItemElemList = new[] { new SaveItemElement { itemId = 1, itemCount = 1 }, new SaveItemElement { itemId = 4, itemCount = 2 } });
+            game.GoTo("Home");
+            game.Run("tap CoinPack(Clone)", "click BtnDecoMode", "click BtnBag", "drag BtnSlot#1 Tile_5_1", "tap 540 1700", "click BtnDecoDone");
+            string before = game.Show();
+            string chair = System.Text.RegularExpressions.Regex.Match(before, @"piece Mov_wooden_chair\(Clone\) .* facing \S+ \S+").Value;
+            Assert.NotEmpty(chair);
+            int timeSection = SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(Host.Scenes.MainGameScene.EventTimeSection);
+            game.Run("pause");
+
+            var again = TestGame.InMainGame(dataPath: game.DataPath);
+            again.GoTo("Home");
+            string after = again.Show();
+            Assert.Contains("coins: 300", after);
+            Assert.Contains(chair, after);
+            Assert.Equal(0, PlayerDataManager.Instance.GetTheCountsOfCertainItem(1));
+            Assert.Equal(2, PlayerDataManager.Instance.GetTheCountsOfCertainItem(4));
+            Assert.Equal(timeSection, SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(Host.Scenes.MainGameScene.EventTimeSection));
+            Assert.DoesNotContain("CoinPack", after);
+            Assert.Contains("text TextCoinWaitTime: 60m", after);
+        }
+
+        [Fact]
+        public void ASaveIsNotLoadedBeforeTheOpeningTutorialIsDone()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame(coins: 777);
+            game.Run("pause");
+            SaveLoadRelated.GameSaveManager.Instance.SetEventStatus(30, 5);
+            game.Run("pause");
+
+            var again = new TestGame(game.DataPath);
+            again.Run("click BtnTapLogin", "tap");
+            Assert.Equal((int)SceneLevel.OpeningCG, SceneManager.GetActiveScene().buildIndex);
+        }
+
+        [Fact]
+        public void AResumeInTheMainGameWaitsForTheServerAndOneInTheOpeningGoesBackToTheTitle()
+        {
+            using var server = new TestServer("--disconnect");
+            var game = TestGame.InMainGame();
+            game.Run("wait 2", "pause", "resume");
+            Assert.Contains("正在重新连接服务器", game.Show());
+            game.Run("wait 1");
+            Assert.DoesNotContain("正在重新连接服务器", game.Show());
+
+            var fresh = new TestGame();
+            fresh.Run("click BtnTapLogin", "wait 2", "pause", "resume", "wait 1");
+            Assert.Contains("连接失败，点击屏幕重试", fresh.Show());
+            fresh.Run("tap");
+            Assert.Contains("点击屏幕开始", fresh.Show());
+            fresh.Run("tap");
+            Assert.Equal((int)SceneLevel.OpeningCG, SceneManager.GetActiveScene().buildIndex);
+            fresh.Run("pause", "resume", "wait 1");
+            Assert.Equal((int)SceneLevel.Title, SceneManager.GetActiveScene().buildIndex);
+        }
+    }
+}
