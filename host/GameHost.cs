@@ -90,22 +90,10 @@ namespace Host
 
         string Click(string name)
         {
-            int nth = 1;
-            if (name.Contains('#')) { nth = int.Parse(name.Substring(name.IndexOf('#') + 1)); name = name.Substring(0, name.IndexOf('#')); }
-            var button = Visible<Button>().Where(b => b.gameObject.name == name && b.IsInteractable()).Skip(nth - 1).FirstOrDefault();
+            var button = ButtonOf(name);
             if (button == null)
-                return Visible<Button>().Any(b => b.gameObject.name == name) ? "button " + name + " does not respond" : "no button " + name + " on the screen";
-            // a click is a finger on the button: down, then up, when the button's onClick runs
-            var at = new Vector2(Screen.width / 2f, Screen.height - 20f);
-            UnityEngine.EventSystems.EventSystem.pointerOverUI = true;
-            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = at, deltaTime = Time.deltaTime });
-            EngineLoop.RunFrame();
-            button.Click();
-            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = at, deltaTime = Time.deltaTime });
-            EngineLoop.RunFrame();
-            UnityEngine.EventSystems.EventSystem.pointerOverUI = false;
-            Wait(SettleSeconds);
-            return "";
+                return Visible<Button>().Any(b => b.gameObject.name == name.Split('#')[0]) ? "button " + name + " does not respond" : "no button " + name + " on the screen";
+            return FingerOnButton(button, 0, click: true);
         }
 
         string Slide(string name, float value)
@@ -212,14 +200,20 @@ namespace Host
         string PressButton(string buttonName, int holdFrames)
         {
             var button = ButtonOf(buttonName);
-            if (button == null) return "no button " + buttonName + " on the screen";
-            var at = new Vector2(Screen.width / 2f, 200f);
+            return button == null ? "no button " + buttonName + " on the screen" : FingerOnButton(button, holdFrames, click: false);
+        }
+
+        /// <summary>A finger on a UI button: down (pointer-down handlers), held, then up, when a click runs the button's onClick.</summary>
+        string FingerOnButton(Button button, int holdFrames, bool click)
+        {
+            var at = new Vector2(Screen.width / 2f, Screen.height - 20f);
             UnityEngine.EventSystems.EventSystem.pointerOverUI = true;
             Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = at, deltaTime = Time.deltaTime });
             foreach (var handler in button.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>())
                 handler.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
             EngineLoop.RunFrame();
             MoveFinger(ref at, at, holdFrames, TouchPhase.Stationary);
+            if (click) button.Click();
             Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = at, deltaTime = Time.deltaTime });
             EngineLoop.RunFrame();
             UnityEngine.EventSystems.EventSystem.pointerOverUI = false;
