@@ -289,13 +289,15 @@ namespace Host
             foreach (var m in Visible<CustomDecorationRelated.ObjectMovable>())
                 sb.AppendLine($"  piece {m.gameObject.name} ({m.LinkedItem.ItemNameInGame}) at tile {m.CurPosTile?.TileCoord} of " +
                     (m.CurPosTile == null ? "nothing" : m.IsOnFloor ? m.CurPosTile.MySetHolder.gameObject.name : m.CarriedByMovObj.gameObject.name) + $", facing {m.FacingDirec}, order {m.CurSortingOrder}, depth {(m.GetComponentInChildren<Collider2D>()?.transform.position.z ?? 0f).ToString("F2", CultureInfo.InvariantCulture)}");
+            foreach (var light in Visible<CustomDecorationRelated.ObjMovInteract_SimpleLight>())
+                sb.AppendLine($"  lamp {light.transform.parent.parent.gameObject.name}: light {(light.IsLightOn ? "on" : "off")}");
             int grid = Visible<CustomDecorationRelated.TileContainer>().Count(t => t.IsGridDisplayOn && !t.IsOccupied);
             if (grid > 0) sb.AppendLine($"  deco grid shown on {grid} tiles");
             var cards = Visible<MiniGameRelated.FlipCardSingleCtrl>().ToList();
             if (cards.Count > 0)
                 sb.AppendLine("  cards: " + string.Join(" ", cards.Select(c => c.gameObject.name + "=" +
                     (c.CheckIfCleared() ? "cleared" : c.myFrontImg.enabled ? c.myFrontImg.sprite?.name : "back"))));
-            foreach (var group in Visible<Collider2D>().Where(c => c.gameObject.tag != "Untagged").GroupBy(c => c.gameObject.name))
+            foreach (var group in Visible<Collider2D>().Where(c => c.gameObject.tag != "Untagged" && c.gameObject.tag != "DecoTile").GroupBy(c => c.gameObject.name))
             {
                 int n = 0;
                 foreach (var col in group)

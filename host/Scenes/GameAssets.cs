@@ -62,7 +62,7 @@ namespace Host.Scenes
             var desk = NewItem(DecoScene.DeskItemId, "item_desk", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture);
             BuildMovable(desk, CarryGridType.Down_General_OnlyOnGround, CarryGridType.Up_Desk_1, new Vector2Int(0, 0), new Vector2Int(1, 0));
             BuildMovable(ItemOf("item_wooden_chair"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
-            BuildMovable(ItemOf("item_desk_lamp"), CarryGridType.Down_General_CanBeOnDesk, null, new Vector2Int(0, 0));
+            AddSimpleLight(BuildMovable(ItemOf("item_desk_lamp"), CarryGridType.Down_General_CanBeOnDesk, null, new Vector2Int(0, 0)));
             BuildMovable(ItemOf("item_potted_plant"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
 
             InventorySlot = BuildInventorySlot();
@@ -144,6 +144,18 @@ namespace Host.Scenes
             }
             Resources.Register("MovableObjPool/" + go.name, go);
             return movable;
+        }
+
+        /// <summary>A lamp's switch: outside deco mode a tap (tag "Clickable") turns its light on or off; the state is kept in the save.</summary>
+        static void AddSimpleLight(ObjectMovable lamp)
+        {
+            var display = lamp.transform.Find("Display");
+            var go = Obj("LightSwitch", display);
+            go.tag = "Clickable";
+            go.layer = MainGameScene.InteractableLayer;
+            var light = Add<ObjMovInteract_SimpleLight>(go);
+            Set(light, "lightAssem", Obj("LampLight", go.transform, active: false));
+            Set(display.GetComponent<ObjMovableDisplayCtrl>(), "myInteractCtrl", light);
         }
 
         /// <summary>How food and small things look on a retailer's spot: a collider shape and a sprite per item.</summary>

@@ -180,6 +180,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OutsideDecoModeATapTurnsAPlacedLampOnAndItStaysOnAfterARestart()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Lamp);
+            game.Run("click BtnBag", "drag BtnSlot#1 Tile_5_1", Empty, "click BtnDecoDone");
+            Assert.Contains("light off", game.Show());
+            game.Run("tap LightSwitch");
+            Assert.Contains("light on", game.Show());
+
+            game.Run("pause");
+            var again = TestGame.InMainGame(dataPath: game.DataPath);
+            again.GoTo("Home");
+            Assert.Contains("lamp Mov_desk_lamp(Clone): light on", again.Show());
+        }
+
+        [Fact]
         public void DecoModeIsOfferedOnlyWhereTheSubsceneAllowsIt()
         {
             using var server = new TestServer();
