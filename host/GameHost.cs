@@ -82,7 +82,7 @@ namespace Host
                     return Visible<Button>().Any(b => b.gameObject.name == w[1].Split('#')[0]) ? DragOutOfPanel(w[1], w[2]) : Touches(w[1], w[2], 15, TouchPhase.Moved);
                 case "key": Input.PressKey(Enum.Parse<KeyCode>(w[1], true)); Frames(1); Wait(SettleSeconds); return "";
                 case "pause": EngineLoop.Broadcast("OnApplicationPause", true); Frames(1); return "";
-                case "resume": EngineLoop.Broadcast("OnApplicationPause", false); Frames(3); return "";
+                case "resume": EngineLoop.Broadcast("OnApplicationPause", false); return "";
                 case "quit": EngineLoop.Broadcast("OnApplicationQuit"); return "quit";
                 default: return "unknown command: " + w[0];
             }
