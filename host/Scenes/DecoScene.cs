@@ -102,17 +102,7 @@ namespace Host.Scenes
             Add<SortingGroup>(go);
             for (int x = 0; x < width; x++)
                 for (int y = 0; y < depth; y++)
-                {
-                    var tile = Obj($"Tile_{x}_{y}", go.transform);
-                    tile.tag = "DecoTile";
-                    tile.layer = FloorTileLayer;
-                    // the isometric grid: a step in x goes right and up, a step in y goes left and up (TileUtilities)
-                    tile.transform.position = origin + new Vector3((x - y) * 0.25f, (x + y) * 0.125f, 0);
-                    Add<BoxCollider2D>(tile).size = new Vector2(0.4f, 0.2f);
-                    var grid = Add<SpriteRenderer>(Obj("Grid", tile.transform, active: false));
-                    grid.sprite = Art("deco_grid");
-                    Set(Add<TileContainer>(tile), "myGridSprite", grid);
-                }
+                    Tile($"Tile_{x}_{y}", go.transform, x, y);
             return holder;
         }
 
@@ -122,6 +112,20 @@ namespace Host.Scenes
             var group = go.GetComponent<CanvasGroup>() ?? go.AddComponent<CanvasGroup>();
             group.alpha = shown ? 1f : 0f;
             group.interactable = group.blocksRaycasts = shown;
+        }
+
+        /// <summary>One tile of a grid at tile (x, y): tagged "DecoTile" on the floor-tile layer, with its grid sprite.</summary>
+        public static void Tile(string name, Transform holder, int x, int y)
+        {
+            var tile = Obj(name, holder);
+            tile.tag = "DecoTile";
+            tile.layer = FloorTileLayer;
+            // the isometric grid: a step in x goes right and up, a step in y goes left and up (TileUtilities)
+            tile.transform.localPosition = new Vector3((x - y) * 0.25f, (x + y) * 0.125f, 0);
+            Add<BoxCollider2D>(tile).size = new Vector2(0.4f, 0.2f);
+            var grid = Add<SpriteRenderer>(Obj("Grid", tile.transform, active: false));
+            grid.sprite = Art("deco_grid");
+            Set(Add<TileContainer>(tile), "myGridSprite", grid);
         }
 
         /// <summary>The Rotate / Retrieve / Info buttons shown over a selected piece.</summary>

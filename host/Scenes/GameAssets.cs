@@ -129,17 +129,7 @@ namespace Host.Scenes
                 int size = System.Math.Max(footprint.Max(c => c.x), footprint.Max(c => c.y));
                 for (int x = 0; x <= size; x++)
                 for (int y = 0; y <= size; y++)
-                {
-                    var c = new Vector2Int(x, y);
-                    var tile = Obj($"TopTile_{c.x}_{c.y}", top.transform);
-                    tile.tag = "DecoTile";
-                    tile.layer = DecoScene.FloorTileLayer;
-                    tile.transform.localPosition = new Vector3((c.x - c.y) * 0.25f, (c.x + c.y) * 0.125f, 0);
-                    Add<BoxCollider2D>(tile).size = new Vector2(0.4f, 0.2f);
-                    var grid = Add<SpriteRenderer>(Obj("Grid", tile.transform, active: false));
-                    grid.sprite = Art("deco_grid");
-                    Set(Add<TileContainer>(tile), "myGridSprite", grid);
-                }
+                    DecoScene.Tile($"TopTile_{x}_{y}", top.transform, x, y);
                 Set(movable, "myCarryingTileSet", holder);
             }
             Resources.Register("MovableObjPool/" + go.name, go);

@@ -39,7 +39,7 @@ namespace Game.Tests
         {
             using var server = new TestServer();
             var game = TestGame.InMainGame();
-            string[] names = { "Home", "Yard", "Shop", "Beach" };
+            string[] names = Host.Scenes.MainGameScene.SubsceneNames;
             int here = Subscene(game.Show());
 
             game.Run("click BtnMap");
@@ -61,7 +61,7 @@ namespace Game.Tests
         {
             using var server = new TestServer();
             var game = TestGame.InMainGame();
-            string[] names = { "Home", "Yard", "Shop", "Beach" };
+            string[] names = Host.Scenes.MainGameScene.SubsceneNames;
             int here = Subscene(game.Show());
             int next = here == 1 ? 0 : 1;
 

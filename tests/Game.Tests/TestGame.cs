@@ -39,7 +39,7 @@ namespace Game.Tests
             Host.Start();
         }
 
-        static readonly string[] Subscenes = { "Home", "Yard", "Shop", "Beach" };
+        static readonly string[] Subscenes = global::Host.Scenes.MainGameScene.SubsceneNames;
 
         /// <summary>Travels by the map to a sub-scene, unless the player is there already.</summary>
         public void GoTo(string subscene)
