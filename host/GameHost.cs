@@ -21,7 +21,8 @@ namespace Host
         /// <summary>Seconds of frames, paced to the wall clock, that run after each touch or click, as a player looks up.</summary>
         public float SettleSeconds = 1f;
 
-        public void Start()
+        /// <param name="tool">a developers' tool scene to load instead of the title ("npc-recorder"), or null</param>
+        public void Start(string tool = null)
         {
             // a fresh start of the app: no objects, no open sockets, not signed in
             EngineLoop.Reset();
@@ -35,7 +36,8 @@ namespace Host
             SceneManager.Register(1, MainGameScene.Build);
             SceneManager.Register(2, OpeningCGScene.Build);
             SceneManager.Register(3, LoadingPageScene.Build);
-            SceneManager.LoadNow(0);
+            SceneManager.Register(ToolScenes.NpcRecorderIndex, ToolScenes.NpcRecorder);
+            SceneManager.LoadNow(tool == "npc-recorder" ? ToolScenes.NpcRecorderIndex : 0);
             Wait(SettleSeconds);
         }
 
@@ -291,6 +293,13 @@ namespace Host
                     (m.CurPosTile == null ? "nothing" : m.IsOnFloor ? m.CurPosTile.MySetHolder.gameObject.name : m.CarriedByMovObj.gameObject.name) + $", facing {m.FacingDirec}, order {m.CurSortingOrder}, depth {(m.GetComponentInChildren<Collider2D>()?.transform.position.z ?? 0f).ToString("F2", CultureInfo.InvariantCulture)}");
             foreach (var light in Visible<CustomDecorationRelated.ObjMovInteract_SimpleLight>())
                 sb.AppendLine($"  lamp {light.transform.parent.parent.gameObject.name}: light {(light.IsLightOn ? "on" : "off")}");
+            foreach (var npc in Visible<DlgRelated.NPCDlgCtrlV4>())
+            {
+                var anim = npc.GetComponentsInChildren<Spine.Unity.SkeletonAnimation>().FirstOrDefault(a => a.gameObject.activeInHierarchy);
+                sb.AppendLine($"  npc {npc.gameObject.name} at ({npc.transform.position.x.ToString("F2", CultureInfo.InvariantCulture)}, {npc.transform.position.y.ToString("F2", CultureInfo.InvariantCulture)}), " +
+                    $"anim {anim?.AnimationName ?? "none"}, facing {(npc.transform.localScale.x < 0 ? "right" : "left")}, order {npc.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder}");
+            }
+            if (DlgRelated.DlgManagerV3.Instance != null && DlgRelated.DlgManagerV3.Instance.IsDuringDialog) sb.AppendLine("  talking");
             int grid = Visible<CustomDecorationRelated.TileContainer>().Count(t => t.IsGridDisplayOn && !t.IsOccupied);
             if (grid > 0) sb.AppendLine($"  deco grid shown on {grid} tiles");
             var cards = Visible<MiniGameRelated.FlipCardSingleCtrl>().ToList();
@@ -326,12 +335,18 @@ namespace Host
             foreach (Text t in Visible<Text>())
             {
                 if (string.IsNullOrEmpty(t.text) || (t.GetComponentInParent<Button>() is Button owner && owner.IsInteractable())) continue;
-                if (Hidden(t.transform)) continue;
+                if (Hidden(t.transform) || t.color.a <= 0f) continue;
                 sb.AppendLine($"  text {t.gameObject.name}: {t.text}");
             }
             foreach (Slider s in Visible<Slider>())
                 sb.AppendLine($"  {(s.interactable ? "slider" : "progress")} {s.gameObject.name}: {s.normalizedValue.ToString("F2", CultureInfo.InvariantCulture)}");
             if (MainManager.Instance != null) ShowMainGame(sb);
+            foreach (var recorder in Visible<DlgRelated.NPCDataRecorder>())
+            {
+                sb.AppendLine($"  npc data {recorder.npcDataToBeRecorded.name}: points {string.Join(" ", recorder.npcDataToBeRecorded.MyColliderPoints.Select(p => p.ToString()))}");
+                foreach (Transform spawned in recorder.transform)
+                    sb.AppendLine($"  spawned {spawned.gameObject.name} [{spawned.GetComponent<SpriteRenderer>().sprite?.name}]: points {string.Join(" ", spawned.GetComponent<PolygonCollider2D>().points.Select(p => p.ToString()))}");
+            }
             foreach (var group in Visible<Button>().Where(b => b.IsInteractable() && !Hidden(b.transform)).GroupBy(b => b.gameObject.name))
             {
                 int n = 0;

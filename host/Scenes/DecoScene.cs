@@ -1,7 +1,5 @@
 using CustomDecorationRelated;
-using DlgRelated;
 using InventoryRelated;
-using NPCScheduleRelated;
 using SceneRelated;
 using UIRelated;
 using UnityEngine;
@@ -12,8 +10,7 @@ using static Host.SceneKit;
 namespace Host.Scenes
 {
     /// <summary>
-    /// The main game's decoration side (tile grids, the laptop, the object mover, draw order, HomeDecoManager) and the
-    /// NPC managers the decoration and the save talk to (NpcGlobalManagerV2, NpcAnimAssigner, NPCListManager).
+    /// The main game's decoration side (tile grids, the laptop, the object mover, draw order, HomeDecoManager).
     /// </summary>
     public static class DecoScene
     {
@@ -54,40 +51,6 @@ namespace Host.Scenes
             Set(deco, "tuanLaptop", laptop);
             Set(deco, "tuanLaptopDefaultTile", homeFloor.transform.GetChild(9).GetComponent<TileContainer>());
             Set(deco, "staticSurfPapers", new ObjSurfPaper[0]);
-
-            // the NPC managers: the schedule and the NPCs come with the dialogue's issue
-            var npcList = Add<NPCListManager>(Obj("NPCListManager"));
-            npcList.myNpcCtrls = new[] { Npc("Tuanzi", (int)VirtualNpcDepot.Person.Tuanzi) };
-            Set(npcList, "sampleNpcFog", GameAssets.Fog);
-            Set(npcList, "transFogHolder", Obj("NpcFogHolder").transform);
-            var assigner = Add<NpcAnimAssigner>(Obj("NpcAnimAssigner"));
-            Set(assigner, "totalNpcAnimNodes", new NpcAnimAssigner.NpcAnimNode[0]);
-            Set(assigner, "totalStaticAnimSpots", new NpcStaticAnimSpot[0]);
-            var npcs = Add<NpcGlobalManagerV2>(Obj("NpcGlobalManagerV2"));
-            var schedule = ScriptableObject.CreateInstance<NpcGlobalSchedule>();
-            schedule.NpcSchedules = new SingleNpcGlobalSchedule[0];
-            Set(npcs, "npcGlobalSchedule", schedule);
-            Set(npcs, "timeToRefreshNpcAnimInMinute", new[] { 0, 6, 12, 18 });
-            Set(npcs, "animToRemoveItemTable", ScriptableObject.CreateInstance<NpcAnimToRemovItemTable>());
-        }
-
-        /// <summary>An NPC a tap reaches (tag "NPCApproachable"), with its Spine animation control; its animations come with the dialogue's issue.</summary>
-        static NPCDlgCtrlV4 Npc(string name, int id)
-        {
-            var go = Obj(name);
-            go.tag = "NPCApproachable";
-            go.layer = MainGameScene.InteractableLayer;
-            var npc = Add<NPCDlgCtrlV4>(go);
-            npc.NameInEditor = name;
-            npc.NpcId = id;
-            npc.transAnchorNonMain = Obj("BubbleAnchor", go.transform).transform;
-            npc.transAnchorMain = npc.transAnchorNonMain;
-            Add<SortingGroup>(go);
-            var anim = Add<SpineAnimRelated.SpineAnimCtrl_NPC_Single>(go);
-            Set(anim, "myCollider", Add<BoxCollider2D>(go));
-            Set(anim, "animPieces", new SpineAnimRelated.SpineNpcAnimPiece[0]);
-            Set(npc, "myAnimCtrl", anim);
-            return npc;
         }
 
         /// <summary>A floor's tile grid: tiles tagged "DecoTile" on the floor-tile layer, each with its grid sprite.</summary>

@@ -25,6 +25,7 @@ namespace Host.Scenes
         public static GoodsForSaleAtScene Goods;
         public static ScrObjCanCarryTable CanCarryTable;
         public static SpineAnimCtrl_Fog Fog;
+        public static DlgRelated.SingleBubbleBoxV3 Bubble;
 
         public static void Register()
         {
@@ -68,6 +69,29 @@ namespace Host.Scenes
             InventorySlot = BuildInventorySlot();
             CoinPack = BuildCoinPack();
             CoinAddAnim = BuildCoinAddAnim();
+            Bubble = BuildBubble();
+        }
+
+        /// <summary>A speech bubble (world space): its box with the typed text over a hidden full copy, and the speaker's name tag.</summary>
+        static DlgRelated.SingleBubbleBoxV3 BuildBubble()
+        {
+            var go = UI("SpeechBubble", PrefabRoot);
+            go.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+            var bubble = Add<DlgRelated.SingleBubbleBoxV3>(go);
+            var box = UI("BubbleBox", go.transform);
+            Set(bubble, "bubbleBox", box);
+            Set(bubble, "bubbleBoxRect", box.GetComponent<RectTransform>());
+            Set(bubble, "bubbleBoxImage", Add<Image>(box));
+            Set(bubble, "bubbleLayoutGroup", Add<HorizontalLayoutGroup>(box));
+            Set(bubble, "bubbleTextHidden", Label("BubbleTextHidden", box.transform, ""));
+            Set(bubble, "bubbleTextForDisplay", Label("BubbleText", box.transform, ""));
+            var name = UI("NameBox", go.transform);
+            Set(bubble, "nameBox", name);
+            Set(bubble, "nameBoxRect", name.GetComponent<RectTransform>());
+            Set(bubble, "nameBoxImage", Add<Image>(name));
+            Set(bubble, "nameLayoutGroup", Add<HorizontalLayoutGroup>(name));
+            Set(bubble, "nameText", Label("NameText", name.transform, ""));
+            return bubble;
         }
 
         public static ObjectMovable MovableOf(int itemId) => (ObjectMovable)Resources.LoadAll("MovableObjPool", typeof(ObjectMovable))

@@ -143,6 +143,7 @@ namespace Host.Scenes
 
             var bag = BuildMainUI(main, screen.transform, world.transform, mask, bgm, sfx);
             DecoScene.Build(System.Array.ConvertAll(subscenes, x => x.transform), screen.transform, bag);
+            DialogueScene.Build(System.Array.ConvertAll(subscenes, x => x.transform), world.transform, screen.transform);
         }
 
         static CoinProductionManager coinsForMap;
@@ -313,11 +314,13 @@ namespace Host.Scenes
             var go = UI(name, parent);
             var bar = Add<MainUIBtnAnimCtrl>(go);
             var animator = Add<Animator>(go);
+            // the clips fade the bar's group in or out
+            System.Action<GameObject> shown = g => g.GetComponent<CanvasGroup>().alpha = 1f, hidden = g => g.GetComponent<CanvasGroup>().alpha = 0f;
             animator.controller = new AnimatorController()
-                .On("FadeIn", 0.3f, ("OnAnimDone", MainUIBtnAnimCtrl.AnimState.Shown))
-                .On("FadeOut", 0.3f, ("OnAnimDone", MainUIBtnAnimCtrl.AnimState.Hidden))
-                .On("InstantlyShown", 0f)
-                .On("InstantlyHidden", 0f);
+                .On("FadeIn", 0.3f, shown, ("OnAnimDone", MainUIBtnAnimCtrl.AnimState.Shown))
+                .On("FadeOut", 0.3f, hidden, ("OnAnimDone", MainUIBtnAnimCtrl.AnimState.Hidden))
+                .On("InstantlyShown", 0f, shown)
+                .On("InstantlyHidden", 0f, hidden);
             Set(bar, "myAnimCtrl", animator);
             Set(bar, "myCanvasGroup", Add<CanvasGroup>(go));
             return bar;

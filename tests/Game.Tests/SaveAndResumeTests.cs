@@ -12,7 +12,7 @@ namespace Game.Tests
         public void APauseSavesCoinsBagDecorationAndTimesAndTheNextStartLoadsThem()
         {
             using var server = new TestServer();
-            var game = TestGame.InMainGame(coins: 200, edit: d => d.ownedItemElemList = new[] { new SaveItemElement { itemId = 1, itemCount = 1 }, new SaveItemElement { itemId = 4, itemCount = 2 } });
+            var game = TestGame.InMainGame(coins: 200, edit: d => d.ownedItemElemList = new[] { new SaveItemElement { itemId = 1, itemCount = 1 }, new SaveItemElement { itemId = 9, itemCount = 2 } });
             game.GoTo("Home");
             game.Run("tap CoinPack(Clone)", "click BtnDecoMode", "click BtnBag", "drag BtnSlot#1 Tile_5_1", "tap 540 1700", "click BtnDecoDone");
             string before = game.Show();
@@ -27,7 +27,7 @@ namespace Game.Tests
             Assert.Contains("coins: 300", after);
             Assert.Contains(chair, after);
             Assert.Equal(0, PlayerDataManager.Instance.GetTheCountsOfCertainItem(1));
-            Assert.Equal(2, PlayerDataManager.Instance.GetTheCountsOfCertainItem(4));
+            Assert.Equal(2, PlayerDataManager.Instance.GetTheCountsOfCertainItem(9));
             Assert.Equal(timeSection, SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(Host.Scenes.MainGameScene.EventTimeSection));
             Assert.DoesNotContain("CoinPack", after);
             Assert.Contains("text TextCoinWaitTime: 60m", after);

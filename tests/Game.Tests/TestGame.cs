@@ -99,6 +99,8 @@ namespace Game.Tests
             data.InitSaveData(400);
             data.eventStatusList[30] = 10;
             data.playerCoin = coins;
+            // the NPC cards a game-written save holds: Tuanzi's one per sub-scene, then one per other NPC, none placed yet
+            data.npcStateCardList = Enumerable.Range(0, 14).Select(i => i < 4 ? new DlgRelated.NpcStateCardV2(1, i) : new DlgRelated.NpcStateCardV2(i - 2, -1)).ToArray();
             edit?.Invoke(data);
             Directory.CreateDirectory(dataPath);
             File.WriteAllBytes(Path.Combine(dataPath, "savedGames.pd"),

@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using InventoryRelated;
+using Xunit;
+using static Host.Scenes.DialogueScene;
+
+namespace Game.Tests
+{
+    /// <summary>Talks with NPCs (bubbles, choices, the events they set) and where the NPCs stand.</summary>
+    public class DialogueTests
+    {
+        static int Event(int id) => SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(id);
+
+        [Fact]
+        public void TappingTuanziStartsATalkWhoseChoiceSetsAnEventThatTheSaveKeeps()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame();
+            game.GoTo("Yard");
+            Assert.Contains("npc Tuanzi at (-4.00, -1.50), anim stand", game.Show());
+            game.Run("tap Tuanzi", "wait 2");
+            string screen = game.Show();
+            Assert.Contains("text BubbleText: 你好呀！要不要一起喝杯茶？", screen);
+            Assert.Contains("text NameText: 团子", screen);
+            Assert.Contains("talking", screen);
+            Assert.Contains("button BtnChoice1: 好呀，谢谢！", screen);
+            Assert.Contains("button BtnChoice2: 不用啦。", screen);
+            Assert.DoesNotContain("BtnBag", screen);
+
+            game.Run("click BtnChoice1", "wait 1");
+            screen = game.Show();
+            Assert.Contains("text BubbleText: 给你，小心烫哦。", screen);
+            Assert.DoesNotContain("BtnChoice", screen);
+            Assert.Equal(1, Event(EventTeaWithTuanzi));
+            game.Run("tap");
+            screen = game.Show();
+            Assert.DoesNotContain("talking", screen);
+            Assert.DoesNotContain("BubbleText", screen);
+            Assert.Contains("button BtnBag", screen);
+
+            // the event is in the save; with it the higher-priority talk is the one offered
+            game.Run("quit");
+            var again = TestGame.InMainGame(dataPath: game.DataPath);
+            again.GoTo("Yard");
+            again.Run("tap Tuanzi", "wait 1");
+            Assert.Contains("text BubbleText: 茶好喝吗？今天天气真好。", again.Show());
+        }
+
+        [Fact]
+        public void APickedChoiceLeadsToItsOwnSequenceAndSetsNoOtherEvent()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame();
+            game.GoTo("Yard");
+            game.Run("tap Tuanzi", "wait 2", "click BtnChoice2", "wait 1");
+            Assert.Contains("text BubbleText: 那下次再来喝吧。", game.Show());
+            Assert.Equal(-1, Event(EventTeaWithTuanzi));
+            game.Run("tap", "tap Tuanzi", "wait 1");
+            Assert.Contains("text BubbleText: 你好呀！要不要一起喝杯茶？", game.Show());
+        }
+
+        [Fact]
+        public void NpcsStandWhereTheirScheduleSaysAndATalkWhoseConditionsFailIsNotOffered()
+        {
+            using var server = new TestServer();
+            // Jumbo: the shop until 11:59, the beach after
+            string where = DateTime.Now.Hour <= 11 ? "Shop" : "Beach", elsewhere = where == "Shop" ? "Beach" : "Shop";
+            var game = TestGame.InMainGame();
+            game.GoTo(elsewhere);
+            Assert.DoesNotContain("npc Jumbo", game.Show());
+            game.GoTo(where);
+            Assert.Contains("npc Jumbo", game.Show());
+            game.Run("tap Jumbo", "wait 1");
+            Assert.DoesNotContain("talking", game.Show());
+
+            var afterTea = TestGame.InMainGame(edit: d => d.eventStatusList[EventTeaWithTuanzi] = 1);
+            afterTea.GoTo(where);
+            afterTea.Run("tap Jumbo", "wait 1");
+            Assert.Contains("text BubbleText: 这里的风好舒服。", afterTea.Show());
+        }
+
+        [Fact]
+        public void TuanziEatsFoodFromTheBagOncePerPeriod()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame(edit: d => d.ownedItemElemList = new[] { new SaveItemElement { itemId = FoodItemId, itemCount = 2 } });
+            game.GoTo("Home");
+            Assert.Contains("npc Tuanzi at (-1.50, -1.00), anim eat", game.Show());
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(FoodItemId));
+            game.GoTo("Yard");
+            game.GoTo("Home");
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(FoodItemId));
+        }
+
+        [Fact]
+        public void NpcPlacesAreSavedAndTheNextStartRestoresThem()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame();
+            game.GoTo("Yard");
+            string Cards() => string.Join(" ", DlgRelated.NpcGlobalManagerV2.Instance.ExportNpcStateCards()
+                .Select(c => $"{c.NpcId}/{c.SubsceneId}/{c.GlobalAnimId}/{c.xGlobalId}/{c.isNegativeSign}"));
+            string before = Cards(), tuanzi = game.Show().Split('\n').First(l => l.Contains("npc Tuanzi"));
+            game.Run("quit");
+
+            var again = TestGame.InMainGame(dataPath: game.DataPath);
+            again.GoTo("Yard");
+            Assert.Equal(before, Cards());
+            Assert.Contains(tuanzi, again.Show());
+        }
+
+        [Fact]
+        public void InDecoModeTuanziStepsAsideToHisDecoSpot()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame();
+            game.GoTo("Yard");
+            Assert.Contains("npc Tuanzi at (-4.00, -1.50)", game.Show());
+            game.Run("click BtnDecoMode");
+            Assert.Contains("npc Tuanzi at (-6.00, 0.50)", game.Show());
+        }
+    
+
+        [Fact]
+        public void TheNpcRecorderStoresTheDrawnColliderAndSpawnsASampleWithIt()
+        {
+            var host = new Host.GameHost();
+            host.Start("npc-recorder");
+            host.Run("key Space");
+            host.Run("key Z");
+            string screen = host.Show();
+            Assert.Contains("npc data TuanziData: points (-0.40, 0.00) (0.40, 0.00) (0.30, 1.10) (-0.30, 1.10)", screen);
+            Assert.Contains("spawned NpcSample(Clone) [npc_tuanzi]: points (-0.40, 0.00) (0.40, 0.00) (0.30, 1.10) (-0.30, 1.10)", screen);
+        }
+    }
+}
