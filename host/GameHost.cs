@@ -21,7 +21,7 @@ namespace Host
         /// <summary>Seconds of frames, paced to the wall clock, that run after each touch or click, as a player looks up.</summary>
         public float SettleSeconds = 1f;
 
-        /// <param name="tool">a developers' tool scene to load instead of the title ("npc-recorder"), or null</param>
+        /// <param name="tool">a developers' tool scene to load instead of the title ("npc-recorder", "blog-editor"), or null</param>
         public void Start(string tool = null)
         {
             // a fresh start of the app: no objects, no open sockets, not signed in
@@ -37,7 +37,8 @@ namespace Host
             SceneManager.Register(2, OpeningCGScene.Build);
             SceneManager.Register(3, LoadingPageScene.Build);
             SceneManager.Register(ToolScenes.NpcRecorderIndex, ToolScenes.NpcRecorder);
-            SceneManager.LoadNow(tool == "npc-recorder" ? ToolScenes.NpcRecorderIndex : 0);
+            SceneManager.Register(ToolScenes.BlogEditorIndex, ToolScenes.BlogEditor);
+            SceneManager.LoadNow(tool == "npc-recorder" ? ToolScenes.NpcRecorderIndex : tool == "blog-editor" ? ToolScenes.BlogEditorIndex : 0);
             Wait(SettleSeconds);
         }
 
@@ -293,6 +294,12 @@ namespace Host
                     (m.CurPosTile == null ? "nothing" : m.IsOnFloor ? m.CurPosTile.MySetHolder.gameObject.name : m.CarriedByMovObj.gameObject.name) + $", facing {m.FacingDirec}, order {m.CurSortingOrder}, depth {(m.GetComponentInChildren<Collider2D>()?.transform.position.z ?? 0f).ToString("F2", CultureInfo.InvariantCulture)}");
             foreach (var light in Visible<CustomDecorationRelated.ObjMovInteract_SimpleLight>())
                 sb.AppendLine($"  lamp {light.transform.parent.parent.gameObject.name}: light {(light.IsLightOn ? "on" : "off")}");
+            foreach (var bike in Visible<CustomDecorationRelated.ObjMovInteract_eBycicleLight>())
+                sb.AppendLine($"  e-bike {bike.transform.parent.parent.gameObject.name}: light {(bike.IsLightOn ? "on, beam " + (bike.transform.Find("BikeBeam/BeamFront").gameObject.activeSelf ? "front" : "back") : "off")}");
+            foreach (var tv in Visible<CustomDecorationRelated.ObjMovInteract_TV>())
+                sb.AppendLine($"  tv {tv.transform.parent.parent.gameObject.name}: " + (tv.IsTVOn ? "channel " + tv.GetComponentInChildren<Spine.Unity.SkeletonAnimation>().AnimationName : "off"));
+            foreach (var clock in Visible<CustomDecorationRelated.ClockTimeDisplayCtrl>())
+                sb.AppendLine($"  wall clock: hour hand {clock.transform.Find("HourHand").eulerAngles.z.ToString("F1", CultureInfo.InvariantCulture)}°, minute hand {clock.transform.Find("MinuteHand").eulerAngles.z.ToString("F1", CultureInfo.InvariantCulture)}°");
             foreach (var npc in Visible<DlgRelated.NPCDlgCtrlV4>())
             {
                 var anim = npc.GetComponentsInChildren<Spine.Unity.SkeletonAnimation>().FirstOrDefault(a => a.gameObject.activeInHierarchy);
@@ -300,6 +307,12 @@ namespace Host
                     $"anim {anim?.AnimationName ?? "none"}, facing {(npc.transform.localScale.x < 0 ? "right" : "left")}, order {npc.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder}");
             }
             if (DlgRelated.DlgManagerV3.Instance != null && DlgRelated.DlgManagerV3.Instance.IsDuringDialog) sb.AppendLine("  talking");
+            var phase = typeof(TutorialRelated.TutorialElem_SingleClick).GetField("myWorkPhase", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            foreach (var tutorial in Visible<TutorialRelated.TutorialElem_SingleClick>().Where(t => phase.GetValue(t).ToString() == "LaunchedAndFollowing"))
+                sb.AppendLine("  tutorial spotlight on " + tutorial.gameObject.name);
+            foreach (var blog in UnityEngine.Object.FindObjectsOfType<BlogRelated.BlogMonoEntryV2>(true).Where(b => b.transform.parent?.gameObject.name == "BlogHolder"))
+                sb.AppendLine($"  handbook blog {blog.myId} ({blog.ActivatedDate.x}-{blog.ActivatedDate.y}-{blog.ActivatedDate.z}): {blog.GetComponentsInChildren<Text>(true).Last().text}");
+            if (GameObject.Find("ReminderMarker") is GameObject dot && dot.activeInHierarchy) sb.AppendLine("  handbook reminder dot");
             int grid = Visible<CustomDecorationRelated.TileContainer>().Count(t => t.IsGridDisplayOn && !t.IsOccupied);
             if (grid > 0) sb.AppendLine($"  deco grid shown on {grid} tiles");
             var cards = Visible<MiniGameRelated.FlipCardSingleCtrl>().ToList();
@@ -341,6 +354,13 @@ namespace Host
             foreach (Slider s in Visible<Slider>())
                 sb.AppendLine($"  {(s.interactable ? "slider" : "progress")} {s.gameObject.name}: {s.normalizedValue.ToString("F2", CultureInfo.InvariantCulture)}");
             if (MainManager.Instance != null) ShowMainGame(sb);
+            foreach (var editor in Visible<FastProtoCodes.BlogEditor>())
+            {
+                sb.AppendLine($"  blog data {editor.blogWriteDestination.name}: " + string.Join(", ", editor.blogWriteDestination.myElems.Select(e => $"type {e.myElemType} order {e.sortingOrder} at {e.localPos}")));
+                foreach (var rebuilt in editor.blogHolder.GetComponentsInChildren<FastProtoCodes.BlogMonoEntry>(true))
+                    sb.AppendLine($"  rebuilt blog {rebuilt.myId} (hidden: {!rebuilt.gameObject.activeInHierarchy}): " + string.Join(", ", rebuilt.transform.Cast<Transform>().Select(c =>
+                        $"{c.gameObject.name} at {c.localPosition}" + (c.GetComponentInChildren<Text>(true) is Text t ? " \"" + t.text + "\"" : "") + (c.GetComponent<Image>()?.sprite is Sprite sp ? " [" + sp.name + "]" : ""))));
+            }
             foreach (var recorder in Visible<DlgRelated.NPCDataRecorder>())
             {
                 sb.AppendLine($"  npc data {recorder.npcDataToBeRecorded.name}: points {string.Join(" ", recorder.npcDataToBeRecorded.MyColliderPoints.Select(p => p.ToString()))}");

@@ -6,7 +6,7 @@ namespace Host
     /// <summary>
     /// Starts the game. Settings: --data DIR (or GAME_DATA_PATH) the save folder; --server ADDRESS (or GAME_SERVER_ADDRESS)
     /// the game server, 127.0.0.1 by default; --profile NAME (or TAPTAP_PROFILE_NAME) the TapTap profile that signs in;
-    /// --quiet keeps the game's log lines off the console; --tool npc-recorder starts the NPC collider recorder instead of the game.
+    /// --quiet keeps the game's log lines off the console; --tool npc-recorder / blog-editor starts the NPC collider recorder or the blog editor instead of the game.
     /// </summary>
     public static class Program
     {

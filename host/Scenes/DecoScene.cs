@@ -51,6 +51,12 @@ namespace Host.Scenes
             Set(deco, "tuanLaptop", laptop);
             Set(deco, "tuanLaptopDefaultTile", homeFloor.transform.GetChild(9).GetComponent<TileContainer>());
             Set(deco, "staticSurfPapers", new ObjSurfPaper[0]);
+
+            // the wall clock at home: its hands show the time
+            var clock = Add<ClockTimeDisplayCtrl>(Obj("WallClock", subscenes[0]));
+            clock.transform.position = new Vector3(2.5f, 2f, 0);
+            Set(clock, "HourObj", Obj("HourHand", clock.transform));
+            Set(clock, "MinuteObj", Obj("MinuteHand", clock.transform));
         }
 
         /// <summary>A floor's tile grid: tiles tagged "DecoTile" on the floor-tile layer, each with its grid sprite.</summary>

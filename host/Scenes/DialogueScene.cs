@@ -18,9 +18,9 @@ namespace Host.Scenes
     /// </summary>
     public static class DialogueScene
     {
-        public const int Tuanzi = 1, Jumbo = 2;
+        public const int Tuanzi = 1, Jumbo = 2, Tiny = 3, PingPang = 4, Lulu = 6;
         /// <summary>The NPCs' animations: global anim id and Spine animation name.</summary>
-        public static readonly (int id, string name)[] TuanziAnims = { (0, "wake_up"), (1, "stand"), (3, "eat") }, JumboAnims = { (10, "stand") };
+        public static readonly (int id, string name)[] TuanziAnims = { (0, "wake_up"), (1, "stand"), (2, "sit"), (3, "eat"), (4, "eat_noodles") }, StandOnly = { (1, "stand") };
         public const int EventTeaWithTuanzi = 50, FoodItemId = 4;
 
         public static void Build(Transform[] subscenes, Transform world, Transform screen)
@@ -34,7 +34,8 @@ namespace Host.Scenes
 
             var npcs = Obj("NPCs").transform;
             var npcList = Add<NPCListManager>(Obj("NPCListManager"));
-            npcList.myNpcCtrls = new[] { Npc("Tuanzi", Tuanzi, npcs, TuanziAnims), Npc("Jumbo", Jumbo, npcs, JumboAnims) };
+            npcList.myNpcCtrls = new[] { Npc("Tuanzi", Tuanzi, npcs, TuanziAnims), Npc("Jumbo", Jumbo, npcs, StandOnly), Npc("Tiny", Tiny, npcs, StandOnly),
+                Npc("PingPang", PingPang, npcs, new[] { (3, "wave") }), Npc("Lulu", Lulu, npcs, StandOnly) };
             Set(npcList, "sampleNpcFog", GameAssets.Fog);
             Set(npcList, "transFogHolder", Obj("NpcFogHolder").transform);
 
@@ -45,6 +46,7 @@ namespace Host.Scenes
                 Spot("TuanziSpotShop", subscenes[2], -0.5f, -1.5f), Spot("TuanziSpotBeach", subscenes[3], -4f, -1.5f),
                 Spot("TuanziDecoSpotHome", subscenes[0], -3f, 0.5f, always: true), Spot("TuanziDecoSpotYard", subscenes[1], -6f, 0.5f, always: true),
                 Spot("JumboSpotShop", subscenes[2], 1f, -1.5f), Spot("JumboSpotBeach", subscenes[3], 4f, -1.5f),
+                Spot("LuluSpotYard", subscenes[1], -1f, -1.5f),
             };
             var food = (Item)Resources.Load("ItemPool/item_bamboo_rice", typeof(Item));
             var assigner = Add<NpcAnimAssigner>(Obj("NpcAnimAssigner"));
@@ -52,26 +54,34 @@ namespace Host.Scenes
             Set(assigner, "totalNpcAnimNodes", new[]
             {
                 new NpcAnimAssigner.NpcAnimNode { myNpcId = Tuanzi, myAnimPieces = new[] { Piece("TuanziStand", 1, null, 1, 2, 3), Piece("TuanziEat", 3, food, 0) } },
-                new NpcAnimAssigner.NpcAnimNode { myNpcId = Jumbo, myAnimPieces = new[] { Piece("JumboStand", 10, null, 6, 7) } },
+                new NpcAnimAssigner.NpcAnimNode { myNpcId = Jumbo, myAnimPieces = new[] { Piece("JumboStand", 1, null, 6, 7) } },
+                new NpcAnimAssigner.NpcAnimNode { myNpcId = Lulu, myAnimPieces = new[] { Piece("LuluStand", 1, null, 8) } },
             });
             Set(assigner, "tuanziAnimForDeco", Piece("TuanziDeco", 1, null, 4, 5));
+            var noodles = (Item)Resources.Load("ItemPool/item_seafood_noodles", typeof(Item));
+            StoryScene.NoodlePiece = Piece("TuanziEatGiftNoodle", 4, noodles, 0);
 
             var manager = Add<NpcGlobalManagerV2>(Obj("NpcGlobalManagerV2"));
             var schedule = ScriptableObject.CreateInstance<NpcGlobalSchedule>();
             // Jumbo walks by the shop in the morning and on the beach in the afternoon and evening
-            schedule.NpcSchedules = new[] { Schedule(Jumbo, (0, 11, 2), (12, 23, 3)) };
+            // Lulu, who asks the player to watch an ad, is in the yard all day
+            schedule.NpcSchedules = new[] { Schedule(Jumbo, (0, 11, 2), (12, 23, 3)), Schedule(Lulu, (0, 23, 1)) };
             Set(manager, "npcGlobalSchedule", schedule);
             Set(manager, "timeToRefreshNpcAnimInMinute", new[] { 0, 6, 12, 18 });
             var foodTable = ScriptableObject.CreateInstance<NpcAnimToRemovItemTable>();
-            Set(foodTable, "myNodes", new[] { new NpcAnimToRemovItemTable.AnimToItemNode { globalAnimId = 3, itemsToRemove = new[] { food } } });
+            Set(foodTable, "myNodes", new[]
+            {
+                new NpcAnimToRemovItemTable.AnimToItemNode { globalAnimId = 3, itemsToRemove = new[] { food } },
+                new NpcAnimToRemovItemTable.AnimToItemNode { globalAnimId = 4, itemsToRemove = new[] { noodles } },
+            });
             Set(manager, "animToRemoveItemTable", foodTable);
 
-            // the talks: Tuanzi's tea (a choice; the yes sets event 50, after which a higher-priority talk takes over) and Jumbo's chat
+            // the talks: Tuanzi's tea once the opening is done (a choice; the yes sets event 50, after which a higher-priority talk takes over) and Jumbo's chat
             var tea = Add<GameSingleEventV3>(Obj("EventTeaWithTuanzi"));
             tea.EventID = EventTeaWithTuanzi;
             Director("TuanziTalk", 1, new[] { tea },
                 new[] { Seq(new[] { 0 }, 1, 2), Seq(new[] { 1, 3 }), Seq(new[] { 2, 4 }), Seq(new[] { 5, 6 }) },
-                Phase(0, "first tea", 0), Phase(1, "after tea", 3, (EventTeaWithTuanzi, 1, false)));
+                Phase(0, "first tea", 0, (StoryScene.EventOpening, 10, false)), Phase(1, "after tea", 3, (StoryScene.EventOpening, 10, false), (EventTeaWithTuanzi, 1, false)));
             Director("JumboTalk", 2, new GameSingleEventV3[0],
                 new[] { Seq(new[] { 0, 1 }) },
                 Phase(0, "chat once Tuanzi has had tea with the player", 0, (EventTeaWithTuanzi, 1, false)));

@@ -47,6 +47,7 @@ namespace Host.Scenes
                 NewItem(9, "item_orange_soda", ItemTypeTag.Food),
                 NewItem(10, "item_small_conch", ItemTypeTag.Others),
                 (Item)Resources.Load("ItemPool/item_bamboo_rice", typeof(Item)),
+                NewItem(StoryScene.GiftItemId, "item_seafood_noodles", ItemTypeTag.Food, ItemTypeTag.NotForSale),
             };
             BuildGoodsData("GoodsSmallThings", goodsItems);
             Goods = BuildGoods();
@@ -64,12 +65,15 @@ namespace Host.Scenes
             BuildMovable(desk, CarryGridType.Down_General_OnlyOnGround, CarryGridType.Up_Desk_1, new Vector2Int(0, 0), new Vector2Int(1, 0));
             BuildMovable(ItemOf("item_wooden_chair"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
             AddSimpleLight(BuildMovable(ItemOf("item_desk_lamp"), CarryGridType.Down_General_CanBeOnDesk, null, new Vector2Int(0, 0)));
+            AddTv(BuildMovable(NewItem(TvItemId, "item_tv", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture), CarryGridType.Down_General_CanBeOnDesk, null, new Vector2Int(0, 0)));
+            AddBikeLight(BuildMovable(NewItem(EBikeItemId, "item_ebike", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0), new Vector2Int(1, 0)));
             BuildMovable(ItemOf("item_potted_plant"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
 
             InventorySlot = BuildInventorySlot();
             CoinPack = BuildCoinPack();
             CoinAddAnim = BuildCoinAddAnim();
             Bubble = BuildBubble();
+            BlogScene.Register();
         }
 
         /// <summary>A speech bubble (world space): its box with the typed text over a hidden full copy, and the speaker's name tag.</summary>
@@ -160,16 +164,48 @@ namespace Host.Scenes
             return movable;
         }
 
-        /// <summary>A lamp's switch: outside deco mode a tap (tag "Clickable") turns its light on or off; the state is kept in the save.</summary>
-        static void AddSimpleLight(ObjectMovable lamp)
+        public const int TvItemId = 14, EBikeItemId = 15;
+        public static readonly string[] TvChannels = { "tv_news", "tv_cartoon", "tv_weather" };
+
+        /// <summary>A piece's switch: outside deco mode a tap (tag "Clickable") works it; its state is kept in the save.</summary>
+        static T AddSwitch<T>(ObjectMovable piece, string name) where T : ObjMovInteract_Base
         {
-            var display = lamp.transform.Find("Display");
-            var go = Obj("LightSwitch", display);
+            var display = piece.transform.Find("Display");
+            var go = Obj(name, display);
             go.tag = "Clickable";
             go.layer = MainGameScene.InteractableLayer;
-            var light = Add<ObjMovInteract_SimpleLight>(go);
-            Set(light, "lightAssem", Obj("LampLight", go.transform, active: false));
-            Set(display.GetComponent<ObjMovableDisplayCtrl>(), "myInteractCtrl", light);
+            var ctrl = Add<T>(go);
+            Set(display.GetComponent<ObjMovableDisplayCtrl>(), "myInteractCtrl", ctrl);
+            return ctrl;
+        }
+
+        /// <summary>A lamp: a tap turns its light on or off.</summary>
+        static void AddSimpleLight(ObjectMovable lamp)
+        {
+            var light = AddSwitch<ObjMovInteract_SimpleLight>(lamp, "LightSwitch");
+            Set(light, "lightAssem", Obj("LampLight", light.transform, active: false));
+        }
+
+        /// <summary>A TV: each tap goes to the next channel (a Spine animation each), after the last it is off.</summary>
+        static void AddTv(ObjectMovable tv)
+        {
+            var power = AddSwitch<ObjMovInteract_TV>(tv, "TvSwitch");
+            Set(power, "lightAssem", Obj("ScreenLight", power.transform, active: false));
+            var screen = Obj("TvScreen", power.transform, active: false);
+            var skeleton = Add<Spine.Unity.SkeletonAnimation>(screen);
+            var channels = Add<SpineAnimCtrl_List>(screen);
+            Set(channels, "localAnimNodes", System.Array.ConvertAll(TvChannels, c => new SpineAnimCtrl_List.LocalSpineAnimNode { animName = c, skinName = "default" }));
+            Set(power, "tvAnimCtrl", channels);
+        }
+
+        /// <summary>An e-bike: a tap turns its light on or off; the beam points the way it faces.</summary>
+        static void AddBikeLight(ObjectMovable bike)
+        {
+            var light = AddSwitch<ObjMovInteract_eBycicleLight>(bike, "BikeLight");
+            var beam = Obj("BikeBeam", light.transform, active: false);
+            Set(light, "lightAssem", beam);
+            Set(light, "shapeLightFront", Obj("BeamFront", beam.transform));
+            Set(light, "shapeLightBack", Obj("BeamBack", beam.transform));
         }
 
         /// <summary>How food and small things look on a retailer's spot: a collider shape and a sprite per item.</summary>

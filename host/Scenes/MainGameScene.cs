@@ -129,7 +129,7 @@ namespace Host.Scenes
             Set(coins, "myWaitTimeReminderInScene", waitInScene);
             coinsForMap = coins;
 
-            BuildRetailer(subscenes[3].transform, screen.transform);
+            var retailer = BuildRetailer(subscenes[3].transform, screen.transform);
 
             var lamp = Add<FurnitureLight>(Obj("StreetLamp", subscenes[1].transform));
             Set(lamp, "myLight", Obj("StreetLampLight", lamp.transform));
@@ -144,12 +144,15 @@ namespace Host.Scenes
             var bag = BuildMainUI(main, screen.transform, world.transform, mask, bgm, sfx);
             DecoScene.Build(System.Array.ConvertAll(subscenes, x => x.transform), screen.transform, bag);
             DialogueScene.Build(System.Array.ConvertAll(subscenes, x => x.transform), world.transform, screen.transform);
+            StoryScene.Build(System.Array.ConvertAll(subscenes, x => x.transform), screen.transform, mainUI, retailer, adPage, welcomePage);
         }
 
         static CoinProductionManager coinsForMap;
+        static MainPanelCtrlBase adPage, welcomePage;
+        static MainUIManager mainUI;
 
         /// <summary>The beach retailer: three spots for food and small things, each kept in its own event, refreshed at 0:00 and 12:00.</summary>
-        static void BuildRetailer(Transform beach, Transform screen)
+        static RetailerCtrl BuildRetailer(Transform beach, Transform screen)
         {
             var retailer = Add<RetailerCtrl>(Obj("BeachRetailer", beach));
             Set(retailer, "sampleGoodsAtScene", GameAssets.Goods);
@@ -175,6 +178,7 @@ namespace Host.Scenes
             Set(purchase, "myAnimCtrl", purchaseAnimator);
             Set(purchase, "itemImage", Add<Image>(UI("PurchasedItem", purchase.transform)));
             Set(retailer, "purchaseAnimCtrl", purchase);
+            return retailer;
         }
 
         static void TimeObject(string name, Transform parent, params SunLightMode[] when) =>
@@ -213,7 +217,7 @@ namespace Host.Scenes
         {
             var uiGo = UI("MainUI", screen);
             Add<CanvasGroup>(uiGo);
-            var ui = Add<MainUIManager>(uiGo);
+            var ui = mainUI = Add<MainUIManager>(uiGo);
             Set(main, "MyUIManager", ui);
             Set(ui, "scrMaskCtrl", mask);
             ui.myItemDetailPanel = LoadingPageScene.ItemDetailPanel(uiGo.transform);
@@ -249,7 +253,14 @@ namespace Host.Scenes
             BuildMiniGame(GetPanel(miniGame), world.transform);
             var station = Clickable("MiniGameStation", GameObject.Find("SubSceneYard").transform, new Vector3(2f, -1f, 0), new Vector2(1.5f, 1.5f));
             Set(Add<MiniGameStationCtrl>(station), "panelMiniGame", miniGame);
-            Set(ui, "myMainPanelCtrls", new MainPanelCtrlBase[] { bag, map, book, settings, miniGame });
+            // pages that the story opens: the ad's loading page and the beach's welcome page
+            adPage = Panel<MainPanelCtrlBase>("BtnAdLoading", panels.transform, null, MainPanelType.AdLoadingPage, panels.transform, "PanelAdLoading");
+            adPage.gameObject.SetActive(false);
+            Label("Text", GetPanel(adPage).transform, "广告加载中…");
+            welcomePage = Panel<MainPanelCtrlBase>("BtnWelcome", panels.transform, null, MainPanelType.WelcomePage, panels.transform, "PanelWelcome");
+            welcomePage.gameObject.SetActive(false);
+            Label("Text", GetPanel(welcomePage).transform, "欢迎来到团子的小岛！");
+            Set(ui, "myMainPanelCtrls", new MainPanelCtrlBase[] { bag, map, book, settings, miniGame, adPage, welcomePage });
             Set(modes, "btnMap", map.gameObject);
             Set(modes, "btnHandbook", book.gameObject);
             Set(modes, "btnDecoMode", Btn("BtnDecoMode", bottom.transform, "装修", modes.OnClickDecorationMode).gameObject);
@@ -274,22 +285,28 @@ namespace Host.Scenes
             Set(mapWait, "coinReadyObj", coinReady);
             Set(coinsForMap, "myWaitTimeReminderOnMap", mapWait);
 
-            // the blog activation the bag and the story report to (its blogs come with the blog's own issue)
+            // the blog activation the bag and the story report to, with its entries
             var blogs = Add<BlogActivationManager>(Obj("BlogActivationManager"));
             var blogHolder = UI("BlogHolder", GetPanel(book).transform);
             Set(blogs, "blogHolder", blogHolder.transform);
             Set(blogs, "myScrollRect", Add<ScrollRect>(blogHolder));
             Set(blogs, "myReminderCtrl", reminder);
             Set(blogs, "myAttachedEvents", new GameSingleEventV3[0]);
-            Set(blogs, "dailyBlogOrder", new BlogScrObjEntryV2[0]);
+            BlogScene.Build(blogs);
             var newBlog = Add<NewBlogAnimManager>(Obj("NewBlogAnimManager", screen));
-            Set(newBlog, "mySectionParent", UI("NewBlogSection", newBlog.transform));
-            var newBlogAnim = Add<NewBlogAnimCtrl>(UI("NewBlogAnim", newBlog.transform));
+            var section = UI("NewBlogSection", newBlog.transform);
+            Set(newBlog, "mySectionParent", section);
+            var newBlogAnim = Add<NewBlogAnimCtrl>(UI("NewBlogAnim", section.transform));
             var newBlogAnimator = Add<Animator>(newBlogAnim.gameObject);
-            newBlogAnimator.controller = new AnimatorController().On("FadeIn", 0.5f, ("OnFadeInDone_UsedByAnim", null)).On("ToBook", 0.5f, ("OnToBookDone_UsedByAnim", null));
+            // the page fades in, then flies into the book and is gone from the screen
+            Add<CanvasGroup>(newBlogAnim.gameObject);
+            newBlogAnimator.controller = new AnimatorController()
+                .On("FadeIn", 0.5f, g => g.GetComponent<CanvasGroup>().alpha = 1f, ("OnFadeInDone_UsedByAnim", null))
+                .On("ToBook", 0.5f, g => g.GetComponent<CanvasGroup>().alpha = 0f, ("OnToBookDone_UsedByAnim", null));
             Set(newBlogAnim, "myAnimCtrl", newBlogAnimator);
             Set(newBlog, "myBlogAnimCtrl", newBlogAnim);
-            Set(newBlog, "blogHolder", blogHolder.transform);
+            // the pop-up shows its own copy of the new entry's page
+            Set(newBlog, "blogHolder", UI("NewBlogHolder", newBlogAnim.transform).transform);
             Set(blogs, "myNewBlogAnimManager", newBlog);
 
             var resume = Add<TitlePanelCtrl_FadeText>(Obj("ResumePageCtrl", screen));

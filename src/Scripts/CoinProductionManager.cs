@@ -179,6 +179,8 @@ namespace CoinRelated
                         , remaining_time_to_end.Minutes + 1);
         }
 
+        void EnableWaitTimeReminderInScene() => UpdateWaitTimeReminder();
+
         void GenerateOneCoinPack()
         {
             // spawn a piece of coin in the scene further.

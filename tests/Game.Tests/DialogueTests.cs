@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using InventoryRelated;
 using Xunit;
+using static Game.Tests.TestGame;
 using static Host.Scenes.DialogueScene;
 
 namespace Game.Tests
@@ -9,8 +10,6 @@ namespace Game.Tests
     /// <summary>Talks with NPCs (bubbles, choices, the events they set) and where the NPCs stand.</summary>
     public class DialogueTests
     {
-        static int Event(int id) => SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(id);
-
         [Fact]
         public void TappingTuanziStartsATalkWhoseChoiceSetsAnEventThatTheSaveKeeps()
         {
@@ -41,6 +40,7 @@ namespace Game.Tests
             // the event is in the save; with it the higher-priority talk is the one offered
             game.Run("quit");
             var again = TestGame.InMainGame(dataPath: game.DataPath);
+            again.Run("tap"); // the tea's blog entry pops up at the start: a tap sends it into the handbook
             again.GoTo("Yard");
             again.Run("tap Tuanzi", "wait 1");
             Assert.Contains("text BubbleText: 茶好喝吗？今天天气真好。", again.Show());
@@ -65,7 +65,8 @@ namespace Game.Tests
             using var server = new TestServer();
             // Jumbo: the shop until 11:59, the beach after
             string where = DateTime.Now.Hour <= 11 ? "Shop" : "Beach", elsewhere = where == "Shop" ? "Beach" : "Shop";
-            var game = TestGame.InMainGame();
+            // (the beach opening, which places Jumbo by itself, is done)
+            var game = TestGame.InMainGame(edit: d => d.eventStatusList[Host.Scenes.StoryScene.EventBeachOpening] = 10);
             game.GoTo(elsewhere);
             Assert.DoesNotContain("npc Jumbo", game.Show());
             game.GoTo(where);
@@ -73,7 +74,7 @@ namespace Game.Tests
             game.Run("tap Jumbo", "wait 1");
             Assert.DoesNotContain("talking", game.Show());
 
-            var afterTea = TestGame.InMainGame(edit: d => d.eventStatusList[EventTeaWithTuanzi] = 1);
+            var afterTea = TestGame.InMainGame(edit: d => { d.eventStatusList[EventTeaWithTuanzi] = 1; d.eventStatusList[Host.Scenes.StoryScene.EventBeachOpening] = 10; });
             afterTea.GoTo(where);
             afterTea.Run("tap Jumbo", "wait 1");
             Assert.Contains("text BubbleText: 这里的风好舒服。", afterTea.Show());

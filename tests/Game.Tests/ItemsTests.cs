@@ -73,17 +73,15 @@ namespace Game.Tests
 
 namespace Game.Tests
 {
-    /// <summary>The beach retailer. Its goods are put out by the beach story (GEventBeachTalk.LoadRetailerItems), which these tests stand in for.</summary>
+    /// <summary>The beach retailer, for a player whose beach opening is done (the beach story then runs it by its schedule).</summary>
     public class RetailerTests
     {
         static readonly int[] SmallThings = { 4, 7, 8, 9, 10 };
 
         static TestGame AtTheBeach(int coins, System.Action<SaveLoadRelated.GameSaveData> edit = null)
         {
-            var game = TestGame.InMainGame(coins: coins, edit: edit);
+            var game = TestGame.InMainGame(coins: coins, edit: d => { d.eventStatusList[Host.Scenes.StoryScene.EventBeachOpening] = 10; edit?.Invoke(d); });
             game.GoTo("Beach");
-            UnityEngine.Object.FindObjectOfType<RetailerCtrl>().SetToNormallyRefreshItemsBasedOnSchedule();
-            game.Run("frames 2");
             return game;
         }
 

@@ -9,13 +9,20 @@ namespace Game.Tests
     public class SaveAndResumeTests
     {
         [Fact]
-        public void APauseSavesCoinsBagDecorationAndTimesAndTheNextStartLoadsThem()
+        public void APauseSavesCoinsBagDecorationTalksBlogsAndTimesAndTheNextStartLoadsThem()
         {
             using var server = new TestServer();
             var game = TestGame.InMainGame(coins: 200, edit: d => d.ownedItemElemList = new[] { new SaveItemElement { itemId = 1, itemCount = 1 }, new SaveItemElement { itemId = 9, itemCount = 2 } });
             game.GoTo("Home");
             game.Run("tap CoinPack(Clone)", "click BtnDecoMode", "click BtnBag", "drag BtnSlot#1 Tile_5_1", "tap 540 1700", "click BtnDecoDone");
+            // a finished talk, and the blog entry it brings (shown at the next switch, then sent into the handbook)
+            game.GoTo("Yard");
+            game.Run("tap Tuanzi", "wait 2", "click BtnChoice1", "tap");
+            game.GoTo("Home");
+            game.Run("tap");
             string before = game.Show();
+            string blog = System.Text.RegularExpressions.Regex.Match(before, @"handbook blog .*").Value;
+            Assert.NotEmpty(blog);
             string chair = System.Text.RegularExpressions.Regex.Match(before, @"piece Mov_wooden_chair\(Clone\) .* facing \S+ \S+").Value;
             Assert.NotEmpty(chair);
             int timeSection = SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(Host.Scenes.MainGameScene.EventTimeSection);
@@ -31,6 +38,20 @@ namespace Game.Tests
             Assert.Equal(timeSection, SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(Host.Scenes.MainGameScene.EventTimeSection));
             Assert.DoesNotContain("CoinPack", after);
             Assert.Contains("text TextCoinWaitTime: 60m", after);
+            Assert.Contains(blog, after);
+            Assert.Equal(1, SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(Host.Scenes.DialogueScene.EventTeaWithTuanzi));
+        }
+
+        [Fact]
+        public void ADamagedSaveFileStartsANewGameWithoutACrash()
+        {
+            using var server = new TestServer();
+            string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(dataPath);
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(dataPath, "savedGames.pd"), System.Text.Encoding.UTF8.GetBytes("not a save file"));
+            var game = new TestGame(dataPath);
+            game.Run("click BtnTapLogin", "tap");
+            Assert.Equal((int)SceneLevel.OpeningCG, SceneManager.GetActiveScene().buildIndex);
         }
 
         [Fact]

@@ -49,6 +49,9 @@ namespace Game.Tests
             Assert.Equal(target, MainManager.Instance.CurActiveSubsceneId);
         }
 
+        /// <summary>A story event's state, as the game keeps it.</summary>
+        public static int Event(int id) => SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(id);
+
         public string Run(params string[] commands) => string.Join("\n", commands.Select(Host.Run));
         public string Show() => Host.Show();
     }
@@ -92,13 +95,17 @@ namespace Game.Tests
 {
     public static class Saves
     {
-        /// <summary>A save file with the opening tutorial done (event 30 at 10), in the game's own format.</summary>
+        /// <summary>A save file with the opening tutorial done (events 31 and 30 at 10), in the game's own format.</summary>
         public static void WriteOpeningDone(string dataPath, int coins = 500, Action<SaveLoadRelated.GameSaveData> edit = null)
         {
             var data = new SaveLoadRelated.GameSaveData();
             data.InitSaveData(400);
             data.eventStatusList[30] = 10;
+            data.eventStatusList[31] = 10; // the yard intro before it
             data.playerCoin = coins;
+            // first played earlier today (game day 0): no new game day (nor its daily blog) at the next start
+            data.eventStatusList[10] = 0;
+            data.lastActionTimes[TimeActionIdx.LastXdayUpdateTime] = DateTime.Now;
             // the NPC cards a game-written save holds: Tuanzi's one per sub-scene, then one per other NPC, none placed yet
             data.npcStateCardList = Enumerable.Range(0, 14).Select(i => i < 4 ? new DlgRelated.NpcStateCardV2(1, i) : new DlgRelated.NpcStateCardV2(i - 2, -1)).ToArray();
             edit?.Invoke(data);

@@ -1,0 +1,163 @@
+using System.Linq;
+using AdRelated;
+using DlgRelated;
+using GameEventRelated;
+using InventoryRelated;
+using OpeningRelated;
+using TutorialRelated;
+using UIRelated;
+using UnityEngine;
+using static Host.SceneKit;
+using static Host.Scenes.DialogueScene;
+
+namespace Host.Scenes
+{
+    /// <summary>
+    /// The main game's story steps: the tutorial spotlight, the beach opening (GEventBeachTalk) and the rewarded ad that
+    /// Lulu offers in the yard (GEventAdTalk, RewardedAdsManager). Their talks are in DialogData_CN.xml.
+    /// </summary>
+    public static class StoryScene
+    {
+        /// <summary>Events: the opening (the home tutorial; 10 = done), the yard intro, the ad, the beach opening.</summary>
+        public const int EventOpening = 30, EventYardIntro = 31, EventAdTalk = 60, EventBeachOpening = 70, GiftItemId = 13;
+
+        public static void Build(Transform[] subscenes, Transform screen, MainUIManager ui, RetailerCtrl retailer, MainPanelCtrlBase adPage, MainPanelCtrlBase welcomePage)
+        {
+            BuildTutorialSpotlight(screen);
+            BuildYardIntro(subscenes[1]);
+            BuildHomeTutorial(subscenes[0], screen);
+
+            // the rewarded ad: Lulu's talk, the ad's loading page, Unity Ads; the reward, and Lulu away until the next half day
+            var ads = Add<RewardedAdsManager>(Obj("RewardedAdsManager"));
+            Set(ads, "myAdInitializer", Add<AdInitializer>(Obj("AdInitializer")));
+            Set(ads, "panelAdLoadPage", adPage);
+            var adEvent = Add<GameSingleEventV3>(Obj("AdTalk", subscenes[1]));
+            adEvent.EventID = EventAdTalk;
+            var adTalk = Add<GEventAdTalk>(adEvent.gameObject);
+            adTalk.myAttachedEvent = adEvent;
+            adTalk.myDirector = Director("LuluAdTalk", 3, new[] { adEvent },
+                new[] { Seq(new[] { 0 }, 1, 2), Seq(new[] { 1, 3 }), Seq(new[] { 2, 4 }), Seq(new[] { 5 }), Seq(new[] { 6 }), Seq(new[] { 7 }), Seq(new[] { 8 }) },
+                Phase(0, "ask to watch an ad", 0, (EventAdTalk, -1, false)), Phase(1, "ad watched", 3, (EventAdTalk, 3, false)),
+                Phase(1, "ad failed to load", 4, (EventAdTalk, 2, false)), Phase(1, "ad not played", 5, (EventAdTalk, 4, false)),
+                Phase(1, "something went wrong", 6, (EventAdTalk, 99, false)));
+            Set(adTalk, "AdNpcIds", new[] { Lulu });
+            Set(adTalk, "timeToRefreshAd", new[] { 0, 12 });
+            Set(adTalk, "myAdType", GEventAdTalk.AdType.ParkAd);
+
+            // the beach opening: Jumbo welcomes the player, the retailer's gift is picked up, then the retailer opens for good
+            var beach = subscenes[3];
+            var beachEvent = Add<GameSingleEventV3>(Obj("BeachOpening", beach));
+            beachEvent.EventID = EventBeachOpening;
+            var opening = Add<GEventBeachTalk>(beachEvent.gameObject);
+            opening.myAttachedEvent = beachEvent;
+            opening.myDirector = Director("BeachTalk", 4, new[] { beachEvent },
+                new[] { Seq(new[] { 0 }), Seq(new[] { 1, 2 }) },
+                Phase(0, "welcome to the beach", 0, (EventBeachOpening, -1, false)), Phase(0, "gift picked up", 1, (EventBeachOpening, 1, false)));
+            opening.myDirector.transform.SetParent(beach, false);
+            Set(opening, "retailerCtrl", retailer);
+            Set(opening, "giftItem", (Item)Resources.Load("ItemPool/item_seafood_noodles", typeof(Item)));
+            Set(opening, "itemDetailPanel", ui.myItemDetailPanel);
+            var giftSpot = Obj("TutorialGiftSpot", beach);
+            giftSpot.transform.position = new Vector3(-2f, -1f, 0);
+            var giftBox = Add<BoxCollider2D>(giftSpot);
+            giftBox.size = new Vector2(1f, 1f);
+            Set(opening, "tutorialOpenItemDetail", Set(Add<TutorialElem_SingleClick>(giftSpot), "worldSpaceCollider", giftBox));
+            var buy = ui.myItemDetailPanel.GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.gameObject.name == "BtnBuy").transform;
+            Set(opening, "tutorialBuyItem", Set(Add<TutorialElem_SingleClick>(buy.gameObject), "screenSpaceRect", buy.GetComponent<RectTransform>()));
+            Set(opening, "transTuanziPos", Place("BeachTuanziPos", beach, -4f, -1.5f));
+            Set(opening, "transJumboPos", Place("BeachJumboPos", beach, 4f, -1.5f));
+            Set(opening, "transTinyPos", Place("BeachTinyPos", beach, 5f, -1.5f));
+            Set(opening, "panelWelcomePage", welcomePage);
+            Set(opening, "animEatingGiftNoodle", NoodlePiece);
+        }
+
+        /// <summary>The yard intro of a new game: Tuanzi wakes to the day, PingPang brings gifts and is gone, and the gate's tutorial leads home.</summary>
+        static void BuildYardIntro(Transform yard)
+        {
+            var introEvent = Add<GameSingleEventV3>(Obj("YardIntro", yard));
+            introEvent.EventID = EventYardIntro;
+            var intro = Add<GEventYardTalk>(introEvent.gameObject);
+            intro.myAttachedEvent = introEvent;
+            intro.myDirector = Director("YardTalk", 6, new[] { introEvent },
+                new[] { Seq(new[] { 0 }), Seq(new[] { 1, 2 }), Seq(new[] { 3, 4 }) },
+                Phase(0, "a new day", 0, (EventYardIntro, -1, false)), Phase(0, "PingPang", 1, (EventYardIntro, 1, false)), Phase(0, "let's go home", 2, (EventYardIntro, 3, false)));
+            var gate = Named<SceneRelated.SceneSwitchGateBtn>("GateToHome");
+            Set(intro, "gateBtn", gate);
+            Set(intro, "tutorialGoHome", Set(Add<TutorialElem_SingleClick>(gate.gameObject), "worldSpaceCollider", gate.GetComponent<BoxCollider2D>()));
+            Set(intro, "itemBambooGifts", new[] { (Item)Resources.Load("ItemPool/item_wooden_chair", typeof(Item)), (Item)Resources.Load("ItemPool/item_bamboo_rice", typeof(Item)) });
+            Set(intro, "transTuanziPos", Place("YardTuanziPos", yard, -4f, -1.5f));
+            Set(intro, "transPingpongPos", Place("YardPingPangPos", yard, 1f, -1.5f));
+            Set(intro, "myCameraMover", Add<CameraRelated.CameraMover>(Place("YardCameraTarget", yard, 0f, 0f).gameObject));
+            var fog = Place("YardFog", yard, 1f, -1f);
+            Add<SpriteRenderer>(fog.gameObject).sprite = Art("fog");
+            Set(intro, "transFog", fog);
+        }
+
+        /// <summary>The home tutorial: the coin, deco mode, the bag and the first piece, the map, and the first day's blog entry.</summary>
+        static void BuildHomeTutorial(Transform home, Transform screen)
+        {
+            var openingEvent = Add<GameSingleEventV3>(Obj("HomeTutorial", home));
+            openingEvent.EventID = EventOpening;
+            var tutorial = Add<GEventHomeTalk>(openingEvent.gameObject);
+            tutorial.myAttachedEvent = openingEvent;
+            tutorial.myDirector = Director("HomeTalk", 5, new[] { openingEvent },
+                new[] { Seq(new[] { 0, 1 }), Seq(new[] { 2, 3 }), Seq(new[] { 4, 5 }), Seq(new[] { 6 }) },
+                Phase(0, "wake up", 0, (EventOpening, -1, false)), Phase(0, "coin collected", 1, (EventOpening, 1, false)),
+                Phase(0, "the first piece is out", 2, (EventOpening, 6, false)), Phase(0, "off to the yard", 3, (EventOpening, 8, false)));
+            var coins = Named<CoinRelated.CoinProductionManager>("CoinProductionManager");
+            Set(tutorial, "coinManager", coins);
+            var coinSpot = Place("TutorialCoinSpot", home, 0f, 0f);
+            Add<BoxCollider2D>(coinSpot.gameObject).size = new Vector2(1f, 1f);
+            Set(tutorial, "transCoinPos", coinSpot);
+            Set(tutorial, "transTuanziPos", Place("HomeTuanziPos", home, -2f, -1.5f));
+            Set(tutorial, "tutorialCollectCoin", Set(Add<TutorialElem_SingleClick>(coinSpot.gameObject), "worldSpaceCollider", coinSpot.GetComponent<BoxCollider2D>()));
+            Set(tutorial, "tutorialOpenMap", ScreenTutorial("BtnMap"));
+            Set(tutorial, "panelMap", Named<MainPanelCtrlBase>("BtnMap"));
+            Set(tutorial, "tutorialSelectMapNode", ScreenTutorial("MapNodeYard"));
+            Set(tutorial, "mapNodeBtn", Named<MapNodeBtn>("MapNodeYard"));
+            Set(tutorial, "tutorialStartDecoMode", ScreenTutorial("BtnDecoMode"));
+            Set(tutorial, "tutorialOpenBackpack", ScreenTutorial("BtnBag"));
+            Set(tutorial, "panelInventory", Named<MainPanelCtrl_Inventory>("BtnBag"));
+            Set(tutorial, "tutorialTakeoutFurniture", Add<TutorialElem_SingleClick>(UI("TutorialFirstSlot", screen)));
+            Set(tutorial, "myCameraMover", Add<CameraRelated.CameraMover>(Place("HomeCameraTarget", home, -1f, 0f).gameObject));
+            Set(tutorial, "gateBtn", Named<SceneRelated.SceneSwitchGateBtn>("GateToYard"));
+            string[] nearTuanzi = { "Tile_3_4", "Tile_4_3", "Tile_4_4", "Tile_5_4", "Tile_4_5" };
+            Set(tutorial, "tilesNearTuanziAtTutorial", home.GetComponentsInChildren<CustomDecorationRelated.TileContainer>(true).Where(t => nearTuanzi.Contains(t.gameObject.name)).ToArray());
+            Set(tutorial, "btnBag", Named<UnityEngine.UI.Button>("BtnBag"));
+            Set(tutorial, "btnDeco", Named<UnityEngine.UI.Button>("BtnDecoMode"));
+            Set(tutorial, "btnMap", Named<UnityEngine.UI.Button>("BtnMap"));
+            Set(tutorial, "btnBook", Named<UnityEngine.UI.Button>("BtnHandbook"));
+        }
+
+        /// <summary>A tutorial step whose spotlight is on a UI element.</summary>
+        static TutorialElem_SingleClick ScreenTutorial(string name)
+        {
+            var target = Named<RectTransform>(name);
+            return Set(Add<TutorialElem_SingleClick>(target.gameObject), "screenSpaceRect", target);
+        }
+
+        static T Named<T>(string name) where T : Component => Object.FindObjectsOfType<T>(true).First(c => c.gameObject.name == name);
+
+        /// <summary>Tuanzi eating the beach's gift noodles at home (spot 0), while the player has them.</summary>
+        public static NpcAnimPiece NoodlePiece;
+
+        static Transform Place(string name, Transform parent, float x, float y)
+        {
+            var t = Obj(name, parent).transform;
+            t.position = new Vector3(x, y, 0);
+            return t;
+        }
+
+        /// <summary>The tutorial spotlight: four dark boards around the area of interest, and the guiding hand.</summary>
+        static void BuildTutorialSpotlight(Transform screen)
+        {
+            var display = Add<TutorialDisplayCtrl>(UI("TutorialSpotlight", screen));
+            foreach (string board in new[] { "rectLeftBoard", "rectTopBoard", "rectRightBoard", "rectBottomBoard", "rectAreaOfInterest" })
+                Set(display, board, UI(board.Substring(4), display.transform).GetComponent<RectTransform>());
+            var hand = UI("Hand", display.transform);
+            Add<Animator>(hand).controller = new AnimatorController().On("DecoGuide", 1f);
+            Set(display, "handAnimCtrl", hand.GetComponent<Animator>());
+            Set(Add<TutorialManager>(Obj("TutorialManager")), "myDisplayCtrl", display);
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using System;
+using Xunit;
+using static Game.Tests.TestGame;
+using static Host.Scenes.StoryScene;
+
+namespace Game.Tests
+{
+    /// <summary>The story steps: the beach opening and Lulu's rewarded ad.</summary>
+    public class StoryTests
+    {
+        [Fact]
+        public void ANewGamePlaysTheYardIntroAndTheHomeTutorialThroughToTheOpeningsEnd()
+        {
+            using var server = new TestServer();
+            var game = new TestGame();
+            game.Run("click BtnTapLogin", "tap", "wait 1", "click BtnNextSlide", "wait 1", "click BtnNextSlide", "wait 1", "click BtnConfirm", "wait 2");
+            // the yard intro: Tuanzi wakes to the day, PingPang brings gifts and goes, the gate's tutorial leads home
+            game.Run("wait 1.5");
+            Assert.Contains("text BubbleText: 今天天气真好……咦，那边好像有人？", game.Show());
+            game.Run("tap", "wait 2");
+            Assert.Contains("text BubbleText: 你们好呀，我是乒乓！", game.Show());
+            game.Run("tap", "tap", "wait 3");
+            string screen = game.Show();
+            Assert.Contains("text BubbleText: 乒乓一下子就不见了……", screen);
+            Assert.DoesNotContain("npc PingPang", screen);
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(1));
+            game.Run("tap", "tap", "wait 2");
+            Assert.Contains("tutorial spotlight on GateToHome", game.Show());
+            game.Run("tap GateToHome", "wait 2");
+            Assert.Equal(10, Event(EventYardIntro));
+
+            // the home tutorial, each step shown by the spotlight and ended by the player's action
+            Assert.Contains("text BubbleText: 啊……睡得真香。你就是新来的朋友吧？", game.Show());
+            game.Run("tap", "tap", "wait 1");
+            Assert.Contains("tutorial spotlight on TutorialCoinSpot", game.Show());
+            game.Run("tap CoinPack(Clone)", "wait 2");
+            Assert.Contains("coins: 100", game.Show());
+            game.Run("tap", "tap", "wait 1");
+            Assert.Contains("tutorial spotlight on BtnDecoMode", game.Show());
+            game.Run("click BtnDecoMode");
+            Assert.Contains("tutorial spotlight on BtnBag", game.Show());
+            game.Run("click BtnBag");
+            Assert.Contains("tutorial spotlight on TutorialFirstSlot", game.Show());
+            game.Run("drag BtnSlot#1 Tile_6_2", "tap 540 1700", "click BtnDecoDone", "wait 2");
+            Assert.Contains("text BubbleText: 真好看！", game.Show());
+            game.Run("tap", "tap", "wait 1");
+            Assert.Contains("tutorial spotlight on BtnMap", game.Show());
+            game.Run("click BtnMap");
+            Assert.Contains("tutorial spotlight on MapNodeYard", game.Show());
+            game.Run("click MapNodeYard", "wait 2", "tap Tuanzi", "wait 1", "tap", "wait 1");
+            // the first day's blog entry pops up; into the handbook with it, and the opening is done
+            Assert.Contains("text BlogText: 搬到团子的小岛的第一天。", game.Show());
+            Assert.Equal(9, Event(EventOpening));
+            game.Run("tap", "wait 2");
+            screen = game.Show();
+            Assert.Equal(10, Event(EventOpening));
+            Assert.Contains("handbook blog 1", screen);
+            Assert.Contains("button BtnHandbook", screen);
+        }
+
+        [Fact]
+        public void WatchingLulusAdGivesThreeHundredCoinsOnceAndTheServerGetsTheReport()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame(coins: 100);
+            game.GoTo("Yard");
+            game.Run("tap Lulu", "wait 2", "click BtnChoice1", "wait 1");
+            Assert.Contains("text BubbleText: 太好了，马上开始！", game.Show());
+            // the talk ends; the ad loads behind its loading page, plays, and Lulu thanks the player
+            game.Run("tap", "wait 1");
+            Assert.Contains("text BubbleText: 谢谢你看完！这是你的300金币。", game.Show());
+            Assert.True(server.WaitFor("received Net_ReportAdPlayed"));
+            game.Run("tap", "wait 2");
+            string screen = game.Show();
+            Assert.Contains("coins: 400", screen);
+            Assert.DoesNotContain("npc Lulu", screen);
+            Assert.Equal(6, Event(EventAdTalk));
+            // until the next half day she stays away
+            game.GoTo("Home");
+            game.GoTo("Yard");
+            Assert.DoesNotContain("npc Lulu", game.Show());
+            Assert.Contains("coins: 400", game.Show());
+        }
+
+        [Fact]
+        public void LuluIsBackOnceHerCooldownHasPassed()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame(edit: d =>
+            {
+                d.eventStatusList[EventAdTalk] = 6;
+                d.lastActionTimes[TimeActionIdx.LastParkAdPlayedTime] = DateTime.Now.AddDays(-1);
+            });
+            game.GoTo("Yard");
+            Assert.Contains("npc Lulu", game.Show());
+            Assert.Equal(-1, Event(EventAdTalk));
+            game.Run("tap Lulu", "wait 2");
+            Assert.Contains("text BubbleText: 你好！可以帮我看一段广告吗？看完送你300金币。", game.Show());
+        }
+    
+
+        [Fact]
+        public void TheBeachOpeningWelcomesThePlayerHandsOverTheGiftAndOpensTheRetailer()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame(coins: 100);
+            game.GoTo("Beach");
+            game.Run("wait 1");
+            string screen = game.Show();
+            Assert.Contains("text BubbleText: 欢迎来到海滩！那边的小摊今天送你一碗海鲜面，去领吧。", screen);
+            Assert.Contains("object Goods(Clone)#1 [item_seafood_noodles]", screen);
+            game.Run("tap");
+            Assert.Contains("tutorial spotlight on TutorialGiftSpot", game.Show());
+            game.Run("tap Goods(Clone)#1");
+            screen = game.Show();
+            Assert.Contains("text ItemName: 海鲜面", screen);
+            Assert.Contains("tutorial spotlight on BtnBuy", screen);
+            game.Run("click BtnBuy");
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(GiftItemId));
+            Assert.Contains("text BubbleText: 领到了吗？团子最爱吃海鲜面了。", game.Show());
+            game.Run("tap", "tap");
+            Assert.Contains("panels open: PanelWelcome", game.Show());
+            // the welcome page closes: home, where Tuanzi eats the gift; the retailer now goes by its schedule
+            game.Run("click BtnBackground", "wait 2");
+            screen = game.Show();
+            Assert.Contains("sub-scene: 0 (Home)", screen);
+            Assert.Contains("npc Tuanzi at (-1.50, -1.00), anim eat_noodles", screen);
+            Assert.Equal(0, PlayerDataManager.Instance.GetTheCountsOfCertainItem(GiftItemId));
+            Assert.Equal(10, Event(EventBeachOpening));
+            game.GoTo("Beach");
+            screen = game.Show();
+            Assert.Contains("object Goods(Clone)#3", screen);
+            Assert.DoesNotContain("talking", screen);
+            Assert.DoesNotContain("item_seafood_noodles", screen);
+        }
+    }
+}
