@@ -196,6 +196,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OutsideDecoModeTapsCycleTheTvsChannelsAndTurnTheEBikesLightAndBothStayAfterARestart()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Host.Scenes.GameAssets.TvItemId, Host.Scenes.GameAssets.EBikeItemId);
+            game.Run("click BtnBag", "drag BtnSlot#1 Tile_5_1", Empty, "click BtnBag", "drag BtnSlot#1 Tile_2_1", Empty, "click BtnDecoDone");
+            string screen = game.Show();
+            Assert.Contains("tv Mov_tv(Clone): off", screen);
+            Assert.Contains("e-bike Mov_ebike(Clone): light off", screen);
+            game.Run("tap TvSwitch", "tap TvSwitch", "tap BikeLight");
+            screen = game.Show();
+            Assert.Contains("tv Mov_tv(Clone): channel tv_cartoon", screen);
+            Assert.Contains("e-bike Mov_ebike(Clone): light on, beam front", screen);
+
+            game.Run("pause");
+            var again = TestGame.InMainGame(dataPath: game.DataPath);
+            again.GoTo("Home");
+            screen = again.Show();
+            Assert.Contains("tv Mov_tv(Clone): channel tv_cartoon", screen);
+            Assert.Contains("e-bike Mov_ebike(Clone): light on", screen);
+            // after the last channel the TV goes off
+            again.Run("tap TvSwitch", "tap TvSwitch");
+            Assert.Contains("tv Mov_tv(Clone): off", again.Show());
+        }
+
+        [Fact]
         public void DecoModeIsOfferedOnlyWhereTheSubsceneAllowsIt()
         {
             using var server = new TestServer();
