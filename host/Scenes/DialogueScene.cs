@@ -18,7 +18,7 @@ namespace Host.Scenes
     /// </summary>
     public static class DialogueScene
     {
-        public const int Tuanzi = 1, Jumbo = 2, Tiny = 3, PingPang = 4, Lulu = 6;
+        public const int Tuanzi = 1, Jumbo = 2, Tiny = 3, PingPang = 4, Lulu = 6, Baobao = 7, Drone = 8;
         /// <summary>The NPCs' animations: global anim id and Spine animation name.</summary>
         public static readonly (int id, string name)[] TuanziAnims = { (0, "wake_up"), (1, "stand"), (2, "sit"), (3, "eat"), (4, "eat_noodles") }, StandOnly = { (1, "stand") };
         public const int EventTeaWithTuanzi = 50, FoodItemId = 4;
@@ -35,7 +35,7 @@ namespace Host.Scenes
             var npcs = Obj("NPCs").transform;
             var npcList = Add<NPCListManager>(Obj("NPCListManager"));
             npcList.myNpcCtrls = new[] { Npc("Tuanzi", Tuanzi, npcs, TuanziAnims), Npc("Jumbo", Jumbo, npcs, StandOnly), Npc("Tiny", Tiny, npcs, StandOnly),
-                Npc("PingPang", PingPang, npcs, new[] { (3, "wave") }), Npc("Lulu", Lulu, npcs, StandOnly) };
+                Npc("PingPang", PingPang, npcs, new[] { (3, "wave") }), Npc("Lulu", Lulu, npcs, StandOnly), Npc("Baobao", Baobao, npcs, StandOnly), Npc("Drone", Drone, npcs, StandOnly) };
             Set(npcList, "sampleNpcFog", GameAssets.Fog);
             Set(npcList, "transFogHolder", Obj("NpcFogHolder").transform);
 
@@ -46,7 +46,8 @@ namespace Host.Scenes
                 Spot("TuanziSpotShop", subscenes[2], -0.5f, -1.5f), Spot("TuanziSpotBeach", subscenes[3], -4f, -1.5f),
                 Spot("TuanziDecoSpotHome", subscenes[0], -3f, 0.5f, always: true), Spot("TuanziDecoSpotYard", subscenes[1], -6f, 0.5f, always: true),
                 Spot("JumboSpotShop", subscenes[2], 1f, -1.5f), Spot("JumboSpotBeach", subscenes[3], 4f, -1.5f),
-                Spot("LuluSpotYard", subscenes[1], -1f, -1.5f),
+                Spot("LuluSpotYard", subscenes[1], -1f, -1.5f), Spot("TinySpotShop", subscenes[2], 2f, -1.5f),
+                Spot("BaobaoSpotYard", subscenes[1], 0.3f, -1.5f), Spot("BaobaoSpotBeach", subscenes[3], 6f, -1.5f), Spot("DroneSpotBeach", subscenes[3], -7f, -1.5f),
             };
             var food = (Item)Resources.Load("ItemPool/item_bamboo_rice", typeof(Item));
             var assigner = Add<NpcAnimAssigner>(Obj("NpcAnimAssigner"));
@@ -55,7 +56,10 @@ namespace Host.Scenes
             {
                 new NpcAnimAssigner.NpcAnimNode { myNpcId = Tuanzi, myAnimPieces = new[] { Piece("TuanziStand", 1, null, 1, 2, 3), Piece("TuanziEat", 3, food, 0) } },
                 new NpcAnimAssigner.NpcAnimNode { myNpcId = Jumbo, myAnimPieces = new[] { Piece("JumboStand", 1, null, 6, 7) } },
+                new NpcAnimAssigner.NpcAnimNode { myNpcId = Tiny, myAnimPieces = new[] { Piece("TinyStand", 1, null, 9) } },
                 new NpcAnimAssigner.NpcAnimNode { myNpcId = Lulu, myAnimPieces = new[] { Piece("LuluStand", 1, null, 8) } },
+                new NpcAnimAssigner.NpcAnimNode { myNpcId = Baobao, myAnimPieces = new[] { Piece("BaobaoStand", 1, null, 10, 11) } },
+                new NpcAnimAssigner.NpcAnimNode { myNpcId = Drone, myAnimPieces = new[] { Piece("DroneRest", 1, null, 12) } },
             });
             Set(assigner, "tuanziAnimForDeco", Piece("TuanziDeco", 1, null, 4, 5));
             var noodles = (Item)Resources.Load("ItemPool/item_seafood_noodles", typeof(Item));
@@ -63,9 +67,9 @@ namespace Host.Scenes
 
             var manager = Add<NpcGlobalManagerV2>(Obj("NpcGlobalManagerV2"));
             var schedule = ScriptableObject.CreateInstance<NpcGlobalSchedule>();
-            // Jumbo walks by the shop in the morning and on the beach in the afternoon and evening
-            // Lulu, who asks the player to watch an ad, is in the yard all day
-            schedule.NpcSchedules = new[] { Schedule(Jumbo, (0, 11, 2), (12, 23, 3)), Schedule(Lulu, (0, 23, 1)) };
+            // Jumbo and Tiny wait outside the shop, Lulu (who asks the player to watch an ad) is in the yard and the drone on
+            // the beach all day; Baobao walks in the yard in the morning and on the beach in the afternoon and evening
+            schedule.NpcSchedules = new[] { Schedule(Jumbo, (0, 23, 2)), Schedule(Tiny, (0, 23, 2)), Schedule(Lulu, (0, 23, 1)), Schedule(Baobao, (0, 11, 1), (12, 23, 3)), Schedule(Drone, (0, 23, 3)) };
             Set(manager, "npcGlobalSchedule", schedule);
             Set(manager, "timeToRefreshNpcAnimInMinute", new[] { 0, 6, 12, 18 });
             var foodTable = ScriptableObject.CreateInstance<NpcAnimToRemovItemTable>();
@@ -82,9 +86,10 @@ namespace Host.Scenes
             Director("TuanziTalk", 1, new[] { tea },
                 new[] { Seq(new[] { 0 }, 1, 2), Seq(new[] { 1, 3 }), Seq(new[] { 2, 4 }), Seq(new[] { 5, 6 }) },
                 Phase(0, "first tea", 0, (StoryScene.EventOpening, 10, false)), Phase(1, "after tea", 3, (StoryScene.EventOpening, 10, false), (EventTeaWithTuanzi, 1, false)));
-            Director("JumboTalk", 2, new GameSingleEventV3[0],
-                new[] { Seq(new[] { 0, 1 }) },
-                Phase(0, "chat once Tuanzi has had tea with the player", 0, (EventTeaWithTuanzi, 1, false)));
+            StoryScene.BuildSideStories(subscenes, Director("JumboTalk", 2, new GameSingleEventV3[0],
+                // the GooGoo story names its sequences 16 to 18 by number; 1 to 15 are the chat again
+                Enumerable.Range(0, 16).Select(i => Seq(new[] { 0, 1 })).Concat(new[] { Seq(new[] { 2 }, 18), Seq(new[] { 3, 5 }), Seq(new[] { 4, 6 }) }).ToArray(),
+                Phase(0, "chat once Tuanzi has had tea with the player", 0, (EventTeaWithTuanzi, 1, false)), Phase(1, "GooGoo: Jumbo and Tiny at the shop", 16, (StoryScene.EventGooGoo, 0, false))));
         }
 
         public static ConversationDirectorV2 Director(string name, int id, GameSingleEventV3[] events, TalkSeq[] seqs, params TalkPhase[] phases)

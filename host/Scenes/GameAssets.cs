@@ -40,6 +40,7 @@ namespace Host.Scenes
             NewItem(5, "item_potted_plant", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture);
             NewItem(6, "item_wind_bell", ItemTypeTag.Others, ItemTypeTag.NotForSale);
 
+            NewItem(StoryScene.LaunchBoxItemId, "item_launch_box", ItemTypeTag.Others, ItemTypeTag.NotForSale);
             var goodsItems = new[]
             {
                 NewItem(7, "item_rice_ball", ItemTypeTag.Food),

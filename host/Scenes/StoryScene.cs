@@ -19,7 +19,8 @@ namespace Host.Scenes
     public static class StoryScene
     {
         /// <summary>Events: the opening (the home tutorial; 10 = done), the yard intro, the ad, the beach opening.</summary>
-        public const int EventOpening = 30, EventYardIntro = 31, EventAdTalk = 60, EventBeachOpening = 70, GiftItemId = 13;
+        public const int EventOpening = 30, EventYardIntro = 31, EventGooGoo = 45, EventBaobao = 46, EventDronePhase = 47, EventDroneLastTalkDay = 48,
+            EventAdTalk = 60, EventBeachOpening = 70, GiftItemId = 13, LaunchBoxItemId = 23;
 
         public static void Build(Transform[] subscenes, Transform screen, MainUIManager ui, RetailerCtrl retailer, MainPanelCtrlBase adPage, MainPanelCtrlBase welcomePage)
         {
@@ -69,6 +70,54 @@ namespace Host.Scenes
             Set(opening, "transTinyPos", Place("BeachTinyPos", beach, 5f, -1.5f));
             Set(opening, "panelWelcomePage", welcomePage);
             Set(opening, "animEatingGiftNoodle", NoodlePiece);
+        }
+
+        /// <summary>
+        /// The side stories: GooGoo (Jumbo and Tiny outside the shop; the talk's branch follows whether the player has a launch
+        /// box), Baobao (gives a wind bell), the drone (wakes up a phase after some game days from the last talk).
+        /// </summary>
+        public static void BuildSideStories(Transform[] subscenes, ConversationDirectorV2 jumboTalk)
+        {
+            var googooEvent = Add<GameSingleEventV3>(Obj("GooGooTalk", subscenes[2]));
+            googooEvent.EventID = EventGooGoo;
+            var googoo = Add<CharacterTalkRelated.GEventGooGooTalk>(googooEvent.gameObject);
+            googoo.myAttachedEvent = googooEvent;
+            googoo.myDirector = jumboTalk;
+            googoo.myEventSensor = Sensor(googooEvent.gameObject, EventGooGoo, 0);
+            Set(jumboTalk, "myAttachedEvents", new[] { googooEvent });
+            Set(googoo, "myDirectorData", GetDirectorData(jumboTalk));
+
+            var baobaoEvent = Add<GameSingleEventV3>(Obj("BaobaoTalk"));
+            baobaoEvent.EventID = EventBaobao;
+            var baobao = Add<CharacterTalkRelated.GEventBaobaoTalk>(baobaoEvent.gameObject);
+            baobao.myAttachedEvent = baobaoEvent;
+            baobao.myEventSensor = Sensor(baobaoEvent.gameObject, EventBaobao, 1);
+            baobao.myDirector = Director("BaobaoTalk", 7, new[] { baobaoEvent }, new[] { Seq(new[] { 0, 1 }), Seq(new[] { 2 }) },
+                Phase(0, "a gift", 0, (EventBaobao, -1, false)), Phase(0, "after the gift", 1, (EventBaobao, 2, false)));
+            Set(baobao, "itemWindBell", (Item)Resources.Load("ItemPool/item_wind_bell", typeof(Item)));
+
+            var droneEvent = Add<GameSingleEventV3>(Obj("DroneTalk"));
+            droneEvent.EventID = EventDronePhase;
+            var lastTalkDay = Add<GameSingleEventV3>(Obj("DroneLastTalkDay", droneEvent.transform));
+            lastTalkDay.EventID = EventDroneLastTalkDay;
+            var drone = Add<CharacterTalkRelated.GEventDroneTalk>(droneEvent.gameObject);
+            drone.myAttachedEvent = droneEvent;
+            drone.myDirector = Director("DroneTalk", 8, new[] { droneEvent }, new[] { Seq(new[] { 0 }), Seq(new[] { 1 }), Seq(new[] { 2 }), Seq(new[] { 3 }) },
+                Phase(0, "asleep", 0, (EventDronePhase, -1, false)), Phase(0, "stirring", 1, (EventDronePhase, 0, false)),
+                Phase(0, "up", 2, (EventDronePhase, 1, false)), Phase(0, "awake", 3, (EventDronePhase, 2, false)));
+            Set(drone, "eventXdayOfLastTalk", lastTalkDay);
+            Set(drone, "awakePhaseDays", new[] { 1, 2 });
+        }
+
+        static DirectorData GetDirectorData(ConversationDirectorV2 director) => (DirectorData)typeof(ConversationDirectorV2)
+            .GetField("myDirectorData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(director);
+
+        /// <summary>A sensor that reports when the event reaches the state.</summary>
+        static GameEventSensor Sensor(GameObject go, int eventId, int state)
+        {
+            var sensor = Add<GameEventSensor>(go);
+            sensor.eventWatchList = new[] { new GameEventSensor.WatchEventCondition { eventID = eventId, desiredConditions = new[] { state } } };
+            return sensor;
         }
 
         /// <summary>The yard intro of a new game: Tuanzi wakes to the day, PingPang brings gifts and is gone, and the gate's tutorial leads home.</summary>

@@ -63,19 +63,20 @@ namespace Game.Tests
         public void NpcsStandWhereTheirScheduleSaysAndATalkWhoseConditionsFailIsNotOffered()
         {
             using var server = new TestServer();
-            // Jumbo: the shop until 11:59, the beach after
-            string where = DateTime.Now.Hour <= 11 ? "Shop" : "Beach", elsewhere = where == "Shop" ? "Beach" : "Shop";
-            // (the beach opening, which places Jumbo by itself, is done)
+            // Baobao: the yard until 11:59, the beach after (the beach opening, which places NPCs by itself, is done)
+            string where = DateTime.Now.Hour <= 11 ? "Yard" : "Beach", elsewhere = where == "Yard" ? "Beach" : "Yard";
             var game = TestGame.InMainGame(edit: d => d.eventStatusList[Host.Scenes.StoryScene.EventBeachOpening] = 10);
             game.GoTo(elsewhere);
-            Assert.DoesNotContain("npc Jumbo", game.Show());
+            Assert.DoesNotContain("npc Baobao", game.Show());
             game.GoTo(where);
-            Assert.Contains("npc Jumbo", game.Show());
+            Assert.Contains("npc Baobao", game.Show());
+            // Jumbo chats only once Tuanzi has had tea with the player
+            game.GoTo("Shop");
             game.Run("tap Jumbo", "wait 1");
             Assert.DoesNotContain("talking", game.Show());
 
-            var afterTea = TestGame.InMainGame(edit: d => { d.eventStatusList[EventTeaWithTuanzi] = 1; d.eventStatusList[Host.Scenes.StoryScene.EventBeachOpening] = 10; });
-            afterTea.GoTo(where);
+            var afterTea = TestGame.InMainGame(edit: d => d.eventStatusList[EventTeaWithTuanzi] = 1);
+            afterTea.GoTo("Shop");
             afterTea.Run("tap Jumbo", "wait 1");
             Assert.Contains("text BubbleText: 这里的风好舒服。", afterTea.Show());
         }

@@ -133,5 +133,66 @@ namespace Game.Tests
             Assert.DoesNotContain("talking", screen);
             Assert.DoesNotContain("item_seafood_noodles", screen);
         }
+    
+
+        [Fact]
+        public void TheGooGooTalksBranchFollowsWhetherThePlayerHasALaunchBox()
+        {
+            using var server = new TestServer();
+            foreach (bool hasBox in new[] { false, true })
+            {
+                var game = TestGame.InMainGame(edit: d => d.ownedItemElemList = hasBox ? new[] { new InventoryRelated.SaveItemElement { itemId = LaunchBoxItemId, itemCount = 1 } } : null);
+                // Jumbo and Tiny both wait at the shop: the story is on once the shop is entered again
+                game.GoTo("Shop");
+                game.GoTo("Home");
+                game.GoTo("Shop");
+                Assert.Equal(0, Event(EventGooGoo));
+                game.Run("tap Jumbo", "wait 2");
+                string screen = game.Show();
+                Assert.Contains("text BubbleText: 我们在等商店开门呢。", screen);
+                if (hasBox)
+                {
+                    Assert.Contains("button BtnChoice1: 我有个弹射盒，要看看吗？", screen);
+                    game.Run("click BtnChoice1", "wait 1");
+                    Assert.Contains("text BubbleText: 哇，弹射盒！我们一起玩吧！", game.Show());
+                    Assert.Equal(1, Event(EventGooGoo));
+                }
+                else
+                {
+                    Assert.Contains("button BtnChoice1: 商店几点开门呀？", screen);
+                    Assert.DoesNotContain("BtnChoice2", screen);
+                    game.Run("click BtnChoice1", "wait 1");
+                    Assert.Contains("text BubbleText: 好像要等到中午呢。", game.Show());
+                    Assert.Equal(2, Event(EventGooGoo));
+                }
+            }
+        }
+
+        [Fact]
+        public void BaobaoGivesAWindBellAndTheDroneWakesAPhaseAfterItsDaysHavePassed()
+        {
+            using var server = new TestServer();
+            // the drone was talked to on game day 0 in its phase 0; it is game day 1 now
+            var game = TestGame.InMainGame(edit: d =>
+            {
+                d.eventStatusList[EventBeachOpening] = 10;
+                d.eventStatusList[10] = 1;
+                d.eventStatusList[EventDronePhase] = 0;
+                d.eventStatusList[EventDroneLastTalkDay] = 0;
+            });
+            Assert.Equal(1, Event(EventDronePhase));
+            Assert.Equal(-1, Event(EventDroneLastTalkDay));
+            game.GoTo("Beach");
+            game.Run("tap Drone", "wait 2");
+            Assert.Contains("text BubbleText: 嘀嘀！（无人机摇摇晃晃地飞了起来）", game.Show());
+            game.Run("tap");
+            Assert.Equal(1, Event(EventDroneLastTalkDay));
+
+            game.GoTo(DateTime.Now.Hour <= 11 ? "Yard" : "Beach");
+            game.Run("tap Baobao", "wait 2", "tap", "wait 2");
+            Assert.Contains("text BubbleText: 这个风铃送给你，挂在窗边会叮叮响。", game.Show());
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(6));
+            Assert.Equal(2, Event(EventBaobao));
+        }
     }
 }
