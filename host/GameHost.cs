@@ -298,6 +298,9 @@ namespace Host
                 sb.AppendLine($"  e-bike {bike.transform.parent.parent.gameObject.name}: light {(bike.IsLightOn ? "on, beam " + (bike.transform.Find("BikeBeam/BeamFront").gameObject.activeSelf ? "front" : "back") : "off")}");
             foreach (var tv in Visible<CustomDecorationRelated.ObjMovInteract_TV>())
                 sb.AppendLine($"  tv {tv.transform.parent.parent.gameObject.name}: " + (tv.IsTVOn ? "channel " + tv.GetComponentInChildren<Spine.Unity.SkeletonAnimation>().AnimationName : "off"));
+            foreach (var key in Visible<MusicInstrumentRelated.MIKeyCtrl>())
+                foreach (var sound in key.GetComponents<AudioSource>().Where(a => a.isPlaying))
+                    sb.AppendLine($"  key {key.gameObject.name} playing {sound.clip.name}");
             foreach (var clock in Visible<CustomDecorationRelated.ClockTimeDisplayCtrl>())
                 sb.AppendLine($"  wall clock: hour hand {clock.transform.Find("HourHand").eulerAngles.z.ToString("F1", CultureInfo.InvariantCulture)}°, minute hand {clock.transform.Find("MinuteHand").eulerAngles.z.ToString("F1", CultureInfo.InvariantCulture)}°");
             foreach (var npc in Visible<DlgRelated.NPCDlgCtrlV4>())

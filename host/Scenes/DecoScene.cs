@@ -29,6 +29,7 @@ namespace Host.Scenes
             Set(mover, "sampleFogAnim", GameAssets.Fog);
             Set(mover, "totalCanCarryTable", GameAssets.CanCarryTable);
             Set(mover, "uiAtSceneCtrl", AtSceneButtons(screen));
+            BuildInstrumentButtonAndPanel(screen);
 
             var surf = Add<ObjSurfMoveManager>(Obj("ObjSurfMoveManager"));
             Set(surf, "layerFloorPaper", (LayerMask)(1 << FloorPaperLayer));
@@ -95,6 +96,50 @@ namespace Host.Scenes
             var grid = Add<SpriteRenderer>(Obj("Grid", tile.transform, active: false));
             grid.sprite = Art("deco_grid");
             Set(Add<TileContainer>(tile), "myGridSprite", grid);
+        }
+
+        /// <summary>The notes of a music instrument's keys.</summary>
+        public static readonly string[] Notes = { "c", "d", "e", "f", "g" };
+
+        /// <summary>
+        /// Outside deco mode, the button a tap on a music instrument shows over it, and the instrument panel it opens: one
+        /// key board per instrument, each key playing its note when pressed.
+        /// </summary>
+        static void BuildInstrumentButtonAndPanel(Transform screen)
+        {
+            var manager = Add<MovObjBtnInNonDecoManager>(UI("NonDecoButtons", screen));
+            var parent = UI("NonDecoBtnParent", manager.transform);
+            Set(manager, "btnParent", parent);
+            Set(manager, "btnBedSetup", UI("BtnBedSetup", parent.transform, active: false));
+            var anim = Add<BtnAtSceneAnimCtrl>(parent);
+            var animator = Add<Animator>(parent);
+            animator.controller = new AnimatorController().On("FadeIn", 0.2f, g => Fade(g, true)).On("FadeOut", 0.2f, g => Fade(g, false));
+            Fade(parent, false);
+            Set(anim, "myAnimCtrl", animator);
+            Set(manager, "myBtnAnimCtrl", anim);
+
+            var musicBtn = MainGameScene.Panel<MainPanelCtrlBase>("BtnMusicInstrument", parent.transform, "演奏", MainPanelType.MusicInstrumentPanel, screen, "PanelMusicInstrument");
+            Set(manager, "btnMusicIns", musicBtn.gameObject);
+            var panel = MainGameScene.GetPanel(musicBtn);
+            var boards = new System.Collections.Generic.List<UIRelated.PanelCtrl_MusicInstrment.MusicPanelNode>();
+            foreach (var (id, instrument) in new[] { (GameAssets.PianoItemId, "piano"), (GameAssets.MarimbaItemId, "marimba") })
+            {
+                var board = UI("Keys_" + instrument, panel.transform);
+                foreach (string note in Notes)
+                {
+                    var key = Btn("Key" + note.ToUpperInvariant(), board.transform, null, null);
+                    Add<Listener_BtnOnPress>(key.gameObject);
+                    Add<MusicInstrumentRelated.MIKeyCtrl>(key.gameObject).MyKeySoundClip = Clip(instrument + "_" + note, 1.5f);
+                }
+                boards.Add(new UIRelated.PanelCtrl_MusicInstrment.MusicPanelNode
+                {
+                    LinkedPanel = board.GetComponent<RectTransform>(),
+                    LinkedItem = (Item)Resources.Load("ItemPool/item_" + instrument, typeof(Item)),
+                    LinkedTitleText = Label("InstrumentTitle", board.transform, ""),
+                });
+            }
+            Set(Add<UIRelated.PanelCtrl_MusicInstrment>(panel), "myPanelNodes", boards.ToArray());
+            MainGameScene.ExtraPanels.Add(musicBtn);
         }
 
         /// <summary>The Rotate / Retrieve / Info buttons shown over a selected piece.</summary>

@@ -35,7 +35,7 @@ namespace Host.Scenes
             var npcs = Obj("NPCs").transform;
             var npcList = Add<NPCListManager>(Obj("NPCListManager"));
             npcList.myNpcCtrls = new[] { Npc("Tuanzi", Tuanzi, npcs, TuanziAnims), Npc("Jumbo", Jumbo, npcs, StandOnly), Npc("Tiny", Tiny, npcs, StandOnly),
-                Npc("PingPang", PingPang, npcs, new[] { (3, "wave") }), Npc("Lulu", Lulu, npcs, StandOnly), Npc("Baobao", Baobao, npcs, StandOnly), Npc("Drone", Drone, npcs, StandOnly) };
+                Npc("PingPang", PingPang, npcs, new[] { (1, "stand"), (3, "wave") }), Npc("Lulu", Lulu, npcs, StandOnly), Npc("Baobao", Baobao, npcs, StandOnly), Npc("Drone", Drone, npcs, StandOnly) };
             Set(npcList, "sampleNpcFog", GameAssets.Fog);
             Set(npcList, "transFogHolder", Obj("NpcFogHolder").transform);
 
@@ -48,6 +48,7 @@ namespace Host.Scenes
                 Spot("JumboSpotShop", subscenes[2], 1f, -1.5f), Spot("JumboSpotBeach", subscenes[3], 4f, -1.5f),
                 Spot("LuluSpotYard", subscenes[1], -1f, -1.5f), Spot("TinySpotShop", subscenes[2], 2f, -1.5f),
                 Spot("BaobaoSpotYard", subscenes[1], 0.3f, -1.5f), Spot("BaobaoSpotBeach", subscenes[3], 6f, -1.5f), Spot("DroneSpotBeach", subscenes[3], -7f, -1.5f),
+                Spot("PingPangSpotHome", subscenes[0], 0.8f, 0.3f),
             };
             var food = (Item)Resources.Load("ItemPool/item_bamboo_rice", typeof(Item));
             var assigner = Add<NpcAnimAssigner>(Obj("NpcAnimAssigner"));
@@ -60,6 +61,7 @@ namespace Host.Scenes
                 new NpcAnimAssigner.NpcAnimNode { myNpcId = Lulu, myAnimPieces = new[] { Piece("LuluStand", 1, null, 8) } },
                 new NpcAnimAssigner.NpcAnimNode { myNpcId = Baobao, myAnimPieces = new[] { Piece("BaobaoStand", 1, null, 10, 11) } },
                 new NpcAnimAssigner.NpcAnimNode { myNpcId = Drone, myAnimPieces = new[] { Piece("DroneRest", 1, null, 12) } },
+                new NpcAnimAssigner.NpcAnimNode { myNpcId = PingPang, myAnimPieces = new[] { Piece("PingPangStand", 1, null, 13) } },
             });
             Set(assigner, "tuanziAnimForDeco", Piece("TuanziDeco", 1, null, 4, 5));
             var noodles = (Item)Resources.Load("ItemPool/item_seafood_noodles", typeof(Item));
@@ -67,9 +69,9 @@ namespace Host.Scenes
 
             var manager = Add<NpcGlobalManagerV2>(Obj("NpcGlobalManagerV2"));
             var schedule = ScriptableObject.CreateInstance<NpcGlobalSchedule>();
-            // Jumbo and Tiny wait outside the shop, Lulu (who asks the player to watch an ad) is in the yard and the drone on
-            // the beach all day; Baobao walks in the yard in the morning and on the beach in the afternoon and evening
-            schedule.NpcSchedules = new[] { Schedule(Jumbo, (0, 23, 2)), Schedule(Tiny, (0, 23, 2)), Schedule(Lulu, (0, 23, 1)), Schedule(Baobao, (0, 11, 1), (12, 23, 3)), Schedule(Drone, (0, 23, 3)) };
+            // Jumbo and Tiny wait outside the shop, Lulu (who asks the player to watch an ad) is in the yard, the drone on
+            // the beach and PingPang at home all day; Baobao walks in the yard in the morning and on the beach in the afternoon and evening
+            schedule.NpcSchedules = new[] { Schedule(Jumbo, (0, 23, 2)), Schedule(Tiny, (0, 23, 2)), Schedule(Lulu, (0, 23, 1)), Schedule(Baobao, (0, 11, 1), (12, 23, 3)), Schedule(Drone, (0, 23, 3)), Schedule(PingPang, (0, 23, 0)) };
             Set(manager, "npcGlobalSchedule", schedule);
             Set(manager, "timeToRefreshNpcAnimInMinute", new[] { 0, 6, 12, 18 });
             var foodTable = ScriptableObject.CreateInstance<NpcAnimToRemovItemTable>();

@@ -41,6 +41,9 @@ namespace Host.Scenes
             NewItem(6, "item_wind_bell", ItemTypeTag.Others, ItemTypeTag.NotForSale);
 
             NewItem(StoryScene.LaunchBoxItemId, "item_launch_box", ItemTypeTag.Others, ItemTypeTag.NotForSale);
+            NewItem(StoryScene.RedSauceItemId, "item_red_sauce", ItemTypeTag.Food, ItemTypeTag.NotForSale);
+            NewItem(StoryScene.YellowSauceItemId, "item_yellow_sauce", ItemTypeTag.Food, ItemTypeTag.NotForSale);
+            NewItem(StoryScene.YuanYangGuoItemId, "item_yuanyang_pot", ItemTypeTag.Others, ItemTypeTag.NotForSale);
             var goodsItems = new[]
             {
                 NewItem(7, "item_rice_ball", ItemTypeTag.Food),
@@ -67,6 +70,9 @@ namespace Host.Scenes
             BuildMovable(ItemOf("item_wooden_chair"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
             AddSimpleLight(BuildMovable(ItemOf("item_desk_lamp"), CarryGridType.Down_General_CanBeOnDesk, null, new Vector2Int(0, 0)));
             AddTv(BuildMovable(NewItem(TvItemId, "item_tv", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture), CarryGridType.Down_General_CanBeOnDesk, null, new Vector2Int(0, 0)));
+            foreach (var (id, name, tag) in new[] { (PianoItemId, "item_piano", ItemTypeTag.Piano), (MarimbaItemId, "item_marimba", ItemTypeTag.Marimba) })
+                AddSwitch<ObjMovInteract_NonDecoBtn>(BuildMovable(NewItem(id, name, ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture, ItemTypeTag.MusicInstrument, tag),
+                    CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0), new Vector2Int(1, 0)), "InstrumentSwitch");
             AddBikeLight(BuildMovable(NewItem(EBikeItemId, "item_ebike", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0), new Vector2Int(1, 0)));
             BuildMovable(ItemOf("item_potted_plant"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
 
@@ -165,7 +171,7 @@ namespace Host.Scenes
             return movable;
         }
 
-        public const int TvItemId = 14, EBikeItemId = 15;
+        public const int TvItemId = 14, EBikeItemId = 15, PianoItemId = 19, MarimbaItemId = 20;
         public static readonly string[] TvChannels = { "tv_news", "tv_cartoon", "tv_weather" };
 
         /// <summary>A piece's switch: outside deco mode a tap (tag "Clickable") works it; its state is kept in the save.</summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using BlogRelated;
 using CameraRelated;
 using CoinRelated;
@@ -143,6 +144,8 @@ namespace Host.Scenes
 
             var bag = BuildMainUI(main, screen.transform, world.transform, mask, bgm, sfx);
             DecoScene.Build(System.Array.ConvertAll(subscenes, x => x.transform), screen.transform, bag);
+            // panels that other parts of the scene add (the music instrument's) are the main UI's too
+            Set(mainUI, "myMainPanelCtrls", ((MainPanelCtrlBase[])typeof(MainUIManager).GetField("myMainPanelCtrls", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(mainUI)).Concat(ExtraPanels).ToArray());
             DialogueScene.Build(System.Array.ConvertAll(subscenes, x => x.transform), world.transform, screen.transform);
             StoryScene.Build(System.Array.ConvertAll(subscenes, x => x.transform), screen.transform, mainUI, retailer, adPage, welcomePage);
         }
@@ -150,6 +153,7 @@ namespace Host.Scenes
         static CoinProductionManager coinsForMap;
         static MainPanelCtrlBase adPage, welcomePage;
         static MainUIManager mainUI;
+        public static readonly System.Collections.Generic.List<MainPanelCtrlBase> ExtraPanels = new System.Collections.Generic.List<MainPanelCtrlBase>();
 
         /// <summary>The beach retailer: three spots for food and small things, each kept in its own event, refreshed at 0:00 and 12:00.</summary>
         static RetailerCtrl BuildRetailer(Transform beach, Transform screen)
@@ -261,6 +265,7 @@ namespace Host.Scenes
             welcomePage.gameObject.SetActive(false);
             Label("Text", GetPanel(welcomePage).transform, "欢迎来到团子的小岛！");
             Set(ui, "myMainPanelCtrls", new MainPanelCtrlBase[] { bag, map, book, settings, miniGame, adPage, welcomePage });
+            ExtraPanels.Clear();
             Set(modes, "btnMap", map.gameObject);
             Set(modes, "btnHandbook", book.gameObject);
             Set(modes, "btnDecoMode", Btn("BtnDecoMode", bottom.transform, "装修", modes.OnClickDecorationMode).gameObject);

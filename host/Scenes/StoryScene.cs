@@ -20,6 +20,7 @@ namespace Host.Scenes
     {
         /// <summary>Events: the opening (the home tutorial; 10 = done), the yard intro, the ad, the beach opening.</summary>
         public const int EventOpening = 30, EventYardIntro = 31, EventGooGoo = 45, EventBaobao = 46, EventDronePhase = 47, EventDroneLastTalkDay = 48,
+            EventSauce = 40, EventYuanYangGuo = 41, EventSauceDay = 42, EventYuanYangGuoDay = 43, RedSauceItemId = 16, YellowSauceItemId = 17, YuanYangGuoItemId = 18,
             EventAdTalk = 60, EventBeachOpening = 70, GiftItemId = 13, LaunchBoxItemId = 23;
 
         public static void Build(Transform[] subscenes, Transform screen, MainUIManager ui, RetailerCtrl retailer, MainPanelCtrlBase adPage, MainPanelCtrlBase welcomePage)
@@ -107,6 +108,45 @@ namespace Host.Scenes
                 Phase(0, "up", 2, (EventDronePhase, 1, false)), Phase(0, "awake", 3, (EventDronePhase, 2, false)));
             Set(drone, "eventXdayOfLastTalk", lastTalkDay);
             Set(drone, "awakePhaseDays", new[] { 1, 2 });
+
+            // PingPang: a sauce to recommend (by the sauces owned; a day after, a gift of bamboo rice), then a yuan-yang pot to share
+            var sauceEvent = Add<GameSingleEventV3>(Obj("PingPangTalk"));
+            sauceEvent.EventID = EventSauce;
+            var potEvent = Add<GameSingleEventV3>(Obj("EventYuanYangGuo", sauceEvent.transform));
+            potEvent.EventID = EventYuanYangGuo;
+            var sauceDay = Add<GameSingleEventV3>(Obj("EventSauceDay", sauceEvent.transform));
+            sauceDay.EventID = EventSauceDay;
+            var potDay = Add<GameSingleEventV3>(Obj("EventYuanYangGuoDay", sauceEvent.transform));
+            potDay.EventID = EventYuanYangGuoDay;
+            var pingpang = Add<CharacterTalkRelated.GEventPingPangTalk>(sauceEvent.gameObject);
+            pingpang.myAttachedEvent = sauceEvent;
+            pingpang.myEventSensor = Add<GameEventSensor>(sauceEvent.gameObject);
+            pingpang.myEventSensor.eventWatchList = new[]
+            {
+                new GameEventSensor.WatchEventCondition { eventID = EventSauce, desiredConditions = new[] { 0, 1, 2, 5 } },
+                new GameEventSensor.WatchEventCondition { eventID = EventYuanYangGuo, desiredConditions = new[] { 0, 1 } },
+            };
+            // the story names its sequences 24 to 27 and 35 to 37 by number; the others before them are the greeting again
+            var seqs = Enumerable.Range(0, 38).Select(i => Seq(new[] { 0 }, 24)).ToArray();
+            seqs[24] = Seq(new[] { 1 }, 27);
+            seqs[25] = Seq(new[] { 2, 5 });
+            seqs[26] = Seq(new[] { 3, 6 });
+            seqs[27] = Seq(new[] { 4, 7 });
+            seqs[28] = Seq(new[] { 8 });
+            seqs[34] = Seq(new[] { 9 }, 35);
+            seqs[35] = Seq(new[] { 10 }, 36);
+            seqs[36] = Seq(new[] { 11, 13 });
+            seqs[37] = Seq(new[] { 12, 14 });
+            pingpang.myDirector = Director("PingPangTalk", 9, new[] { sauceEvent, potEvent }, seqs,
+                Phase(0, "sauce", 0, (EventSauce, -1, false)), Phase(0, "a day after the red sauce", 28, (EventSauce, 3, false)),
+                Phase(0, "a day after the yellow sauce", 28, (EventSauce, 4, false)), Phase(0, "yuan-yang pot", 34, (EventSauce, 10, false), (EventYuanYangGuo, -1, false)));
+            Set(pingpang, "myDirectorData", GetDirectorData(pingpang.myDirector));
+            Set(pingpang, "eventXdayWhenRecomendedSauce", sauceDay);
+            Set(pingpang, "eventXdayWhenYuanYangGuoIsShared", potDay);
+            Set(pingpang, "itemRedSauce", (Item)Resources.Load("ItemPool/item_red_sauce", typeof(Item)));
+            Set(pingpang, "itemYellowSauce", (Item)Resources.Load("ItemPool/item_yellow_sauce", typeof(Item)));
+            Set(pingpang, "itemYuanyangguo", (Item)Resources.Load("ItemPool/item_yuanyang_pot", typeof(Item)));
+            Set(pingpang, "itemBambooRice", (Item)Resources.Load("ItemPool/item_bamboo_rice", typeof(Item)));
         }
 
         static DirectorData GetDirectorData(ConversationDirectorV2 director) => (DirectorData)typeof(ConversationDirectorV2)

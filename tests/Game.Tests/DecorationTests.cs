@@ -221,6 +221,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATappedPianoOffersItsPanelWhoseKeysPlayTheirNotes()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Host.Scenes.GameAssets.PianoItemId);
+            game.Run("click BtnBag", "drag BtnSlot#1 Tile_5_1", Empty, "click BtnDecoDone");
+            Assert.DoesNotContain("BtnMusicInstrument", game.Show());
+            game.Run("tap InstrumentSwitch", "click BtnMusicInstrument");
+            string screen = game.Show();
+            Assert.Contains("panels open: PanelMusicInstrument", screen);
+            Assert.Contains("text InstrumentTitle: 钢琴", screen);
+            Assert.DoesNotContain("马林巴", screen);
+            game.Run("hold KeyE 0.2");
+            Assert.Contains("key KeyE playing piano_e", game.Show());
+        }
+
+        [Fact]
         public void DecoModeIsOfferedOnlyWhereTheSubsceneAllowsIt()
         {
             using var server = new TestServer();

@@ -194,5 +194,34 @@ namespace Game.Tests
             Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(6));
             Assert.Equal(2, Event(EventBaobao));
         }
+    
+
+        [Fact]
+        public void PingPangsSauceTalkOffersTheSaucesOwnedAndADayLaterGivesBambooRice()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame(edit: d => d.ownedItemElemList = new[] { new InventoryRelated.SaveItemElement { itemId = RedSauceItemId, itemCount = 1 } });
+            game.GoTo("Home");
+            game.Run("tap PingPang", "wait 1", "tap", "wait 2");
+            string screen = game.Show();
+            Assert.Contains("text BubbleText: 你有辣酱吗？我给你推荐一种。", screen);
+            Assert.Contains("button BtnChoice1: 红辣酱怎么样？", screen);
+            Assert.Contains("button BtnChoice2: 我没有辣酱。", screen);
+            Assert.DoesNotContain("BtnChoice3", screen);
+            game.Run("click BtnChoice1", "wait 1");
+            Assert.Contains("text BubbleText: 红辣酱配竹筒饭最好吃！借我尝尝，明天告诉你。", game.Show());
+            Assert.Equal(1, Event(EventSauce));
+            Assert.Equal(0, PlayerDataManager.Instance.GetTheCountsOfCertainItem(RedSauceItemId));
+            Assert.Equal(0, Event(EventSauceDay));
+
+            // the next game day
+            var nextDay = TestGame.InMainGame(edit: d => { d.eventStatusList[10] = 1; d.eventStatusList[EventSauce] = 1; d.eventStatusList[EventSauceDay] = 0; });
+            Assert.Equal(3, Event(EventSauce));
+            nextDay.GoTo("Home");
+            nextDay.Run("tap PingPang", "wait 2");
+            Assert.Contains("text BubbleText: 昨天的辣酱真好吃！这个竹筒饭送你。", nextDay.Show());
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(4));
+            Assert.Equal(10, Event(EventSauce));
+        }
     }
 }
