@@ -298,6 +298,8 @@ namespace Host
                 sb.AppendLine($"  e-bike {bike.transform.parent.parent.gameObject.name}: light {(bike.IsLightOn ? "on, beam " + (bike.transform.Find("BikeBeam/BeamFront").gameObject.activeSelf ? "front" : "back") : "off")}");
             foreach (var tv in Visible<CustomDecorationRelated.ObjMovInteract_TV>())
                 sb.AppendLine($"  tv {tv.transform.parent.parent.gameObject.name}: " + (tv.IsTVOn ? "channel " + tv.GetComponentInChildren<Spine.Unity.SkeletonAnimation>().AnimationName : "off"));
+            foreach (var paper in Visible<CustomDecorationRelated.ObjSurfPaper>())
+                sb.AppendLine($"  surface {paper.gameObject.name}: paper {paper.CurItemId} [{paper.GetComponentsInChildren<SpriteRenderer>().FirstOrDefault(r => r.sprite != null)?.sprite.name}]");
             foreach (var key in Visible<MusicInstrumentRelated.MIKeyCtrl>())
                 foreach (var sound in key.GetComponents<AudioSource>().Where(a => a.isPlaying))
                     sb.AppendLine($"  key {key.gameObject.name} playing {sound.clip.name}");

@@ -37,6 +37,7 @@ namespace Host.Scenes
             Set(surf, "layerStairPaper", (LayerMask)(1 << StairsPaperLayer));
             Set(surf, "inventoryPanelCtrl", bag);
             Set(surf, "sampleFogAnim", GameAssets.Fog);
+            Set(surf, "surfSampleAtScene", GameAssets.SurfSample);
 
             // the home's and the yard's floors: grids of tiles that carry furniture
             var homeFloor = FloorTiles("HomeFloor", subscenes[0], new Vector3(-2f, -2.5f, 0), 8, 6, TileFloorType.FirstFloor, CarryGridType.Up_Tile_Indoor);
@@ -51,7 +52,12 @@ namespace Host.Scenes
             laptop.name = "Laptop";
             Set(deco, "tuanLaptop", laptop);
             Set(deco, "tuanLaptopDefaultTile", homeFloor.transform.GetChild(9).GetComponent<TileContainer>());
-            Set(deco, "staticSurfPapers", new ObjSurfPaper[0]);
+            // the home's floor and wall, each showing its paper
+            Set(deco, "staticSurfPapers", new[]
+            {
+                Surface("HomeFloorPaper", subscenes[0], new Vector3(0f, -2f, 0), new Vector2(6f, 1.5f), FloorPaperLayer, ItemTypeTag.FloorPaper, GameAssets.FloorPaperElem, "item_wood_floor"),
+                Surface("HomeWallPaper", subscenes[0], new Vector3(-1f, 2.5f, 0), new Vector2(4f, 2f), WallPaperLayer, ItemTypeTag.WallPaper, GameAssets.WallPaperElem, "item_white_wall"),
+            });
 
             // the wall clock at home: its hands show the time
             var clock = Add<ClockTimeDisplayCtrl>(Obj("WallClock", subscenes[0]));
@@ -98,6 +104,25 @@ namespace Host.Scenes
             Set(Add<TileContainer>(tile), "myGridSprite", grid);
         }
 
+        /// <summary>A surface a paper of its kind can be dragged on to: its collider on the paper's layer, its paper element and highlighter.</summary>
+        static ObjSurfPaper Surface(string name, Transform subscene, Vector3 position, Vector2 size, int layer, ItemTypeTag kind, SurfPaperElem elem, string defaultPaper)
+        {
+            var go = Obj(name, subscene);
+            go.layer = layer;
+            go.transform.position = position;
+            Add<BoxCollider2D>(go).size = size;
+            var surface = Add<ObjSurfPaper>(go);
+            var holder = Obj("Display", go.transform);
+            Set(surface, "myDisplayHolder", holder.transform);
+            Set(surface, "initSurfPaperElem", Object.Instantiate(elem, holder.transform));
+            Set(surface, "initSurfItem", (Item)Resources.Load("ItemPool/" + defaultPaper, typeof(Item)));
+            Set(surface, "myMatchedType", kind);
+            var highlight = Obj("Highlight", go.transform, active: false);
+            Add<Animator>(highlight).controller = new AnimatorController().On("FadeIn", 0.2f).On("FadeOut", 0.2f).On("InstantShow", 0f);
+            Set(surface, "myHighlightCtrl", Add<ObjMovableHighlightCtrl>(highlight));
+            return surface;
+        }
+
         /// <summary>The notes of a music instrument's keys.</summary>
         public static readonly string[] Notes = { "c", "d", "e", "f", "g" };
 
@@ -111,12 +136,7 @@ namespace Host.Scenes
             var parent = UI("NonDecoBtnParent", manager.transform);
             Set(manager, "btnParent", parent);
             Set(manager, "btnBedSetup", UI("BtnBedSetup", parent.transform, active: false));
-            var anim = Add<BtnAtSceneAnimCtrl>(parent);
-            var animator = Add<Animator>(parent);
-            animator.controller = new AnimatorController().On("FadeIn", 0.2f, g => Fade(g, true)).On("FadeOut", 0.2f, g => Fade(g, false));
-            Fade(parent, false);
-            Set(anim, "myAnimCtrl", animator);
-            Set(manager, "myBtnAnimCtrl", anim);
+            Set(manager, "myBtnAnimCtrl", FadingButtons(parent));
 
             var musicBtn = MainGameScene.Panel<MainPanelCtrlBase>("BtnMusicInstrument", parent.transform, "演奏", MainPanelType.MusicInstrumentPanel, screen, "PanelMusicInstrument");
             Set(manager, "btnMusicIns", musicBtn.gameObject);
@@ -151,13 +171,19 @@ namespace Host.Scenes
             Set(ui, "btnRotate", Btn("BtnRotate", parent.transform, "旋转", ui.OnClickRotateButton).gameObject);
             Set(ui, "btnRetrieve", Btn("BtnRetrieve", parent.transform, "收起", ui.OnClickRetrieveButton).gameObject);
             Set(ui, "btnDetail", Btn("BtnDetailInfo", parent.transform, "详情", ui.OnClickDetailInfoButton).gameObject);
+            Set(ui, "myBtnAnimCtrl", FadingButtons(parent));
+            return ui;
+        }
+
+        /// <summary>At-scene buttons that fade in and out together, hidden at first.</summary>
+        static BtnAtSceneAnimCtrl FadingButtons(GameObject parent)
+        {
             var anim = Add<BtnAtSceneAnimCtrl>(parent);
             var animator = Add<Animator>(parent);
             animator.controller = new AnimatorController().On("FadeIn", 0.2f, g => Fade(g, true)).On("FadeOut", 0.2f, g => Fade(g, false));
             Fade(parent, false);
             Set(anim, "myAnimCtrl", animator);
-            Set(ui, "myBtnAnimCtrl", anim);
-            return ui;
+            return anim;
         }
     }
 }

@@ -76,6 +76,13 @@ namespace Host.Scenes
             AddBikeLight(BuildMovable(NewItem(EBikeItemId, "item_ebike", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0), new Vector2Int(1, 0)));
             BuildMovable(ItemOf("item_potted_plant"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
 
+            // papers: floors and walls, one paper element per kind that shows any paper of it
+            var floors = new[] { NewItem(WoodFloorItemId, "item_wood_floor", ItemTypeTag.Furniture, ItemTypeTag.FloorPaper, ItemTypeTag.NotForSale), NewItem(CheckedFloorItemId, "item_checked_floor", ItemTypeTag.Furniture, ItemTypeTag.FloorPaper) };
+            var walls = new[] { NewItem(WhiteWallItemId, "item_white_wall", ItemTypeTag.Furniture, ItemTypeTag.WallPaper, ItemTypeTag.NotForSale), NewItem(FlowerWallItemId, "item_flower_wall", ItemTypeTag.Furniture, ItemTypeTag.WallPaper) };
+            FloorPaperElem = BuildPaperElem("FloorPaperElem", floors, stripped: false);
+            WallPaperElem = BuildPaperElem("WallPaperElem", walls, stripped: true);
+            SurfSample = BuildSurfSample();
+
             InventorySlot = BuildInventorySlot();
             CoinPack = BuildCoinPack();
             CoinAddAnim = BuildCoinAddAnim();
@@ -171,7 +178,37 @@ namespace Host.Scenes
             return movable;
         }
 
-        public const int TvItemId = 14, EBikeItemId = 15, PianoItemId = 19, MarimbaItemId = 20;
+        public const int TvItemId = 14, EBikeItemId = 15, PianoItemId = 19, MarimbaItemId = 20, WoodFloorItemId = 21, CheckedFloorItemId = 22, WhiteWallItemId = 24, FlowerWallItemId = 25;
+        public static SurfPaperElem FloorPaperElem, WallPaperElem;
+        public static SurfSampleAtScene SurfSample;
+
+        /// <summary>A paper element: the sprite it shows for each paper it takes (a wall's has a short and a long strip).</summary>
+        static SurfPaperElem BuildPaperElem(string name, Item[] papers, bool stripped)
+        {
+            var go = Obj(name, PrefabRoot);
+            var elem = Add<SurfPaperElem>(go);
+            Set(elem, "supportedItems", System.Array.ConvertAll(papers, p => new SurfPaperElem.ElemPair { linkedItem = p, linkedSprite = Art(p.name), linkedSpriteLong = Art(p.name + "_long") }));
+            var elemType = typeof(SurfPaperElem).GetNestedType("ElemType", System.Reflection.BindingFlags.NonPublic);
+            Set(elem, "myElemType", System.Enum.Parse(elemType, stripped ? "Stripped" : "FullImage"));
+            var shortStrip = Obj("Short", go.transform);
+            Add<SpriteRenderer>(shortStrip);
+            Set(elem, "myDisplayShort", shortStrip);
+            var longStrip = Obj("Long", go.transform, active: false);
+            Add<SpriteRenderer>(longStrip);
+            Set(elem, "myDisplayLong", longStrip);
+            Resources.Register("SurfPaperPool/" + name, go);
+            return elem;
+        }
+
+        /// <summary>The paper a finger carries from the bag to a surface: its sprite, and its "Duang" animation.</summary>
+        static SurfSampleAtScene BuildSurfSample()
+        {
+            var go = Obj("SurfSample", PrefabRoot);
+            Add<Animator>(go).controller = new AnimatorController().On("Duang", 0.3f);
+            var sample = Add<SurfSampleAtScene>(go);
+            Set(sample, "myRenderer", Add<SpriteRenderer>(go));
+            return sample;
+        }
         public static readonly string[] TvChannels = { "tv_news", "tv_cartoon", "tv_weather" };
 
         /// <summary>A piece's switch: outside deco mode a tap (tag "Clickable") works it; its state is kept in the save.</summary>

@@ -220,6 +220,38 @@ namespace Game.Tests
             Assert.Contains("tv Mov_tv(Clone): off", again.Show());
         }
 
+        /// <summary>The bag slot that shows the item's art, as `show` names it.</summary>
+        static string SlotOf(TestGame game, string art) => Regex.Match(game.Show(), $@"button (BtnSlot(#\d+)?) \[{art}\]").Groups[1].Value;
+
+        [Fact]
+        public void APaperDraggedOnToAMatchingSurfaceReplacesItsPaperAndANonMatchingSurfaceRefusesIt()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Host.Scenes.GameAssets.CheckedFloorItemId, Host.Scenes.GameAssets.FlowerWallItemId);
+            Assert.Contains("surface HomeFloorPaper: paper 21 [item_wood_floor]", game.Show());
+            game.Run("click BtnBag");
+            game.Run($"drag {SlotOf(game, "item_checked_floor")} HomeFloorPaper");
+            Assert.Contains("surface HomeFloorPaper: paper 22 [item_checked_floor]", game.Show());
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Host.Scenes.GameAssets.WoodFloorItemId));
+            Assert.Equal(0, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Host.Scenes.GameAssets.CheckedFloorItemId));
+
+            // a wall paper does not go on a floor
+            game.Run("click BtnBag");
+            game.Run($"drag {SlotOf(game, "item_flower_wall")} HomeFloorPaper");
+            Assert.Contains("surface HomeFloorPaper: paper 22 [item_checked_floor]", game.Show());
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Host.Scenes.GameAssets.FlowerWallItemId));
+            game.Run("click BtnBag");
+            game.Run($"drag {SlotOf(game, "item_flower_wall")} HomeWallPaper", "click BtnDecoDone");
+            Assert.Contains("surface HomeWallPaper: paper 25 [item_flower_wall]", game.Show());
+
+            game.Run("pause");
+            var again = TestGame.InMainGame(dataPath: game.DataPath);
+            again.GoTo("Home");
+            string screen = again.Show();
+            Assert.Contains("surface HomeFloorPaper: paper 22 [item_checked_floor]", screen);
+            Assert.Contains("surface HomeWallPaper: paper 25 [item_flower_wall]", screen);
+        }
+
         [Fact]
         public void ATappedPianoOffersItsPanelWhoseKeysPlayTheirNotes()
         {
