@@ -300,6 +300,9 @@ namespace Host
                 sb.AppendLine($"  tv {tv.transform.parent.parent.gameObject.name}: " + (tv.IsTVOn ? "channel " + tv.GetComponentInChildren<Spine.Unity.SkeletonAnimation>().AnimationName : "off"));
             foreach (var paper in Visible<CustomDecorationRelated.ObjSurfPaper>())
                 sb.AppendLine($"  surface {paper.gameObject.name}: paper {paper.CurItemId} [{paper.GetComponentsInChildren<SpriteRenderer>().FirstOrDefault(r => r.sprite != null)?.sprite.name}]");
+            foreach (var bed in Visible<CustomDecorationRelated.ObjMovInteract_Bed>())
+                sb.AppendLine($"  bed {bed.transform.parent.parent.gameObject.name}: pillow {bed.MyStates[0]}, quilt {bed.MyStates[1]}, flag {bed.MyStates[2]}" +
+                    (bed.transform.parent.parent.GetComponent<CustomDecorationRelated.ObjectMovable>().CurPosTile == null ? " (preview)" : ""));
             foreach (var key in Visible<MusicInstrumentRelated.MIKeyCtrl>())
                 foreach (var sound in key.GetComponents<AudioSource>().Where(a => a.isPlaying))
                     sb.AppendLine($"  key {key.gameObject.name} playing {sound.clip.name}");

@@ -123,6 +123,25 @@ namespace Host.Scenes
             return surface;
         }
 
+        /// <summary>The bed setup panel: the bed's name, a row of options each for pillows, quilts and flags (those of the beds owned), reset, and where the preview stands.</summary>
+        static void BuildBedSetupPanel(GameObject panel)
+        {
+            var setup = Add<PanelCtrl_BedSetup>(panel);
+            Set(setup, "itemName", Label("TextBedName", panel.transform, ""));
+            Set(setup, "scrBeddingTable", GameAssets.BeddingTable);
+            var options = UI("Options", panel.transform);
+            Set(setup, "rectOptionSection", options.GetComponent<RectTransform>());
+            foreach (string row in new[] { "Pillow", "Quilt", "Flag" })
+                Set(setup, $"rect{row}SlotParent", UI(row + "Options", options.transform).GetComponent<RectTransform>());
+            Set(setup, "sampleSlot", GameAssets.InventorySlot);
+            Set(setup, "itemNoneOption", GameAssets.ItemNone);
+            var preview = UI("PreviewPos", panel.transform);
+            preview.transform.position = new Vector3(0f, 2f, 0);
+            Set(setup, "rectPreviewRefPos", preview.GetComponent<RectTransform>());
+            Set(setup, "myPanelAnimCtrl", panel.GetComponent<MainPanelAnimCtrl>());
+            Btn("BtnResetBedding", panel.transform, "恢复默认", setup.OnResetBtnClicked);
+        }
+
         /// <summary>The notes of a music instrument's keys.</summary>
         public static readonly string[] Notes = { "c", "d", "e", "f", "g" };
 
@@ -135,7 +154,11 @@ namespace Host.Scenes
             var manager = Add<MovObjBtnInNonDecoManager>(UI("NonDecoButtons", screen));
             var parent = UI("NonDecoBtnParent", manager.transform);
             Set(manager, "btnParent", parent);
-            Set(manager, "btnBedSetup", UI("BtnBedSetup", parent.transform, active: false));
+            var bedBtn = MainGameScene.Panel<MainPanelCtrlBase>("BtnBedSetup", parent.transform, "床品", MainPanelType.BedSetupPanel, screen, "PanelBedSetup");
+            Set(manager, "btnBedSetup", bedBtn.gameObject);
+            Set(manager, "panelBedSetup", bedBtn);
+            BuildBedSetupPanel(MainGameScene.GetPanel(bedBtn));
+            MainGameScene.ExtraPanels.Add(bedBtn);
             Set(manager, "myBtnAnimCtrl", FadingButtons(parent));
 
             var musicBtn = MainGameScene.Panel<MainPanelCtrlBase>("BtnMusicInstrument", parent.transform, "演奏", MainPanelType.MusicInstrumentPanel, screen, "PanelMusicInstrument");

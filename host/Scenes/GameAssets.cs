@@ -73,6 +73,34 @@ namespace Host.Scenes
             foreach (var (id, name, tag) in new[] { (PianoItemId, "item_piano", ItemTypeTag.Piano), (MarimbaItemId, "item_marimba", ItemTypeTag.Marimba) })
                 AddSwitch<ObjMovInteract_NonDecoBtn>(BuildMovable(NewItem(id, name, ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture, ItemTypeTag.MusicInstrument, tag),
                     CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0), new Vector2Int(1, 0)), "InstrumentSwitch");
+            // beds and what goes with each: pillow, quilt (no flag here); each bedding shows on the bed's front and back
+            BeddingTable = ScriptableObject.CreateInstance<ScrObjBeddingTable>();
+            var beds = new[]
+            {
+                (bed: WoodenBedItemId, name: "item_wooden_bed", pillow: WhitePillowItemId, pillowName: "item_white_pillow", quilt: BlueQuiltItemId, quiltName: "item_blue_quilt"),
+                (bed: BambooBedItemId, name: "item_bamboo_bed", pillow: BambooPillowItemId, pillowName: "item_bamboo_pillow", quilt: BambooMatItemId, quiltName: "item_bamboo_mat"),
+            };
+            var tableNodes = new ScrObjBeddingTable.BeddingTableNode[beds.Length];
+            for (int i = 0; i < beds.Length; i++)
+            {
+                var bed = NewItem(beds[i].bed, beds[i].name, ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture, ItemTypeTag.Bed);
+                var pillow = NewItem(beds[i].pillow, beds[i].pillowName, ItemTypeTag.Bedding, ItemTypeTag.NotForSale);
+                var quilt = NewItem(beds[i].quilt, beds[i].quiltName, ItemTypeTag.Bedding, ItemTypeTag.NotForSale);
+                foreach (var bedding in new[] { pillow, quilt })
+                    foreach (bool front in new[] { true, false })
+                    {
+                        var go = Obj(bedding.name + (front ? "_front" : "_back"), PrefabRoot);
+                        Add<SpriteRenderer>(go).sprite = Art(go.name);
+                        Set(Set(Add<BeddingObj>(go), "linkedItem", bedding), "isForFrontside", front);
+                        Resources.Register("BeddingObjPool/" + go.name, go);
+                    }
+                tableNodes[i] = new ScrObjBeddingTable.BeddingTableNode { Bed = bed, Pillow = pillow, Quilt = quilt };
+                var bedSwitch = AddSwitch<ObjMovInteract_Bed>(BuildMovable(bed, CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0), new Vector2Int(1, 0)), "BedSwitch");
+                Set(bedSwitch, "transCenterFront", Obj("CenterFront", bedSwitch.transform).transform);
+                Set(bedSwitch, "transCenterBack", Obj("CenterBack", bedSwitch.transform).transform);
+                Set(bedSwitch, "scrBeddingTable", BeddingTable);
+            }
+            Set(BeddingTable, "myTableNodes", tableNodes);
             AddBikeLight(BuildMovable(NewItem(EBikeItemId, "item_ebike", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0), new Vector2Int(1, 0)));
             BuildMovable(ItemOf("item_potted_plant"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
 
@@ -178,6 +206,9 @@ namespace Host.Scenes
             return movable;
         }
 
+        public static ScrObjBeddingTable BeddingTable;
+        /// <summary>Beds 26 and 27; the wooden bed's white pillow 30 and blue quilt 31, the bamboo bed's bamboo pillow 32 and mat 33.</summary>
+        public const int WoodenBedItemId = 26, BambooBedItemId = 27, WhitePillowItemId = 30, BlueQuiltItemId = 31, BambooPillowItemId = 32, BambooMatItemId = 33;
         public const int TvItemId = 14, EBikeItemId = 15, PianoItemId = 19, MarimbaItemId = 20, WoodFloorItemId = 21, CheckedFloorItemId = 22, WhiteWallItemId = 24, FlowerWallItemId = 25;
         public static SurfPaperElem FloorPaperElem, WallPaperElem;
         public static SurfSampleAtScene SurfSample;

@@ -253,6 +253,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABedsSetupOffersTheBeddingOfTheOwnedBedsDressesTheBedAndResetGivesTheDefaults()
+        {
+            using var server = new TestServer();
+            var game = HomeInDecoMode(Host.Scenes.GameAssets.WoodenBedItemId);
+            game.Run("click BtnBag", "drag BtnSlot#1 Tile_5_1", Empty, "click BtnDecoDone");
+            Assert.Contains("bed Mov_wooden_bed(Clone): pillow 30, quilt 31, flag -1", game.Show());
+            game.Run("tap BedSwitch", "click BtnBedSetup");
+            string screen = game.Show();
+            Assert.Contains("text TextBedName: 木床", screen);
+            Assert.Contains("[item_white_pillow]", screen);
+            Assert.Contains("[item_blue_quilt]", screen);
+            Assert.DoesNotContain("item_bamboo", screen); // the bamboo bed is not owned
+            Assert.Contains("(preview)", screen);
+            // the pillows' "none" option takes the pillow off, in the preview too
+            game.Run($"click {SlotOf(game, "item_none")}");
+            screen = game.Show();
+            Assert.Contains("bed Mov_wooden_bed(Clone): pillow -1, quilt 31, flag -1\n", screen.Replace("\r", "") + "\n");
+            Assert.Contains("pillow -1, quilt 31, flag -1 (preview)", screen);
+            game.Run("click BtnBackground", "pause");
+
+            var again = TestGame.InMainGame(dataPath: game.DataPath);
+            again.GoTo("Home");
+            Assert.Contains("bed Mov_wooden_bed(Clone): pillow -1, quilt 31, flag -1", again.Show());
+            again.Run("tap BedSwitch", "click BtnBedSetup", "click BtnResetBedding");
+            Assert.Contains("bed Mov_wooden_bed(Clone): pillow 30, quilt 31, flag -1", again.Show());
+        }
+
+        [Fact]
         public void ATappedPianoOffersItsPanelWhoseKeysPlayTheirNotes()
         {
             using var server = new TestServer();
