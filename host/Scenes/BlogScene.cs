@@ -15,21 +15,21 @@ namespace Host.Scenes
     /// </summary>
     public static class BlogScene
     {
-        public const int DayZeroBlog = 1, QuietDayBlog = 2, TeaBlog = 3, ShellBlog = 4, NewYearBlog = 5, ShellItemId = 8;
+        public const int DayZeroBlog = 1, QuietDayBlog = 2, TeaBlog = 3, WindBellBlog = 4, NewYearBlog = 5;
         /// <summary>The day the festival entry comes with.</summary>
         public static readonly Vector3 NewYear = new Vector3(2027, 1, 1);
 
         static BlogScrObjEntryV2[] dailyOrder;
 
-        /// <summary>The entries: the first day's and a quiet day's (daily, in that order), tea with Tuanzi (event 50 at 1), the shell (item 8) and new year (a festival).</summary>
+        /// <summary>The entries: the first day's and a quiet day's (daily, in that order), tea with Tuanzi (event 50 at 1), Baobao's wind bell (item 6) and new year (a festival).</summary>
         public static void Register()
         {
             var text = System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources", "XMLdata", "BlogData_CN.xml"));
             var lines = XDocument.Parse(text).Root.Elements().ToDictionary(b => (int)b.Attribute("BlogID"), b => b.Elements().First().Value);
-            var shell = (Item)Resources.Load("ItemPool/item_shell", typeof(Item));
+            var windBell = (Item)Resources.Load("ItemPool/item_wind_bell", typeof(Item));
             dailyOrder = new[] { Blog(DayZeroBlog, lines, daily: true), Blog(QuietDayBlog, lines, daily: true) };
             Blog(TeaBlog, lines, events: new[] { Condition(DialogueScene.EventTeaWithTuanzi, 1) });
-            Blog(ShellBlog, lines, items: new[] { Set(new BlogItemRelatedCondition(), "requiredItem", shell) });
+            Blog(WindBellBlog, lines, items: new[] { Set(new BlogItemRelatedCondition(), "requiredItem", windBell) });
             Blog(NewYearBlog, lines, festival: NewYear);
         }
 

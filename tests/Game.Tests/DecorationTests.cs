@@ -281,6 +281,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheWallClocksMinuteHandStandsInTheQuarterOfTheHour()
+        {
+            using var server = new TestServer();
+            var game = TestGame.InMainGame();
+            game.GoTo("Home");
+            var hands = Regex.Match(game.Show(), @"wall clock: hour hand (\S+)°, minute hand (\S+)°");
+            Assert.True(hands.Success);
+            float minuteHand = float.Parse(hands.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture);
+            int minute = GameTimer.Instance.SystemTimeNow.Minute;
+            // the hand turns clockwise (negative angles), drawn on the isometric wall: a quarter of the hour spans 60° or 120°
+            (float from, float to) quarter = minute <= 15 ? (-60f, 0f) : minute <= 30 ? (-180f, -60f) : minute <= 45 ? (-240f, -180f) : (-360f, -240f);
+            Assert.InRange(minuteHand, quarter.from, quarter.to);
+        }
+
+        [Fact]
         public void ATappedPianoOffersItsPanelWhoseKeysPlayTheirNotes()
         {
             using var server = new TestServer();

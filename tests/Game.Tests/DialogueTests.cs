@@ -70,15 +70,12 @@ namespace Game.Tests
             Assert.DoesNotContain("npc Baobao", game.Show());
             game.GoTo(where);
             Assert.Contains("npc Baobao", game.Show());
-            // Jumbo chats only once Tuanzi has had tea with the player
-            game.GoTo("Shop");
-            game.Run("tap Jumbo", "wait 1");
-            Assert.DoesNotContain("talking", game.Show());
-
-            var afterTea = TestGame.InMainGame(edit: d => d.eventStatusList[EventTeaWithTuanzi] = 1);
-            afterTea.GoTo("Shop");
-            afterTea.Run("tap Jumbo", "wait 1");
-            Assert.Contains("text BubbleText: 这里的风好舒服。", afterTea.Show());
+            // PingPang has lent the player's sauce and waits for the next day: no talk of his holds until then
+            var waiting = TestGame.InMainGame(edit: d => { d.eventStatusList[Host.Scenes.StoryScene.EventSauce] = 1; d.eventStatusList[Host.Scenes.StoryScene.EventSauceDay] = 0; });
+            waiting.GoTo("Home");
+            waiting.Run("tap PingPang", "wait 1");
+            Assert.DoesNotContain("talking", waiting.Show());
+            Assert.Equal(1, Event(Host.Scenes.StoryScene.EventSauce));
         }
 
         [Fact]

@@ -14,20 +14,21 @@ namespace Game.Tests
         public void TheBagShowsOwnedItemsAndASlotTapTogglesTheirDetails()
         {
             using var server = new TestServer();
-            var game = TestGame.InMainGame(edit: d => d.ownedItemElemList = new[] { Owned(3, 2), Owned(4, 1) });
+            // (not Tuanzi's food, which he may eat at home meanwhile)
+            var game = TestGame.InMainGame(edit: d => d.ownedItemElemList = new[] { Owned(3, 2), Owned(9, 1) });
             game.Run("click BtnBag");
             string screen = game.Show();
             Assert.Contains("panels open: PanelInventory", screen);
             Assert.Contains("button BtnSlot#1 [item_desk_lamp]", screen);
-            Assert.Contains("button BtnSlot#2 [item_bamboo_rice]", screen);
+            Assert.Contains("button BtnSlot#2 [item_orange_soda]", screen);
             Assert.DoesNotContain("BtnSlot#3", screen);
             Assert.Contains("text ItemCount: 2", screen);
             Assert.Equal(12, UnityEngine.Object.FindObjectsOfType<InventorySlot>().Length);
 
             game.Run("click BtnSlot#2");
             screen = game.Show();
-            Assert.Contains("text ItemName: 竹筒饭", screen);
-            Assert.Contains("text ItemPrice: 30", screen);
+            Assert.Contains("text ItemName: 橘子汽水", screen);
+            Assert.Contains("text ItemPrice: 15", screen);
             Assert.Contains("PanelItemDetails", screen);
 
             game.Run("click BtnSlot#2");

@@ -105,7 +105,7 @@ namespace Game.Tests
             using var server = new TestServer();
             var game = TestGame.InMainGame(coins: 100);
             game.GoTo("Beach");
-            game.Run("wait 1");
+            game.Run("wait 2");
             string screen = game.Show();
             Assert.Contains("text BubbleText: 欢迎来到海滩！那边的小摊今天送你一碗海鲜面，去领吧。", screen);
             Assert.Contains("object Goods(Clone)#1 [item_seafood_noodles]", screen);
@@ -193,6 +193,10 @@ namespace Game.Tests
             Assert.Contains("text BubbleText: 这个风铃送给你，挂在窗边会叮叮响。", game.Show());
             Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(6));
             Assert.Equal(2, Event(EventBaobao));
+            // the item brings its blog entry, shown at the next sub-scene switch
+            game.Run("tap");
+            game.GoTo("Home");
+            Assert.Contains("text BlogText: 宝宝送的风铃挂在了窗边，风一吹就叮叮响。", game.Show());
         }
     
 
