@@ -1,10 +1,6 @@
-using System.Linq;
-using System.Xml.Linq;
 using BlogRelated;
-using GameEventRelated;
 using InventoryRelated;
 using UnityEngine;
-using UnityEngine.UI;
 using static Host.SceneKit;
 
 namespace Host.Scenes
@@ -24,11 +20,12 @@ namespace Host.Scenes
         /// <summary>The entries: the first day's and a quiet day's (daily, in that order), tea with Tuanzi (event 50 at 1), Baobao's wind bell (item 6) and new year (a festival).</summary>
         public static void Register()
         {
-            var text = System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources", "XMLdata", "BlogData_CN.xml"));
-            var lines = XDocument.Parse(text).Root.Elements().ToDictionary(b => (int)b.Attribute("BlogID"), b => b.Elements().First().Value);
+            // the pages' text, as the game's own loader reads BlogData_CN
+            var lines = new XMLDataLoaderRelated.BlogXMLDataLoader();
+            lines.LoadBLogXMLData("BlogData_CN");
             var windBell = (Item)Resources.Load("ItemPool/item_wind_bell", typeof(Item));
             dailyOrder = new[] { Blog(DayZeroBlog, lines, daily: true), Blog(QuietDayBlog, lines, daily: true) };
-            Blog(TeaBlog, lines, events: new[] { Condition(DialogueScene.EventTeaWithTuanzi, 1) });
+            Blog(TeaBlog, lines, events: new[] { new BlogEventRelatedCondition { triggerEventCondition = DialogueScene.Condition(DialogueScene.EventTeaWithTuanzi, 1) } });
             Blog(WindBellBlog, lines, items: new[] { Set(new BlogItemRelatedCondition(), "requiredItem", windBell) });
             Blog(NewYearBlog, lines, festival: NewYear);
         }
@@ -38,20 +35,10 @@ namespace Host.Scenes
         {
             Add<BlogXMLDataManager>(Obj("BlogXMLDataManager"));
             Set(blogs, "dailyBlogOrder", dailyOrder);
-            var sensor = Add<GameEventSensor>(blogs.gameObject);
-            sensor.eventWatchList = new[] { new GameEventSensor.WatchEventCondition { eventID = DialogueScene.EventTeaWithTuanzi, desiredConditions = new[] { 1 } } };
-            Set(blogs, "myEventSensor", sensor);
+            Set(blogs, "myEventSensor", StoryScene.Sensor(blogs.gameObject, DialogueScene.EventTeaWithTuanzi, 1));
         }
 
-        static BlogEventRelatedCondition Condition(int eventId, int state)
-        {
-            var c = (EventCondition)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(EventCondition));
-            c.EventID = eventId;
-            c.DesiredStatus = state;
-            return new BlogEventRelatedCondition { triggerEventCondition = c };
-        }
-
-        static BlogScrObjEntryV2 Blog(int id, System.Collections.Generic.Dictionary<int, string> lines, bool daily = false,
+        static BlogScrObjEntryV2 Blog(int id, XMLDataLoaderRelated.BlogXMLDataLoader lines, bool daily = false,
             BlogEventRelatedCondition[] events = null, BlogItemRelatedCondition[] items = null, Vector3? festival = null)
         {
             var so = ScriptableObject.CreateInstance<BlogScrObjEntryV2>();
@@ -78,7 +65,7 @@ namespace Host.Scenes
             var date = Add<BlogDateCtrl>(UI("Date", page.transform));
             Set(date, "myDateText", Label("BlogDate", date.transform, ""));
             Set(entry, "myDateCtrl", date);
-            Set(entry, "myTextList", new[] { Label("BlogText", page.transform, lines[id]) });
+            Set(entry, "myTextList", new[] { Label("BlogText", page.transform, lines.GetBlogXMLDataById(id).BlogSenList[0]) });
             Resources.Register("BlogMonoPool/" + page.name, page);
             return so;
         }

@@ -117,18 +117,20 @@ namespace Host.Scenes
             Description = description,
             Condition = new PhaseCondition
             {
-                myEventConditions = events.Select(e =>
-                {
-                    // as the inspector's data: made without its constructor
-                    var c = (EventCondition)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(EventCondition));
-                    c.EventID = e.id;
-                    c.DesiredStatus = e.state;
-                    c.useInequal = e.unequal;
-                    return c;
-                }).ToArray(),
+                myEventConditions = events.Select(e => Condition(e.id, e.state, e.unequal)).ToArray(),
                 myNpcAnimCondition = new PhaseCondition.NpcAnimCondition { AnimGlobalIds = new int[0] },
             },
         };
+
+        /// <summary>An event condition as the inspector's data makes it: without its constructor (which wants an event component).</summary>
+        public static EventCondition Condition(int eventId, int state, bool unequal = false)
+        {
+            var c = (EventCondition)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(EventCondition));
+            c.EventID = eventId;
+            c.DesiredStatus = state;
+            c.useInequal = unequal;
+            return c;
+        }
 
         /// <summary>The reply choices: a button per choice (its click picks it), faded in and out by its animator.</summary>
         static ChoiceBoxCtrl ChoiceBox(Transform screen)

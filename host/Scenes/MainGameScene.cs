@@ -68,10 +68,7 @@ namespace Host.Scenes
             Add<BlogPoolManager>(Obj("BlogPoolManager"));
             var sfx = TitleScene.BuildSoundEfx();
 
-            var camGo = Obj("Main Camera");
-            camGo.tag = "MainCamera";
-            camGo.transform.position = new Vector3(0, 0, -10);
-            Add<Camera>(camGo).orthographicSize = 5f;
+            var camGo = MainCamera().gameObject;
             main.MyCamera = Add<CameraCtrl>(camGo);
             Add<CameraMover>(camGo);
 

@@ -153,7 +153,7 @@ namespace Host.Scenes
             .GetField("myDirectorData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(director);
 
         /// <summary>A sensor that reports when the event reaches the state.</summary>
-        static GameEventSensor Sensor(GameObject go, int eventId, int state)
+        public static GameEventSensor Sensor(GameObject go, int eventId, int state)
         {
             var sensor = Add<GameEventSensor>(go);
             sensor.eventWatchList = new[] { new GameEventSensor.WatchEventCondition { eventID = eventId, desiredConditions = new[] { state } } };

@@ -18,10 +18,7 @@ namespace Host.Scenes
         /// <summary>The NPC collider recorder: an NPC whose outline was drawn in the scene, the NPC data asset it is stored in, and a sample NPC to spawn.</summary>
         public static void NpcRecorder()
         {
-            var camGo = Obj("Main Camera");
-            camGo.tag = "MainCamera";
-            camGo.transform.position = new Vector3(0, 0, -10);
-            Add<Camera>(camGo).orthographicSize = 5f;
+            MainCamera();
 
             var data = ScriptableObject.CreateInstance<NPCData>();
             data.name = "TuanziData";
@@ -50,9 +47,7 @@ namespace Host.Scenes
         /// </summary>
         public static void BlogEditor()
         {
-            var camGo = Obj("Main Camera");
-            camGo.tag = "MainCamera";
-            Add<Camera>(camGo);
+            MainCamera();
             Add<BlogXMLDataManager>(Obj("BlogXMLDataManager"));
             var canvas = UI("Canvas");
 
