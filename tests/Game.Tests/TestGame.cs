@@ -25,6 +25,8 @@ namespace Game.Tests
             var game = new TestGame(dataPath);
             game.Run("click BtnTapLogin", "tap", "wait 1");
             Assert.Contains("scene: MainGame (1)", game.Show());
+            // the scene has just come in after its load: a second more, as a player looks before touching anything
+            game.Run("wait 1");
             return game;
         }
 
