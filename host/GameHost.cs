@@ -31,6 +31,8 @@ namespace Host
             TapTap.Login.TapLogin.Logout();
             // the project's script execution order: world touches are dispatched after the touched pieces have read the touch
             EngineLoop.SetExecutionOrder(typeof(TouchRelated.TouchManager), 100);
+            // the story events load their saved states before any script reads them
+            EngineLoop.SetExecutionOrder(typeof(GameEventRelated.GameSingleEventV3), -100);
             GameAssets.Register();
             SceneManager.Register(0, TitleScene.Build);
             SceneManager.Register(1, MainGameScene.Build);
@@ -81,7 +83,7 @@ namespace Host
                 case "hold":
                     return Touches(w[1], w.Length > 3 ? w[3] : w[1], 15, TouchPhase.Moved, holdFrames: (int)Math.Round(float.Parse(w[2], CultureInfo.InvariantCulture) / Time.deltaTime));
                 case "drag":
-                    if (w.Length == 5) return Touches(Pixel(w[1], w[2]), Pixel(w[3], w[4]), 15, TouchPhase.Moved);
+                    if (w.Length == 5) return Swipe(Pixel(w[1], w[2]).Value, Pixel(w[3], w[4]).Value);
                     return Visible<Button>().Any(b => b.gameObject.name == w[1].Split('#')[0]) ? DragOutOfPanel(w[1], w[2]) : Touches(w[1], w[2], 15, TouchPhase.Moved);
                 case "key": Input.PressKey(Enum.Parse<KeyCode>(w[1], true)); Frames(1); Wait(SettleSeconds); return "";
                 case "pause": EngineLoop.Broadcast("OnApplicationPause", true); Frames(1); return "";
@@ -174,7 +176,21 @@ namespace Host
             return "";
         }
 
-        static void MoveFinger(ref Vector2 last, Vector2 to, int frames, TouchPhase phase)
+        /// <summary>A swipe across the screen, as a player flicks it: a fifth of a second, the finger lifting at the end while it still moves.</summary>
+        string Swipe(Vector2 from, Vector2 to)
+        {
+            const int frames = 6;
+            Vector2 last = from;
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = last, deltaTime = Time.deltaTime });
+            EngineLoop.RunFrame();
+            MoveFinger(ref last, from + (to - from) * ((frames - 1f) / frames), frames - 1, TouchPhase.Moved, rest: false);
+            Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = to, deltaPosition = to - last, deltaTime = Time.deltaTime });
+            EngineLoop.RunFrame();
+            Wait(SettleSeconds);
+            return "";
+        }
+
+        static void MoveFinger(ref Vector2 last, Vector2 to, int frames, TouchPhase phase, bool rest = true)
         {
             Vector2 from = last;
             for (int i = 1; i <= frames; i++)
@@ -185,7 +201,7 @@ namespace Host
                 last = next;
             }
             // the finger comes to rest where it is
-            if (phase == TouchPhase.Moved)
+            if (phase == TouchPhase.Moved && rest)
             {
                 Input.AddTouch(new Touch { fingerId = 0, phase = phase, position = last, deltaPosition = Vector2.zero, deltaTime = Time.deltaTime });
                 EngineLoop.RunFrame();

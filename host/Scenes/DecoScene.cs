@@ -43,8 +43,11 @@ namespace Host.Scenes
             var homeFloor = FloorTiles("HomeFloor", subscenes[0], new Vector3(-2f, -2.5f, 0), 8, 6, TileFloorType.FirstFloor, CarryGridType.Up_Tile_Indoor);
             var yardFloor = FloorTiles("YardFloor", subscenes[1], new Vector3(-3f, -2.5f, 0), 10, 6, TileFloorType.OutDoor, CarryGridType.Up_Tile_Earth);
 
+            // the home's carpet grid over its floor: carpets lie on it
+            var homeCarpet = FloorTiles("HomeCarpet", subscenes[0], new Vector3(-2f, -2.5f, 0), 8, 6, TileFloorType.FirstFloor, CarryGridType.Up_Tile_Indoor, ItemTypeTag.Carpet, CarpetTileLayer, "CarpetTile");
+
             var deco = Add<HomeDecoManager>(Obj("HomeDecoManager"));
-            Set(deco, "staticTileSets", new[] { homeFloor, yardFloor });
+            Set(deco, "staticTileSets", new[] { homeFloor, yardFloor, homeCarpet });
             var stores = new Transform[subscenes.Length];
             for (int i = 0; i < subscenes.Length; i++) stores[i] = Obj("MovObjStore", subscenes[i]).transform;
             Set(deco, "transMovObjStorePlaces", stores);
@@ -66,19 +69,20 @@ namespace Host.Scenes
             Set(clock, "MinuteObj", Obj("MinuteHand", clock.transform));
         }
 
-        /// <summary>A floor's tile grid: tiles tagged "DecoTile" on the floor-tile layer, each with its grid sprite.</summary>
-        static TileSetHolder FloorTiles(string name, Transform subscene, Vector3 origin, int width, int depth, TileFloorType floor, CarryGridType carry)
+        /// <summary>A floor's tile grid for a kind of furniture: tiles tagged "DecoTile" on that kind's tile layer, each with its grid sprite.</summary>
+        static TileSetHolder FloorTiles(string name, Transform subscene, Vector3 origin, int width, int depth, TileFloorType floor, CarryGridType carry,
+            ItemTypeTag kind = ItemTypeTag.FloorFurniture, int layer = FloorTileLayer, string tileName = "Tile")
         {
             var go = Obj(name, subscene);
             go.transform.position = origin;
             var holder = Add<TileSetHolder>(go);
             Set(holder, "mySetFloorType", floor);
-            Set(holder, "myMatchedType", ItemTypeTag.FloorFurniture);
+            Set(holder, "myMatchedType", kind);
             Set(holder, "myCarryGridType", carry);
             Add<SortingGroup>(go);
             for (int x = 0; x < width; x++)
                 for (int y = 0; y < depth; y++)
-                    Tile($"Tile_{x}_{y}", go.transform, x, y);
+                    Tile($"{tileName}_{x}_{y}", go.transform, x, y, layer);
             return holder;
         }
 
@@ -90,12 +94,12 @@ namespace Host.Scenes
             group.interactable = group.blocksRaycasts = shown;
         }
 
-        /// <summary>One tile of a grid at tile (x, y): tagged "DecoTile" on the floor-tile layer, with its grid sprite.</summary>
-        public static void Tile(string name, Transform holder, int x, int y)
+        /// <summary>One tile of a grid at tile (x, y): tagged "DecoTile" on its tile layer, with its grid sprite.</summary>
+        public static void Tile(string name, Transform holder, int x, int y, int layer = FloorTileLayer)
         {
             var tile = Obj(name, holder);
             tile.tag = "DecoTile";
-            tile.layer = FloorTileLayer;
+            tile.layer = layer;
             // the isometric grid: a step in x goes right and up, a step in y goes left and up (TileUtilities)
             tile.transform.localPosition = new Vector3((x - y) * 0.25f, (x + y) * 0.125f, 0);
             Add<BoxCollider2D>(tile).size = new Vector2(0.4f, 0.2f);

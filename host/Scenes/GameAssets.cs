@@ -40,12 +40,12 @@ namespace Host.Scenes
             NewItem(5, "item_potted_plant", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture);
             NewItem(6, "item_wind_bell", ItemTypeTag.Others, ItemTypeTag.NotForSale);
 
-            NewItem(StoryScene.LaunchBoxItemId, "item_launch_box", ItemTypeTag.Others, ItemTypeTag.NotForSale);
-            NewItem(StoryScene.RedSauceItemId, "item_red_sauce", ItemTypeTag.Food, ItemTypeTag.NotForSale);
-            NewItem(StoryScene.YellowSauceItemId, "item_yellow_sauce", ItemTypeTag.Food, ItemTypeTag.NotForSale);
-            NewItem(StoryScene.YuanYangGuoItemId, "item_yuanyang_pot", ItemTypeTag.Others, ItemTypeTag.NotForSale);
             var goodsItems = new[]
             {
+                NewItem(StoryScene.LaunchBoxItemId, "item_launch_box", ItemTypeTag.Others),
+                NewItem(StoryScene.RedSauceItemId, "item_red_sauce", ItemTypeTag.Food),
+                NewItem(StoryScene.YellowSauceItemId, "item_yellow_sauce", ItemTypeTag.Food),
+                NewItem(StoryScene.YuanYangGuoItemId, "item_yuanyang_pot", ItemTypeTag.Others),
                 NewItem(7, "item_rice_ball", ItemTypeTag.Food),
                 NewItem(8, "item_shell", ItemTypeTag.Others),
                 NewItem(9, "item_orange_soda", ItemTypeTag.Food),
@@ -103,10 +103,12 @@ namespace Host.Scenes
             Set(BeddingTable, "myTableNodes", tableNodes);
             AddBikeLight(BuildMovable(NewItem(EBikeItemId, "item_ebike", ItemTypeTag.Furniture, ItemTypeTag.FloorFurniture), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0), new Vector2Int(1, 0)));
             BuildMovable(ItemOf("item_potted_plant"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0));
+            BuildMovable(ItemOf("item_small_carpet"), CarryGridType.Down_General_OnlyOnGround, null, new Vector2Int(0, 0), new Vector2Int(1, 0));
 
             // papers: floors and walls, one paper element per kind that shows any paper of it
             var floors = new[] { NewItem(WoodFloorItemId, "item_wood_floor", ItemTypeTag.Furniture, ItemTypeTag.FloorPaper, ItemTypeTag.NotForSale), NewItem(CheckedFloorItemId, "item_checked_floor", ItemTypeTag.Furniture, ItemTypeTag.FloorPaper) };
             var walls = new[] { NewItem(WhiteWallItemId, "item_white_wall", ItemTypeTag.Furniture, ItemTypeTag.WallPaper, ItemTypeTag.NotForSale), NewItem(FlowerWallItemId, "item_flower_wall", ItemTypeTag.Furniture, ItemTypeTag.WallPaper) };
+            BuildGoodsData("GoodsPapers", new[] { floors[1], walls[1] });
             FloorPaperElem = BuildPaperElem("FloorPaperElem", floors, stripped: false);
             WallPaperElem = BuildPaperElem("WallPaperElem", walls, stripped: true);
             SurfSample = BuildSurfSample();
@@ -283,7 +285,7 @@ namespace Host.Scenes
             Set(light, "shapeLightBack", Obj("BeamBack", beam.transform));
         }
 
-        /// <summary>How food and small things look on a retailer's spot: a collider shape and a sprite per item.</summary>
+        /// <summary>How food, small things and papers look on a retailer's spot: a collider shape and a sprite per item.</summary>
         static void BuildGoodsData(string name, Item[] items)
         {
             var go = Obj(name, PrefabRoot);

@@ -81,6 +81,8 @@ namespace Host.Scenes
             Set(main, "WorldSpaceCanvas", world);
             Set(player, "coinAnimHolder", world.transform);
             var screen = UI("ScreenSpaceCanvas");
+            // the canvas in the game's design units: 640 wide, scaled to the screen's width
+            screen.GetComponent<RectTransform>().sizeDelta = new Vector2(640f, 640f * Screen.height / Screen.width);
             Set(main, "ScreenSpaceCanvas", screen);
 
             var mask = Add<ScreenMaskCtrl>(UI("ScreenMaskCtrl", screen.transform));
@@ -152,13 +154,22 @@ namespace Host.Scenes
         static MainUIManager mainUI;
         public static readonly System.Collections.Generic.List<MainPanelCtrlBase> ExtraPanels = new System.Collections.Generic.List<MainPanelCtrlBase>();
 
-        /// <summary>The beach retailer: three spots for food and small things, each kept in its own event, refreshed at 0:00 and 12:00.</summary>
+        /// <summary>
+        /// The beach retailer: three spots, each kept in its own event, refreshed at 0:00 and 12:00; the kinds each offers,
+        /// as the goods code shows them: food and small things; furniture (by its piece); papers, food and small things.
+        /// </summary>
         static RetailerCtrl BuildRetailer(Transform beach, Transform screen)
         {
             var retailer = Add<RetailerCtrl>(Obj("BeachRetailer", beach));
             Set(retailer, "sampleGoodsAtScene", GameAssets.Goods);
             Set(retailer, "sampleNpcFog", GameAssets.Fog);
             Set(retailer, "timeToRefreshItems", new[] { 0, 12 });
+            ItemTypeTag[][] kinds =
+            {
+                new[] { ItemTypeTag.Food, ItemTypeTag.Others },
+                new[] { ItemTypeTag.FloorFurniture, ItemTypeTag.Carpet, ItemTypeTag.WallFurniture },
+                new[] { ItemTypeTag.FloorPaper, ItemTypeTag.WallPaper, ItemTypeTag.Food, ItemTypeTag.Others },
+            };
             var spots = new RetailerCtrl.RetailerGoodsSpot[3];
             var states = new GameSingleEventV3[3];
             for (int i = 0; i < spots.Length; i++)
@@ -167,7 +178,7 @@ namespace Host.Scenes
                 spot.transform.position = new Vector3(-2f + 2f * i, -1.5f, 0);
                 var soldOut = Obj("SoldOut" + (i + 1), spot.transform, active: false);
                 Add<SpriteRenderer>(soldOut).sprite = Art("sold_out_tag");
-                spots[i] = new RetailerCtrl.RetailerGoodsSpot { OrRequirements = new[] { ItemTypeTag.Food, ItemTypeTag.Others }, transSpotPos = spot.transform, soldOutTags = soldOut };
+                spots[i] = new RetailerCtrl.RetailerGoodsSpot { OrRequirements = kinds[i], transSpotPos = spot.transform, soldOutTags = soldOut };
                 states[i] = Add<GameSingleEventV3>(spot);
                 states[i].EventID = EventFirstRetailerSpot + i;
             }
@@ -244,9 +255,11 @@ namespace Host.Scenes
             var settings = Panel<MainPanelCtrlBase>("BtnSettings", upper.transform, "设置", MainPanelType.SettingsPanel, panels.transform, "PanelSettings");
             var settingsPanel = GetPanel(settings).transform;
             Label("TextBgmVolume", settingsPanel, "音乐");
-            VolumeSlider("SliderBgmVolume", settingsPanel, bgm.UpdateBGMVolume);
+            // the sliders stand at the kept volumes, the preferences that BgmManager.Start hands back to the mixer
+            var prefs = SaveLoadRelated.GameSaveManager.Instance.SysPrefData;
+            VolumeSlider("SliderBgmVolume", settingsPanel, prefs.bgmVolumePref, bgm.UpdateBGMVolume);
             Label("TextSoundEfxVolume", settingsPanel, "音效");
-            VolumeSlider("SliderSoundEfxVolume", settingsPanel, sfx.UpdateSoundEfxVolume);
+            VolumeSlider("SliderSoundEfxVolume", settingsPanel, prefs.soundEfxVolumePref, sfx.UpdateSoundEfxVolume);
             var bag = Panel<MainPanelCtrl_Inventory>("BtnBag", bottom.transform, "背包", MainPanelType.InventoryPanel, panels.transform, "PanelInventory");
             BuildBag(GetPanel(bag));
             var miniGame = Panel<MainPanelCtrlBase>("BtnMiniGame", panels.transform, null, MainPanelType.MiniGamePanel, panels.transform, "PanelMiniGame");
@@ -321,10 +334,10 @@ namespace Host.Scenes
             return bag;
         }
 
-        static void VolumeSlider(string name, Transform parent, UnityEngine.Events.UnityAction<float> onChanged)
+        static void VolumeSlider(string name, Transform parent, float value, UnityEngine.Events.UnityAction<float> onChanged)
         {
             var slider = Add<Slider>(UI(name, parent));
-            slider.value = 1f;
+            slider.value = value;
             slider.onValueChanged.AddListener(onChanged);
         }
 

@@ -227,6 +227,15 @@ namespace Host.Scenes
 
         static T Named<T>(string name) where T : Component => Object.FindObjectsOfType<T>(true).First(c => c.gameObject.name == name);
 
+        /// <summary>Anchors a UI element to its parent's corners: its offsets alone then lay it out.</summary>
+        static RectTransform Stretch(GameObject go)
+        {
+            var rect = go.GetComponent<RectTransform>();
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            return rect;
+        }
+
         /// <summary>Tuanzi eating the beach's gift noodles at home (spot 0), while the player has them.</summary>
         public static NpcAnimPiece NoodlePiece;
 
@@ -237,12 +246,21 @@ namespace Host.Scenes
             return t;
         }
 
-        /// <summary>The tutorial spotlight: four dark boards around the area of interest, and the guiding hand.</summary>
+        /// <summary>
+        /// The tutorial spotlight over the whole screen: four dark boards (images that take touches) that the display
+        /// lays around the area of interest by their offsets, and the guiding hand.
+        /// </summary>
         static void BuildTutorialSpotlight(Transform screen)
         {
             var display = Add<TutorialDisplayCtrl>(UI("TutorialSpotlight", screen));
-            foreach (string board in new[] { "rectLeftBoard", "rectTopBoard", "rectRightBoard", "rectBottomBoard", "rectAreaOfInterest" })
-                Set(display, board, UI(board.Substring(4), display.transform).GetComponent<RectTransform>());
+            Stretch(display.gameObject);
+            foreach (string board in new[] { "rectLeftBoard", "rectTopBoard", "rectRightBoard", "rectBottomBoard" })
+            {
+                var go = UI(board.Substring(4), display.transform);
+                Add<UnityEngine.UI.Image>(go);
+                Set(display, board, Stretch(go));
+            }
+            Set(display, "rectAreaOfInterest", UI("AreaOfInterest", display.transform).GetComponent<RectTransform>());
             var hand = UI("Hand", display.transform);
             Add<Animator>(hand).controller = new AnimatorController().On("DecoGuide", 1f);
             Set(display, "handAnimCtrl", hand.GetComponent<Animator>());

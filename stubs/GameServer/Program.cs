@@ -1,8 +1,8 @@
 // Stand-in for the game's server: listens on 127.0.0.1 and the game's port (36360) through the NetworkTransport
 // stand-in, answers every connection with a Net_SyncTime (its own clock, the version string from a setting) in the
-// game's own message types and encryption, and prints the reports it receives.
-// Settings: --version V (or GAME_SERVER_VERSION, default v0.1), --disconnect (or GAME_SERVER_DISCONNECT=true): ask
-// the client to disconnect once it has the time.
+// game's own message types and encryption, asking the client to disconnect once it has the time (as the game's
+// server does), and prints the reports it receives.
+// Settings: --version V (or GAME_SERVER_VERSION, default v0.1).
 using System;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -22,12 +22,8 @@ namespace GameServer
         public static void Main(string[] args)
         {
             string version = Environment.GetEnvironmentVariable("GAME_SERVER_VERSION") ?? "v0.1";
-            bool disconnect = Environment.GetEnvironmentVariable("GAME_SERVER_DISCONNECT") == "true";
             for (int i = 0; i < args.Length; i++)
-            {
                 if (args[i] == "--version") version = args[++i];
-                else if (args[i] == "--disconnect") disconnect = true;
-            }
 
             NetworkTransport.Init();
             var config = new ConnectionConfig();
@@ -43,7 +39,7 @@ namespace GameServer
                 {
                     case NetworkEventType.ConnectEvent:
                         Console.WriteLine($"client {conn} connected");
-                        var sync = new Net_SyncTime { ServerTime = DateTime.Now.ToString(), VersionIndex = version, DisconnectWhenReceived = disconnect };
+                        var sync = new Net_SyncTime { ServerTime = DateTime.Now.ToString(), VersionIndex = version, DisconnectWhenReceived = true };
                         NetworkTransport.Send(host, conn, channel, Encode(sync), BufferSize, out _);
                         Console.WriteLine($"sent Net_SyncTime {sync.ServerTime} {sync.VersionIndex}");
                         break;

@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine.EventSystems: the event system (a world tap is never over a UI object here)
-// and the pointer handler interfaces. The host says when a finger is on a UI element.
+// Stand-in for UnityEngine.EventSystems: the event system (a touch is over a UI object when the host's finger is on
+// a button, or the touch lies on an active graphic that is a raycast target) and the pointer handler interfaces.
+using System.Linq;
+
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour { }
@@ -15,10 +17,22 @@ namespace UnityEngine.EventSystems
                 return fallback;
             }
         }
-        /// <summary>Set by the host while a finger is on a UI element; a world tap is never over one.</summary>
+        /// <summary>Set by the host while a finger is on a UI button (buttons are not laid out here).</summary>
         public static bool pointerOverUI;
         public bool IsPointerOverGameObject() => pointerOverUI;
-        public bool IsPointerOverGameObject(int pointerId) => pointerOverUI;
+
+        /// <summary>As Unity's raycast of the UI for the touch with this finger: over an active graphic that takes rays.</summary>
+        public bool IsPointerOverGameObject(int pointerId)
+        {
+            if (pointerOverUI) return true;
+            for (int i = 0; i < Input.touchCount; i++)
+                if (Input.GetTouch(i).fingerId == pointerId)
+                {
+                    Vector2 at = Input.GetTouch(i).position;
+                    return Object.FindObjectsOfType<UI.Graphic>().Any(g => g.IsRaycastTargetAt(at));
+                }
+            return false;
+        }
     }
 
     public class BaseEventData { }

@@ -10,6 +10,15 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         public bool raycastTarget = true;
         public RectTransform rectTransform => transform as RectTransform;
+
+        /// <summary>Whether a ray at this screen point stops on this graphic: active, a raycast target, not under a CanvasGroup that lets rays through, and the point in its area.</summary>
+        internal bool IsRaycastTargetAt(Vector2 screenPoint)
+        {
+            if (!raycastTarget || !isActiveAndEnabled || rectTransform == null) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>() is CanvasGroup g && g.enabled && !g.blocksRaycasts) return false;
+            return rectTransform.ScreenArea().Contains(screenPoint);
+        }
     }
     public class MaskableGraphic : Graphic { }
 

@@ -54,6 +54,13 @@ namespace Game.Tests
             game.Run("pause");
             var again = TestGame.InMainGame(dataPath: game.DataPath);
             Assert.Contains("volumes: music 0.30, sound effects 0.60", again.Show());
+            // the settings panel's sliders stand at the kept volumes, and a slide back to full is heard
+            again.Run("click BtnSettings");
+            string screen = again.Show();
+            Assert.Contains("slider SliderBgmVolume: 0.30", screen);
+            Assert.Contains("slider SliderSoundEfxVolume: 0.60", screen);
+            again.Run("slide SliderBgmVolume 1");
+            Assert.Contains("volumes: music 1.00, sound effects 0.60", again.Show());
         }
 
         [Fact]

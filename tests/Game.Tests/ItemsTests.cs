@@ -77,8 +77,6 @@ namespace Game.Tests
     /// <summary>The beach retailer, for a player whose beach opening is done (the beach story then runs it by its schedule).</summary>
     public class RetailerTests
     {
-        static readonly int[] SmallThings = { 4, 7, 8, 9, 10 };
-
         static TestGame AtTheBeach(int coins, System.Action<SaveLoadRelated.GameSaveData> edit = null)
         {
             var game = TestGame.InMainGame(coins: coins, edit: d => { d.eventStatusList[Host.Scenes.StoryScene.EventBeachOpening] = 10; edit?.Invoke(d); });
@@ -96,8 +94,13 @@ namespace Game.Tests
             string screen = game.Show();
             Assert.Contains("object Goods(Clone)#3", screen);
             var ids = new[] { SpotState(0), SpotState(1), SpotState(2) };
-            Assert.All(ids, id => Assert.Contains(id, SmallThings));
             Assert.Equal(3, ids.Distinct().Count());
+            // each spot offers its kinds: food and small things; furniture; papers, food and small things
+            var offered = ids.Select(ItemPoolManager.Instance.GetOneItemByID).ToArray();
+            Assert.All(offered, i => Assert.False(i.IsNotForSale));
+            Assert.True(offered[0].IsFood || offered[0].IsOthers);
+            Assert.True(offered[1].IsFloorFurniture || offered[1].IsCarpet);
+            Assert.True(offered[2].IsSurfacePaper || offered[2].IsFood || offered[2].IsOthers);
 
             game.Run("tap Goods(Clone)#1");
             screen = game.Show();
@@ -112,6 +115,45 @@ namespace Game.Tests
             Assert.Equal(-1, SpotState(0));
             Assert.DoesNotContain("Goods(Clone)#3", screen);
             Assert.True(UnityEngine.GameObject.Find("SoldOut1") != null);
+        }
+
+        [Fact]
+        public void APieceOfFurnitureAndAPaperAreBoughtAtTheStallIntoTheBag()
+        {
+            using var server = new TestServer();
+            var game = AtTheBeach(coins: 300, edit: d =>
+            {
+                d.eventStatusList[21] = 7; d.eventStatusList[22] = Host.Scenes.DecoScene.DeskItemId; d.eventStatusList[23] = Host.Scenes.GameAssets.CheckedFloorItemId;
+                d.lastActionTimes[TimeActionIdx.LastBeachRetailerRefreshTime] = System.DateTime.Now;
+            });
+            Assert.Contains("object Goods(Clone)#2 [item_desk_0]", game.Show());
+            game.Run("tap Goods(Clone)#2");
+            Assert.Contains("text ItemName: 书桌", game.Show());
+            game.Run("click BtnBuy", "tap Goods(Clone)#2");
+            Assert.Contains("text ItemName: 格子地板", game.Show());
+            game.Run("click BtnBuy");
+            Assert.Contains("coins: 60", game.Show());
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Host.Scenes.DecoScene.DeskItemId));
+            Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(Host.Scenes.GameAssets.CheckedFloorItemId));
+        }
+
+        [Fact]
+        public void EveryItemWithAPriceComesUpAtSomeSpotAndShowsOnTheStallAndNoGiftDoes()
+        {
+            using var server = new TestServer();
+            var game = AtTheBeach(coins: 100);
+            var retailer = UnityEngine.Object.FindObjectOfType<RetailerCtrl>();
+            var spots = (RetailerCtrl.RetailerGoodsSpot[])typeof(RetailerCtrl).GetField("goodsSpots", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(retailer);
+            var offered = new System.Collections.Generic.HashSet<Item>();
+            for (int n = 0; n < 300; n++)
+                foreach (var spot in spots) offered.Add(ItemPoolManager.Instance.GenerateOneRandomRetailerProduct(spot.OrRequirements));
+            var priced = UnityEngine.Resources.LoadAll("ItemPool", typeof(Item)).Cast<Item>().Where(i => i.BuyPrice > 0);
+            Assert.Equal(priced.Select(i => i.ItemID).OrderBy(i => i), offered.Select(i => i.ItemID).OrderBy(i => i));
+            foreach (var item in offered)
+            {
+                retailer.SpawnItemsInScene(new[] { item });
+                Assert.Contains(retailer.GoodsAtSceneList, g => g.LinkedItem == item);
+            }
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace Game.Tests
         static float CameraX(string screen) => float.Parse(Regex.Match(screen, @"camera x: (-?[\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
 
         [Fact]
-        public void ADragMovesTheCameraWhichStaysWithinTheSubscenesBounds()
+        public void ASwipeFlingsTheCameraWhichStaysWithinTheSubscenesBounds()
         {
             using var server = new TestServer();
             var game = TestGame.InMainGame();
@@ -23,9 +23,10 @@ namespace Game.Tests
             Assert.Equal(0f, CameraX(screen));
             float right = RightBound[Subscene(screen)];
 
+            // a swipe lifts while the finger moves: the camera flings on past the finger's 300 px (192 px a unit)
             game.Run("drag 800 300 500 300");
             float moved = CameraX(game.Show());
-            Assert.True(moved > 0.5f && moved <= right + 6f, "camera at " + moved);
+            Assert.True(moved > 300f / 192f && moved <= right + 6f, "camera at " + moved);
 
             for (int i = 0; i < 4; i++) game.Host.Run("drag 1000 300 100 300");
             Assert.True(CameraX(game.Show()) <= right + 6f, "past the soft margin");

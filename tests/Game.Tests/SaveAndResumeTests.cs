@@ -71,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void AResumeInTheMainGameWaitsForTheServerAndOneInTheOpeningGoesBackToTheTitle()
         {
-            using var server = new TestServer("--disconnect");
+            using var server = new TestServer();
             var game = TestGame.InMainGame();
             game.Run("wait 2", "pause", "resume");
             Assert.Contains("正在重新连接服务器", game.Show());

@@ -111,6 +111,11 @@ namespace Game.Tests
             Assert.Contains("object Goods(Clone)#1 [item_seafood_noodles]", screen);
             game.Run("tap");
             Assert.Contains("tutorial spotlight on TutorialGiftSpot", game.Show());
+            // the spotlight's dark boards take a tap outside its hole: another of the stall's goods does not open
+            game.Run("tap Goods(Clone)#2");
+            screen = game.Show();
+            Assert.DoesNotContain("text ItemName", screen);
+            Assert.Contains("tutorial spotlight on TutorialGiftSpot", screen);
             game.Run("tap Goods(Clone)#1");
             screen = game.Show();
             Assert.Contains("text ItemName: 海鲜面", screen);
@@ -187,6 +192,16 @@ namespace Game.Tests
             Assert.Contains("text BubbleText: 嘀嘀！（无人机摇摇晃晃地飞了起来）", game.Show());
             game.Run("tap");
             Assert.Equal(1, Event(EventDroneLastTalkDay));
+            // in phase 1 it waits two game days after that talk: on day 2 it is not awake yet
+            game = TestGame.InMainGame(edit: d =>
+            {
+                d.eventStatusList[EventBeachOpening] = 10;
+                d.eventStatusList[10] = 2;
+                d.eventStatusList[EventDronePhase] = 1;
+                d.eventStatusList[EventDroneLastTalkDay] = 1;
+            });
+            Assert.Equal(1, Event(EventDronePhase));
+            Assert.Equal(1, Event(EventDroneLastTalkDay));
 
             game.GoTo(DateTime.Now.Hour <= 11 ? "Yard" : "Beach");
             game.Run("tap Baobao", "wait 2", "tap", "wait 2");
@@ -217,6 +232,10 @@ namespace Game.Tests
             Assert.Equal(1, Event(EventSauce));
             Assert.Equal(0, PlayerDataManager.Instance.GetTheCountsOfCertainItem(RedSauceItemId));
             Assert.Equal(0, Event(EventSauceDay));
+
+            // a restart the same game day: the gift waits
+            TestGame.InMainGame(edit: d => { d.eventStatusList[10] = 1; d.eventStatusList[EventSauce] = 1; d.eventStatusList[EventSauceDay] = 1; });
+            Assert.Equal(1, Event(EventSauce));
 
             // the next game day
             var nextDay = TestGame.InMainGame(edit: d => { d.eventStatusList[10] = 1; d.eventStatusList[EventSauce] = 1; d.eventStatusList[EventSauceDay] = 0; });

@@ -43,11 +43,15 @@ namespace Game.Tests
 
         static readonly string[] Subscenes = global::Host.Scenes.MainGameScene.SubsceneNames;
 
-        /// <summary>Travels by the map to a sub-scene, unless the player is there already.</summary>
+        /// <summary>
+        /// Travels by the map to a sub-scene by a real switch, so that what a switch into it starts runs: where the game
+        /// happened to start there, by way of home (or the yard, for home).
+        /// </summary>
         public void GoTo(string subscene)
         {
             int target = Array.IndexOf(Subscenes, subscene);
-            if (MainManager.Instance.CurActiveSubsceneId != target) Run("click BtnMap", "click MapNode" + subscene);
+            if (MainManager.Instance.CurActiveSubsceneId == target) Run("click BtnMap", "click MapNode" + (target == 0 ? Subscenes[1] : Subscenes[0]));
+            Run("click BtnMap", "click MapNode" + subscene);
             Assert.Equal(target, MainManager.Instance.CurActiveSubsceneId);
         }
 
