@@ -123,8 +123,12 @@ namespace Host
         string TapObject(string name)
         {
             Vector2? p = ScreenPointOf(name);
-            return p == null ? "no object " + name + " on the screen" : TapAt(p.Value);
+            return p == null ? "no object " + name + " on the screen" : OffScreen(name, p.Value) ?? TapAt(p.Value);
         }
+
+        /// <summary>A finger reaches only what the screen shows: an object beyond its left or right edge waits for a swipe of the camera.</summary>
+        static string OffScreen(string name, Vector2 p) =>
+            p.x < 0 ? "object " + name + " is off the screen to the left" : p.x >= Screen.width ? "object " + name + " is off the screen to the right" : null;
 
         /// <summary>Where a world object's collider stands on the screen, through the camera.</summary>
         static Collider2D ColliderOf(string name)
@@ -153,6 +157,7 @@ namespace Host
         {
             Vector2? a = ScreenPointOf(from), b = ScreenPointOf(to);
             if (a == null || b == null) return "no object " + (a == null ? from : to) + " on the screen";
+            if ((OffScreen(from, a.Value) ?? OffScreen(to, b.Value)) is string off) return off;
             // the finger that grabbed the piece moves it by as much as it moves: its base lands on the target
             if (from != to) b = a + (b - (Vector2)Camera.main.WorldToScreenPoint(ColliderOf(from).transform.position));
             return Touches(a, b, frames, middle, holdFrames);
@@ -250,6 +255,7 @@ namespace Host
             Vector2? target = ScreenPointOf(to);
             if (button == null) return "no button " + buttonName + " on the screen";
             if (target == null) return "no object " + to + " on the screen";
+            if (OffScreen(to, target.Value) is string off) return off;
             Vector2 last = target.Value + new Vector2(0, -120);
             Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = last, deltaTime = Time.deltaTime });
             foreach (var handler in button.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>())

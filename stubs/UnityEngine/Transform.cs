@@ -112,25 +112,27 @@ namespace UnityEngine
 
         /// <summary>
         /// The element's area in its canvas's units: its anchors and offsets within its parent's area (layout is not
-        /// computed, so an element that no anchors or offsets place has none). A screen canvas (a root RectTransform)
-        /// spans its sizeDelta; an element in the world is not laid out here and has no area.
+        /// computed, so an element that no anchors or offsets place has none). The canvas spans its sizeDelta.
         /// </summary>
         Rect CanvasArea()
         {
-            if (parent == null) return new Rect(0, 0, sizeDelta.x, sizeDelta.y);
-            if (!(parent is RectTransform p)) return new Rect(0, 0, 0, 0);
+            if (!(parent is RectTransform p)) return new Rect(0, 0, sizeDelta.x, sizeDelta.y);
             Rect a = p.CanvasArea();
             Vector2 min = new Vector2(a.x + anchorMin.x * a.width + offsetMin.x, a.y + anchorMin.y * a.height + offsetMin.y);
             Vector2 max = new Vector2(a.x + anchorMax.x * a.width + offsetMax.x, a.y + anchorMax.y * a.height + offsetMax.y);
             return new Rect(min.x, min.y, max.x - min.x, max.y - min.y);
         }
 
-        /// <summary>The element's area on the screen in pixels: its canvas is scaled to the screen's width, as a canvas scaler does.</summary>
+        /// <summary>
+        /// The element's area on the screen in pixels: a screen canvas (a root RectTransform) is scaled to the screen's
+        /// width, as a canvas scaler does; an element in the world is not laid out here and has none.
+        /// </summary>
         internal Rect ScreenArea()
         {
             RectTransform canvas = this;
             while (canvas.parent is RectTransform p) canvas = p;
-            float scale = canvas.sizeDelta.x > 0 ? Screen.width / canvas.sizeDelta.x : 0f;
+            if (canvas.parent != null || canvas.sizeDelta.x <= 0) return new Rect(0, 0, 0, 0);
+            float scale = Screen.width / canvas.sizeDelta.x;
             Rect a = CanvasArea();
             return new Rect(a.x * scale, a.y * scale, a.width * scale, a.height * scale);
         }

@@ -16,7 +16,8 @@ namespace Game.Tests
             using var server = new TestServer();
             var game = TestGame.InMainGame();
             game.GoTo("Yard");
-            game.Run("tap Tuanzi", "wait 2", "click BtnChoice1", "tap");
+            game.TapOn("Tuanzi");
+            game.Run("wait 2", "click BtnChoice1", "tap");
             Assert.DoesNotContain("BlogText", game.Show());
             // at the next sub-scene switch it pops up; a tap sends it into the handbook, which shows the reminder dot
             game.GoTo("Home");

@@ -17,7 +17,8 @@ namespace Game.Tests
             var game = TestGame.InMainGame();
             game.GoTo("Yard");
             Assert.Contains("npc Tuanzi at (-4.00, -1.50), anim stand", game.Show());
-            game.Run("tap Tuanzi", "wait 2");
+            game.TapOn("Tuanzi");
+            game.Run("wait 2");
             string screen = game.Show();
             Assert.Contains("text BubbleText: 你好呀！要不要一起喝杯茶？", screen);
             Assert.Contains("text NameText: 团子", screen);
@@ -42,7 +43,8 @@ namespace Game.Tests
             var again = TestGame.InMainGame(dataPath: game.DataPath);
             again.Run("tap"); // the tea's blog entry pops up at the start: a tap sends it into the handbook
             again.GoTo("Yard");
-            again.Run("tap Tuanzi", "wait 1");
+            again.TapOn("Tuanzi");
+            again.Run("wait 1");
             Assert.Contains("text BubbleText: 茶好喝吗？今天天气真好。", again.Show());
         }
 
@@ -52,10 +54,13 @@ namespace Game.Tests
             using var server = new TestServer();
             var game = TestGame.InMainGame();
             game.GoTo("Yard");
-            game.Run("tap Tuanzi", "wait 2", "click BtnChoice2", "wait 1");
+            game.TapOn("Tuanzi");
+            game.Run("wait 2", "click BtnChoice2", "wait 1");
             Assert.Contains("text BubbleText: 那下次再来喝吧。", game.Show());
             Assert.Equal(-1, Event(EventTeaWithTuanzi));
-            game.Run("tap", "tap Tuanzi", "wait 1");
+            game.Run("tap");
+            game.TapOn("Tuanzi");
+            game.Run("wait 1");
             Assert.Contains("text BubbleText: 你好呀！要不要一起喝杯茶？", game.Show());
         }
 
@@ -73,7 +78,8 @@ namespace Game.Tests
             // PingPang has lent the player's sauce and waits for the next day: no talk of his holds until then
             var waiting = TestGame.InMainGame(edit: d => { d.eventStatusList[Host.Scenes.StoryScene.EventSauce] = 1; d.eventStatusList[Host.Scenes.StoryScene.EventSauceDay] = 0; });
             waiting.GoTo("Home");
-            waiting.Run("tap PingPang", "wait 1");
+            waiting.TapOn("PingPang");
+            waiting.Run("wait 1");
             Assert.DoesNotContain("talking", waiting.Show());
             Assert.Equal(1, Event(Host.Scenes.StoryScene.EventSauce));
         }

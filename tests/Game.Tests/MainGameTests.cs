@@ -77,7 +77,7 @@ namespace Game.Tests
             Assert.Contains("panels open: none", screen);
 
             int gateTo = next == 0 ? 1 : 0;
-            game.Run("tap GateTo" + names[gateTo]);
+            game.TapOn("GateTo" + names[gateTo]);
             Assert.Equal(gateTo, Subscene(game.Show()));
         }
     }

@@ -15,7 +15,7 @@ namespace Game.Tests
         {
             var game = TestGame.InMainGame(coins: 100);
             game.GoTo("Yard");
-            game.Run("tap MiniGameStation");
+            game.TapOn("MiniGameStation");
             Assert.Contains("PanelMiniGame", game.Show());
             return game;
         }
@@ -46,7 +46,7 @@ namespace Game.Tests
             Assert.Contains($"coins: {100 + reward}", screen);
             Assert.DoesNotContain("PanelMiniGame", screen);
 
-            game.Run("tap MiniGameStation");
+            game.TapOn("MiniGameStation");
             Assert.Contains("今天已经玩过了，明天再来吧", game.Show());
             Assert.Equal("button BtnStartMiniGame does not respond", game.Run("click BtnStartMiniGame"));
         }

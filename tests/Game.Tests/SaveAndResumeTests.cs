@@ -17,7 +17,8 @@ namespace Game.Tests
             game.Run("tap CoinPack(Clone)", "click BtnDecoMode", "click BtnBag", "drag BtnSlot#1 Tile_5_1", "tap 540 1700", "click BtnDecoDone");
             // a finished talk, and the blog entry it brings (shown at the next switch, then sent into the handbook)
             game.GoTo("Yard");
-            game.Run("tap Tuanzi", "wait 2", "click BtnChoice1", "tap");
+            game.TapOn("Tuanzi");
+            game.Run("wait 2", "click BtnChoice1", "tap");
             game.GoTo("Home");
             game.Run("tap");
             string before = game.Show();

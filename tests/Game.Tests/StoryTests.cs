@@ -47,7 +47,9 @@ namespace Game.Tests
             Assert.Contains("tutorial spotlight on BtnMap", game.Show());
             game.Run("click BtnMap");
             Assert.Contains("tutorial spotlight on MapNodeYard", game.Show());
-            game.Run("click MapNodeYard", "wait 2", "tap Tuanzi", "wait 1", "tap", "wait 1");
+            game.Run("click MapNodeYard", "wait 2");
+            game.TapOn("Tuanzi");
+            game.Run("wait 1", "tap", "wait 1");
             // the first day's blog entry pops up; into the handbook with it, and the opening is done
             Assert.Contains("text BlogText: 搬到团子的小岛的第一天。", game.Show());
             Assert.Equal(9, Event(EventOpening));
@@ -64,7 +66,8 @@ namespace Game.Tests
             using var server = new TestServer();
             var game = TestGame.InMainGame(coins: 100);
             game.GoTo("Yard");
-            game.Run("tap Lulu", "wait 2", "click BtnChoice1", "wait 1");
+            game.TapOn("Lulu");
+            game.Run("wait 2", "click BtnChoice1", "wait 1");
             Assert.Contains("text BubbleText: 太好了，马上开始！", game.Show());
             // the talk ends; the ad loads behind its loading page, plays, and Lulu thanks the player
             game.Run("tap", "wait 1");
@@ -94,7 +97,8 @@ namespace Game.Tests
             game.GoTo("Yard");
             Assert.Contains("npc Lulu", game.Show());
             Assert.Equal(-1, Event(EventAdTalk));
-            game.Run("tap Lulu", "wait 2");
+            game.TapOn("Lulu");
+            game.Run("wait 2");
             Assert.Contains("text BubbleText: 你好！可以帮我看一段广告吗？看完送你300金币。", game.Show());
         }
     
@@ -152,7 +156,8 @@ namespace Game.Tests
                 game.GoTo("Home");
                 game.GoTo("Shop");
                 Assert.Equal(0, Event(EventGooGoo));
-                game.Run("tap Jumbo", "wait 2");
+                game.TapOn("Jumbo");
+                game.Run("wait 2");
                 string screen = game.Show();
                 Assert.Contains("text BubbleText: 我们在等商店开门呢。", screen);
                 if (hasBox)
@@ -188,7 +193,8 @@ namespace Game.Tests
             Assert.Equal(1, Event(EventDronePhase));
             Assert.Equal(-1, Event(EventDroneLastTalkDay));
             game.GoTo("Beach");
-            game.Run("tap Drone", "wait 2");
+            game.TapOn("Drone");
+            game.Run("wait 2");
             Assert.Contains("text BubbleText: 嘀嘀！（无人机摇摇晃晃地飞了起来）", game.Show());
             game.Run("tap");
             Assert.Equal(1, Event(EventDroneLastTalkDay));
@@ -204,7 +210,8 @@ namespace Game.Tests
             Assert.Equal(1, Event(EventDroneLastTalkDay));
 
             game.GoTo(DateTime.Now.Hour <= 11 ? "Yard" : "Beach");
-            game.Run("tap Baobao", "wait 2", "tap", "wait 2");
+            game.TapOn("Baobao");
+            game.Run("wait 2", "tap", "wait 2");
             Assert.Contains("text BubbleText: 这个风铃送给你，挂在窗边会叮叮响。", game.Show());
             Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(6));
             Assert.Equal(2, Event(EventBaobao));
@@ -221,7 +228,8 @@ namespace Game.Tests
             using var server = new TestServer();
             var game = TestGame.InMainGame(edit: d => d.ownedItemElemList = new[] { new InventoryRelated.SaveItemElement { itemId = RedSauceItemId, itemCount = 1 } });
             game.GoTo("Home");
-            game.Run("tap PingPang", "wait 1", "tap", "wait 2");
+            game.TapOn("PingPang");
+            game.Run("wait 1", "tap", "wait 2");
             string screen = game.Show();
             Assert.Contains("text BubbleText: 你有辣酱吗？我给你推荐一种。", screen);
             Assert.Contains("button BtnChoice1: 红辣酱怎么样？", screen);
@@ -241,7 +249,8 @@ namespace Game.Tests
             var nextDay = TestGame.InMainGame(edit: d => { d.eventStatusList[10] = 1; d.eventStatusList[EventSauce] = 1; d.eventStatusList[EventSauceDay] = 0; });
             Assert.Equal(3, Event(EventSauce));
             nextDay.GoTo("Home");
-            nextDay.Run("tap PingPang", "wait 2");
+            nextDay.TapOn("PingPang");
+            nextDay.Run("wait 2");
             Assert.Contains("text BubbleText: 昨天的辣酱真好吃！这个竹筒饭送你。", nextDay.Show());
             Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(4));
             Assert.Equal(10, Event(EventSauce));

@@ -55,6 +55,19 @@ namespace Game.Tests
             Assert.Equal(target, MainManager.Instance.CurActiveSubsceneId);
         }
 
+        /// <summary>Taps a world object as a player does: where it is off the screen, the camera is swiped toward it first.</summary>
+        public void TapOn(string name)
+        {
+            for (int i = 0; i < 6; i++)
+            {
+                string said = Run("tap " + name);
+                if (said.EndsWith("to the left")) Run("drag 300 1800 700 1800");
+                else if (said.EndsWith("to the right")) Run("drag 700 1800 300 1800");
+                else { Assert.Equal("", said); return; }
+            }
+            Assert.Fail(name + " stays off the screen");
+        }
+
         /// <summary>A story event's state, as the game keeps it.</summary>
         public static int Event(int id) => SaveLoadRelated.GameSaveManager.Instance.InquireEventStatus(id);
 
