@@ -80,7 +80,8 @@ namespace Game.Tests
             Assert.DoesNotContain("正在重新连接服务器", game.Show());
 
             var fresh = new TestGame();
-            fresh.Run("click BtnTapLogin", "wait 2", "pause", "resume", "wait 1");
+            // paused as soon as the title is synced: the client still disconnects as the server asked, and the title offers its retry
+            fresh.Run("click BtnTapLogin", "pause", "resume", "wait 3");
             Assert.Contains("连接失败，点击屏幕重试", fresh.Show());
             fresh.Run("tap");
             Assert.Contains("点击屏幕开始", fresh.Show());

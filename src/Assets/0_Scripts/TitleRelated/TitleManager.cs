@@ -101,7 +101,7 @@ namespace TitleRelated
 
         private void OnClientDisconnected(object sender, System.EventArgs e)
         {
-            if (NetworkClient.Instance.DisconnectWhenReceivedServerTime)
+            if (NetworkClient.Instance.DisconnectWhenReceivedServerTime && ServerDataManager.Instance.HasSyncedWithServer)
             {
 
                 return;
