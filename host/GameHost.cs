@@ -120,15 +120,19 @@ namespace Host
             return "";
         }
 
-        string TapObject(string name)
-        {
-            Vector2? p = ScreenPointOf(name);
-            return p == null ? "no object " + name + " on the screen" : OffScreen(name, p.Value) ?? TapAt(p.Value);
-        }
+        string TapObject(string name) => Reach(name, out Vector2 p) ?? TapAt(p);
 
-        /// <summary>A finger reaches only what the screen shows: an object beyond its left or right edge waits for a swipe of the camera.</summary>
-        static string OffScreen(string name, Vector2 p) =>
-            p.x < 0 ? "object " + name + " is off the screen to the left" : p.x >= Screen.width ? "object " + name + " is off the screen to the right" : null;
+        /// <summary>
+        /// Where a finger touches a world object on the screen, or why it can't: there is no such object, or it is beyond
+        /// the screen's left or right edge (a finger reaches only what the screen shows; a swipe of the camera brings it in).
+        /// </summary>
+        static string Reach(string name, out Vector2 p)
+        {
+            Vector2? at = ScreenPointOf(name);
+            p = at ?? Vector2.zero;
+            if (at == null) return "no object " + name + " on the screen";
+            return p.x < 0 ? "object " + name + " is off the screen to the left" : p.x >= Screen.width ? "object " + name + " is off the screen to the right" : null;
+        }
 
         /// <summary>Where a world object's collider stands on the screen, through the camera.</summary>
         static Collider2D ColliderOf(string name)
@@ -155,9 +159,8 @@ namespace Host
         /// <summary>A touch that begins on one object, is held there for some frames, moves to another over the given frames, and ends.</summary>
         string Touches(string from, string to, int frames, TouchPhase middle, int holdFrames = 0)
         {
-            Vector2? a = ScreenPointOf(from), b = ScreenPointOf(to);
-            if (a == null || b == null) return "no object " + (a == null ? from : to) + " on the screen";
-            if ((OffScreen(from, a.Value) ?? OffScreen(to, b.Value)) is string off) return off;
+            string refusedFrom = Reach(from, out Vector2 a), refusedTo = Reach(to, out Vector2 b);
+            if ((refusedFrom ?? refusedTo) is string refused) return refused;
             // the finger that grabbed the piece moves it by as much as it moves: its base lands on the target
             if (from != to) b = a + (b - (Vector2)Camera.main.WorldToScreenPoint(ColliderOf(from).transform.position));
             return Touches(a, b, frames, middle, holdFrames);
@@ -252,11 +255,9 @@ namespace Host
         string DragOutOfPanel(string buttonName, string to)
         {
             var button = ButtonOf(buttonName);
-            Vector2? target = ScreenPointOf(to);
             if (button == null) return "no button " + buttonName + " on the screen";
-            if (target == null) return "no object " + to + " on the screen";
-            if (OffScreen(to, target.Value) is string off) return off;
-            Vector2 last = target.Value + new Vector2(0, -120);
+            if (Reach(to, out Vector2 target) is string refused) return refused;
+            Vector2 last = target + new Vector2(0, -120);
             Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Began, position = last, deltaTime = Time.deltaTime });
             foreach (var handler in button.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>())
                 handler.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
@@ -270,7 +271,7 @@ namespace Host
             foreach (var handler in button.GetComponentsInParent<UnityEngine.EventSystems.IPointerExitHandler>())
                 handler.OnPointerExit(new UnityEngine.EventSystems.PointerEventData());
             MoveFinger(ref last, last, 12, TouchPhase.Stationary);
-            MoveFinger(ref last, target.Value, 15, TouchPhase.Moved);
+            MoveFinger(ref last, target, 15, TouchPhase.Moved);
             Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = last, deltaTime = Time.deltaTime });
             EngineLoop.RunFrame();
             Wait(SettleSeconds);
