@@ -240,8 +240,9 @@ namespace Host
                 handler.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
             EngineLoop.RunFrame();
             MoveFinger(ref at, at, holdFrames, TouchPhase.Stationary);
-            if (click) button.Click();
+            // as the EventSystem clicks on the lift, in the frame whose Input holds the lifting touch
             Input.AddTouch(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = at, deltaTime = Time.deltaTime });
+            if (click) button.Click();
             EngineLoop.RunFrame();
             UnityEngine.EventSystems.EventSystem.pointerOverUI = false;
             Wait(SettleSeconds);

@@ -157,6 +157,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ClosingTheDetailsOrBuyingLeavesTheCameraWhereItWas()
+        {
+            using var server = new TestServer();
+            var game = AtTheBeach(coins: 500);
+            float x = UnityEngine.Camera.main.transform.position.x;
+            game.Run("tap Goods(Clone)#3", "click BtnBackground", "wait 1");
+            Assert.Equal(x, UnityEngine.Camera.main.transform.position.x, 2);
+            game.Run("tap Goods(Clone)#1", "click BtnBuy", "wait 1");
+            Assert.Equal(x, UnityEngine.Camera.main.transform.position.x, 2);
+            Assert.Equal("", game.Run("tap Goods(Clone)#2"));
+        }
+
+        [Fact]
         public void BuyingWithoutEnoughCoinsIsRefused()
         {
             using var server = new TestServer();
