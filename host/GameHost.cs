@@ -75,7 +75,7 @@ namespace Host
                 case "click": return Click(string.Join(" ", w.Skip(1)));
                 case "tap":
                     if (w.Length == 1) return TapAt(new Vector2(Screen.width / 2f, Screen.height / 2f));
-                    if (w.Length == 3 && float.TryParse(w[1], out float x) && float.TryParse(w[2], out float y)) return TapAt(new Vector2(x, y));
+                    if (w.Length == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y)) return TapAt(new Vector2(x, y));
                     return TapObject(string.Join(" ", w.Skip(1)));
                 case "slide": return Slide(w[1], float.Parse(w[2], CultureInfo.InvariantCulture));
                 case "hold" when w.Length == 3 && Visible<Button>().Any(b => b.gameObject.name == w[1].Split('#')[0]):
@@ -220,7 +220,7 @@ namespace Host
         {
             int nth = buttonName.Contains('#') ? int.Parse(buttonName.Substring(buttonName.IndexOf('#') + 1)) : 1;
             string name = buttonName.Split('#')[0];
-            return Visible<Button>().Where(b => b.gameObject.name == name && b.IsInteractable()).Skip(nth - 1).FirstOrDefault();
+            return Visible<Button>().Where(b => b.gameObject.name == name && b.IsInteractable() && !Hidden(b.transform)).Skip(nth - 1).FirstOrDefault();
         }
 
         /// <summary>The finger presses a UI button (such as a bag slot), holds it there and lifts.</summary>

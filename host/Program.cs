@@ -16,6 +16,12 @@ namespace Host
             string tool = null;
             for (int i = 0; i < args.Length; i++)
             {
+                if (i == args.Length - 1 && Array.IndexOf(new[] { "--data", "--server", "--profile", "--tool" }, args[i]) >= 0)
+                {
+                    Console.Error.WriteLine(args[i] + " needs a value");
+                    Environment.ExitCode = 2;
+                    return;
+                }
                 switch (args[i])
                 {
                     case "--data": Environment.SetEnvironmentVariable("GAME_DATA_PATH", args[++i]); break;

@@ -165,7 +165,7 @@ namespace CustomDecorationRelated
         {
             Vector2 frm_scr_delta_pos = Input.GetTouch(0).deltaPosition;
             scrAccDeltaPos += frm_scr_delta_pos;
-            Vector2 scr_obj_pos = scrObjPosAtFirstMove + scrAccDeltaPos + frm_scr_delta_pos;
+            Vector2 scr_obj_pos = scrObjPosAtFirstMove + scrAccDeltaPos;
 
             Vector3 world_pos = Camera.main.ScreenToWorldPoint(new Vector3(scr_obj_pos.x, scr_obj_pos.y, 10));
             Ray my_ray = Camera.main.ScreenPointToRay(scr_obj_pos);
@@ -259,6 +259,7 @@ namespace CustomDecorationRelated
 
             Destroy(CurSurfSample.gameObject);
             CurSurfSample = null;
+            SetCurValidAttemptSurf(null);
             myWorkPhase = WorkPhase.DecoModeOn_Standby;
 
             UnityEngine.Debug.Log("surf-sample retrieved. is-from-scene? " + is_from_scene);

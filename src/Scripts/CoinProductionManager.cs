@@ -179,7 +179,11 @@ namespace CoinRelated
                         , remaining_time_to_end.Minutes + 1);
         }
 
-        void EnableWaitTimeReminderInScene() => UpdateWaitTimeReminder();
+        void EnableWaitTimeReminderInScene()
+        {
+            if (myWorkPhase == WorkPhase.WaitingForNextCoin && !UIRelated.MainUIManager.Instance.IsDecoModeOn)
+                UpdateWaitTimeReminder();
+        }
 
         void GenerateOneCoinPack()
         {

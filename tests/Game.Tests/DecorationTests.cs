@@ -293,6 +293,12 @@ namespace Game.Tests
             // the hand turns clockwise (negative angles), drawn on the isometric wall: a quarter of the hour spans 60° or 120°
             (float from, float to) quarter = minute <= 15 ? (-60f, 0f) : minute <= 30 ? (-180f, -60f) : minute <= 45 ? (-240f, -180f) : (-360f, -240f);
             Assert.InRange(minuteHand, quarter.from, quarter.to);
+
+            // half past three: the hour hand is in the second quarter of the dial, 105° round, drawn as 80° on the wall
+            var clock = UnityEngine.Object.FindObjectOfType<CustomDecorationRelated.ClockTimeDisplayCtrl>();
+            typeof(CustomDecorationRelated.ClockTimeDisplayCtrl).GetMethod("DisplayHour", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(clock, new object[] { 3, 30, true });
+            Assert.Contains("wall clock: hour hand -80.0°", game.Show());
         }
 
         [Fact]

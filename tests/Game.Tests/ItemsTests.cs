@@ -69,6 +69,21 @@ namespace Game.Tests
             Assert.DoesNotContain("CoinPack", screen);
             Assert.Matches("text TextCoinWaitTime: 3[01]m", screen);
         }
+
+        [Fact]
+        public void ItemDataWithATakenIdStillLoadsTheItemsAfterIt()
+        {
+            string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "XMLdata", "ItemData_TakenId.xml");
+            System.IO.File.WriteAllText(file, "<ItemList><Item ItemName=\"a\" ItemPrice=\"1\"><Desc>A</Desc></Item><Item ItemName=\"b\" ItemPrice=\"2\"><Desc>B</Desc></Item>"
+                + "<Item ItemID=\"7\" ItemName=\"c\" ItemPrice=\"3\"><Desc>C</Desc></Item></ItemList>");
+            try
+            {
+                var loader = new XMLDataLoaderRelated.ItemXMLDataLoader();
+                Assert.Equal(2, loader.LoadItemXMLData("ItemData_TakenId"));
+                Assert.Equal("C", loader.GetItemXmlDataByID(7).ItemDescription);
+            }
+            finally { System.IO.File.Delete(file); }
+        }
     }
 }
 

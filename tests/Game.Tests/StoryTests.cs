@@ -19,23 +19,23 @@ namespace Game.Tests
             Assert.Contains("text BubbleText: 今天天气真好……咦，那边好像有人？", game.Show());
             game.Run("tap", "wait 2");
             Assert.Contains("text BubbleText: 你们好呀，我是乒乓！", game.Show());
-            game.Run("tap", "tap", "wait 3");
+            game.Run("tap", "wait 1", "tap", "wait 3");
             string screen = game.Show();
             Assert.Contains("text BubbleText: 乒乓一下子就不见了……", screen);
             Assert.DoesNotContain("npc PingPang", screen);
             Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(1));
-            game.Run("tap", "tap", "wait 2");
+            game.Run("tap", "wait 1", "tap", "wait 2");
             Assert.Contains("tutorial spotlight on GateToHome", game.Show());
             game.Run("tap GateToHome", "wait 2");
             Assert.Equal(10, Event(EventYardIntro));
 
             // the home tutorial, each step shown by the spotlight and ended by the player's action
             Assert.Contains("text BubbleText: 啊……睡得真香。你就是新来的朋友吧？", game.Show());
-            game.Run("tap", "tap", "wait 1");
+            game.Run("tap", "wait 1", "tap", "wait 1");
             Assert.Contains("tutorial spotlight on TutorialCoinSpot", game.Show());
             game.Run("tap CoinPack(Clone)", "wait 2");
             Assert.Contains("coins: 100", game.Show());
-            game.Run("tap", "tap", "wait 1");
+            game.Run("tap", "wait 1", "tap", "wait 1");
             Assert.Contains("tutorial spotlight on BtnDecoMode", game.Show());
             game.Run("click BtnDecoMode");
             Assert.Contains("tutorial spotlight on BtnBag", game.Show());
@@ -43,7 +43,7 @@ namespace Game.Tests
             Assert.Contains("tutorial spotlight on TutorialFirstSlot", game.Show());
             game.Run("drag BtnSlot#1 Tile_6_2", "tap 540 1700", "click BtnDecoDone", "wait 2");
             Assert.Contains("text BubbleText: 真好看！", game.Show());
-            game.Run("tap", "tap", "wait 1");
+            game.Run("tap", "wait 1", "tap", "wait 1");
             Assert.Contains("tutorial spotlight on BtnMap", game.Show());
             game.Run("click BtnMap");
             Assert.Contains("tutorial spotlight on MapNodeYard", game.Show());
@@ -124,10 +124,10 @@ namespace Game.Tests
             screen = game.Show();
             Assert.Contains("text ItemName: 海鲜面", screen);
             Assert.Contains("tutorial spotlight on BtnBuy", screen);
-            game.Run("click BtnBuy");
+            game.Run("click BtnBuy", "wait 1");
             Assert.Equal(1, PlayerDataManager.Instance.GetTheCountsOfCertainItem(GiftItemId));
             Assert.Contains("text BubbleText: 领到了吗？团子最爱吃海鲜面了。", game.Show());
-            game.Run("tap", "tap");
+            game.Run("tap", "wait 1", "tap");
             Assert.Contains("panels open: PanelWelcome", game.Show());
             // the welcome page closes: home, where Tuanzi eats the gift; the retailer now goes by its schedule
             game.Run("click BtnBackground", "wait 2");

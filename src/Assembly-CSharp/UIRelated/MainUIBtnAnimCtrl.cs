@@ -66,6 +66,10 @@ namespace UIRelated
                         hasUpdateAction = false;
                         SetActiveBtn(false);
                     }
+                    else {
+                        if (to_be_visible) SetActiveBtn(true);
+                        queuedToBeVisible = to_be_visible;
+                    }
                 }
             }
             else {  //no pending action; judge if state-coflict

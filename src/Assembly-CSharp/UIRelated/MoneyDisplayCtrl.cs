@@ -62,6 +62,7 @@ namespace UIRelated
 
         private void UpdateMoneyDisplay(bool instantly_change_num = false)
         {
+            if (myWorkPhase == WorkPhase.Sliding) curCoinValue += (int) ( slideProgress * (targetCoinValue - curCoinValue) );
             targetCoinValue = PlayerDataManager.Instance.playerCoin;
 
             if (instantly_change_num) {

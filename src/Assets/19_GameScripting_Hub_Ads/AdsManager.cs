@@ -183,7 +183,7 @@ namespace AdRelated
             {
                 Debug.LogError("meh Video failed to show");
 
-                if (myAdInitializer.IsInitDone)
+                if (!myAdInitializer.IsInitDone)
                 {
                     return;
                 }
@@ -205,7 +205,7 @@ namespace AdRelated
         }
         public void OnUnityAdsShowFailure(string adUnitId, UnityAdsShowError error, string message)
         {
-            if (myAdInitializer.IsInitDone)
+            if (!myAdInitializer.IsInitDone)
             {
                 return;
             }

@@ -69,7 +69,7 @@ public static class ExtensionMethods
         float edge_length_3 = Mathf.Abs(point_a.z - point_b.z);
         float max_edge = Mathf.Max(edge_length_1, edge_length_2, edge_length_3);
         float max_if_side = 0.57735f * (edge_length_1 + edge_length_2 + edge_length_3);
-        return 0.57217f * Mathf.Min(max_edge, max_if_side);
+        return Mathf.Max(max_edge, max_if_side);
     }
     //-----------------------------
     public static float ApproxMagnitude(this Vector3 ref_v)

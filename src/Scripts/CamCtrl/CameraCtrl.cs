@@ -443,7 +443,7 @@ namespace CameraRelated
         {
             int temp_idx = System.Convert.ToInt32(isHoldingObject);
 
-            if (Input.touchCount > (0))
+            if (Input.touchCount > temp_idx)
                 {
                     Vector2 tempPixelPos = Input.GetTouch(temp_idx).position;
 

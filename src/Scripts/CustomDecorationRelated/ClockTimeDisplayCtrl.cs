@@ -63,18 +63,18 @@ namespace CustomDecorationRelated
 
             if(is_facing_right)
             {
-                if(hrHandForMin <= 3)
+                if(hrHandForMin < 3)
                 {
                     zValue *= 0.6667f;
                 }
                 else
                 {
-                    if(hrHandForMin <= 6)
+                    if(hrHandForMin < 6)
                     {
                         zValue *= 1.3333f;
                         zValue += 60;
                     }
-                    else if(hrHandForMin <= 9)
+                    else if(hrHandForMin < 9)
                     {
                         zValue *= 0.6667f;
                         zValue -= 60;
@@ -89,18 +89,18 @@ namespace CustomDecorationRelated
             }
             else
             {
-                if(hrHandForMin <= 3)
+                if(hrHandForMin < 3)
                 {
                     zValue *= 1.3333f;
                 }
                 else
                 {
-                    if(hrHandForMin <= 6)
+                    if(hrHandForMin < 6)
                     {
                         zValue *= 0.6667f;
                         zValue -= 60f;
                     }
-                    else if(hrHandForMin<=9)
+                    else if(hrHandForMin<9)
                     {
                         zValue *= 1.3333f;
                         zValue += 60f;

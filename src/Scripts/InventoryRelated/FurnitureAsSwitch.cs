@@ -88,6 +88,7 @@ namespace InventoryRelated
         public void OnUnpackAnimDone()
         {
             transMySprite.gameObject.SetActive(true);
+            onUnpackAnimDoneHandler?.Invoke(this, System.EventArgs.Empty);
         }
 
 

@@ -75,6 +75,7 @@ namespace InventoryRelated
         public void OnClick()
         {
             if (!isInteractable) { return; }
+            isInteractable = false;
             LaunchAnim();
         }
     }

@@ -31,6 +31,7 @@ namespace XMLDataLoaderRelated
             
 
             if (xmlDoc == null) return (-3);
+            if (xmlDoc.SelectSingleNode("Dialog") == null) return (-4);
 
 
             XmlNodeList xmlnode_events = xmlDoc.SelectSingleNode("Dialog").ChildNodes;
@@ -41,7 +42,7 @@ namespace XMLDataLoaderRelated
                 
                 DlgEvent new_event = new DlgEvent();
 
-                XmlElement xmlElem_event = (XmlElement)xNode_event;
+                if (!(xNode_event is XmlElement xmlElem_event)) continue;
 
                 new_event.eventName = xmlElem_event.GetAttribute("DirectorName").ToString();
 
@@ -70,7 +71,7 @@ namespace XMLDataLoaderRelated
                 foreach (XmlNode xNode_sentence in xNode_event.ChildNodes)
                 {
                     DlgEventSingleSentence singleSentence = new DlgEventSingleSentence();
-                    XmlElement xmlElem_sentence = (XmlElement)xNode_sentence;
+                    if (!(xNode_sentence is XmlElement xmlElem_sentence)) continue;
 
                     read_ID = xmlElem_sentence.GetAttribute("SentenceID").ToString();
                     try
@@ -177,7 +178,7 @@ namespace XMLDataLoaderRelated
 
 
 
-                    String read_sentence = xNode_sentence.ChildNodes.Item(0).InnerText;
+                    String read_sentence = xNode_sentence.ChildNodes.Item(0)?.InnerText ?? String.Empty;
                     read_sentence = read_sentence.Replace("[[", "<");
                     read_sentence = read_sentence.Replace("]]", ">");
                     singleSentence.sentenceContent = read_sentence;

@@ -49,7 +49,7 @@ namespace XMLDataLoaderRelated
             }
 
             if (xmlDoc == null) return (-3);
-            
+            if (xmlDoc.SelectSingleNode("ItemList") == null) return (-4);
 
             XmlNodeList xmlnode_items = xmlDoc.SelectSingleNode("ItemList").ChildNodes;
             // our convension: don't saying "None" or "Not assigned" Item at all in XML!
@@ -60,7 +60,7 @@ namespace XMLDataLoaderRelated
 
                 SingleItemXML newItemXML = new SingleItemXML();
 
-                XmlElement xmlElem_item = (XmlElement)xNode_item;
+                if (!(xNode_item is XmlElement xmlElem_item)) continue;
 
                 newItemXML.ItemName = xmlElem_item.GetAttribute("ItemName");
 
@@ -107,10 +107,13 @@ namespace XMLDataLoaderRelated
 
 
 
-                readStr = xNode_item.ChildNodes.Item(0).InnerText;
+                readStr = xNode_item.ChildNodes.Item(0)?.InnerText ?? String.Empty;
                 newItemXML.ItemDescription = readStr;
 
-                myItemXMLSet.Add(newItemXML.ItemID, newItemXML);
+                if (!myItemXMLSet.TryAdd(newItemXML.ItemID, newItemXML))
+                {
+                    Debug.LogError("Error: item-ID " + newItemXML.ItemID + " is taken already, item name: " + newItemXML.ItemName);
+                }
             }
 
 

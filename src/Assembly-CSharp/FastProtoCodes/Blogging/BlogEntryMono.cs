@@ -17,6 +17,7 @@ namespace FastProtoCodes {
         [SerializeField] GameObject sampleDateCtrl;
         public int myId;
         List<BlogLocalizableText> myLocalizableTextList;
+        List<BlogContentElem> myInstantiatedElems = new List<BlogContentElem>();
         public void GenerateBlogFromSOData(BlogScrObjEntry blog_so) {
             this.myId = blog_so.myId;
             this.myLocalizableTextList = new List<BlogLocalizableText>();
@@ -43,7 +44,8 @@ namespace FastProtoCodes {
         }
         void InstantiateElem(int sorting_order, BlogScrObjEntry blog_so) {
             foreach (BlogContentElem temp_elem in blog_so.myElems) {
-                if (temp_elem.sortingOrder == sorting_order) {
+                if (temp_elem.sortingOrder == sorting_order && !myInstantiatedElems.Contains(temp_elem)) {
+                    myInstantiatedElems.Add(temp_elem);
                     int elem_type = temp_elem.myElemType;
                     switch (elem_type) {
                         case (int)BlogContentElemType.LocalizableText:

@@ -134,7 +134,7 @@ namespace NetworkRelated
                 "iOS" : "Android");
 
             connectionId = NetworkTransport.Connect(
-                hostId, SERVER_IP, PORT_ANDROID, 0, out error);
+                hostId, SERVER_IP, Application.platform == RuntimePlatform.IPhonePlayer ? PORT_IOS : PORT_ANDROID, 0, out error);
             Debug.Log(
                 $"Attempting to connect to server from " + platform_name
                 );
@@ -334,7 +334,7 @@ namespace NetworkRelated
             Debug.Log("sending profile. name:" + TaptapUsername + ", id:" + TaptapUserId);
             SendServer(msg);
 
-            HasReportedPlayerProfile = true;
+            HasReportedPlayerProfile = CurConnectionState == NetworkConnectionStatus.Connected;
         }
 
         public void SendReportAdPlayed()
@@ -372,7 +372,7 @@ namespace NetworkRelated
         private string CapStringAtGivenLength(string input_str, int specified_max_length = 40)
         {
             string output_str = "";
-            int cur_max_length = input_str.Length;
+            int cur_max_length = input_str?.Length ?? 0;
             if (cur_max_length > specified_max_length)
                 cur_max_length = specified_max_length;
             for (int i = 0; i < cur_max_length; i++)

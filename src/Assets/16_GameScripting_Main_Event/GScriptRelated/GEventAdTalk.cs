@@ -71,6 +71,11 @@ namespace AdRelated
                 SceneSwitchSensor.Instance.onSceneSwitchFullyMaskedHandler -= new EventHandler(OnSceneSwitchFullyMasked);
             }
 
+            if (RewardedAdsManager.Instance != null)
+            {
+                UnsubscribeToAdEvent();
+            }
+
             base.OnDestroy();
         }
 

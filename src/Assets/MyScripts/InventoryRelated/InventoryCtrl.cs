@@ -19,7 +19,7 @@ namespace InventoryRelated
         {
             var existing_elem = MyItemElemList.Find(x => x.MyItem.ItemID == item.ItemID);
 
-            int final_amount = 1;
+            int final_amount = add_amount;
 
             if(existing_elem == null)
             {
@@ -30,7 +30,8 @@ namespace InventoryRelated
             }
             else
             {
-                final_amount = existing_elem.AddOneCount();
+                for (int i = 0; i < add_amount; i++)
+                    final_amount = existing_elem.AddOneCount();
             }
 
             Debug.Log("an item (" + item.ItemNameInGame + ") is added by " + add_amount + ". Current amount = " + final_amount);

@@ -81,6 +81,10 @@ namespace BlogRelated
             {
                 myEventSensor.onEventConditionSatisfiedHandler -= OnRelevantEventStatusChanged;
             }
+            if (myNewBlogAnimManager != null)
+            {
+                myNewBlogAnimManager.onToBookAnimDoneHandler -= OnNewBlogAnimToBookDone;
+            }
         }
 
         private void InitAtStart()

@@ -169,6 +169,7 @@ namespace InventoryRelated
                 candidate_list.Add(item);
             }
             int count= candidate_list.Count;
+            if (count == 0) { return null; }
             int index_to_access = Random.Range(0, count);
             return candidate_list[index_to_access];
         }
@@ -190,7 +191,7 @@ namespace InventoryRelated
             for(int i=0;i<3;i++)
             {
                 int temp_index = three_indeces[i];
-                three_products[i]=candidate_list[temp_index];
+                three_products[i] = temp_index < 0 ? null : candidate_list[temp_index];
             }
             return three_products;
         }
@@ -198,7 +199,7 @@ namespace InventoryRelated
         private int[] AssignRandomIndeces(int count)
         {
             int[] three_temp_index = new int[] { -1, -1, -1 };
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 3 && i < count; i++)
             {
                 bool need_to_search_again = true;
                 int new_index = 0;

@@ -35,7 +35,8 @@ namespace SaveLoadRelated
         public void SaveGameData()
         {
             SaveGameDataToMemory();
-            SaveDataInMemory.lastActionTimes[TimeActionIdx.FirstLaunchTimeInHistory] = GameTimer.Instance.SystemTimeNow;
+            if (SaveDataInMemory.lastActionTimes[TimeActionIdx.FirstLaunchTimeInHistory] == DateTime.MinValue)
+                SaveDataInMemory.lastActionTimes[TimeActionIdx.FirstLaunchTimeInHistory] = GameTimer.Instance.SystemTimeNow;
             SaveMemoryDataToDevice();
         }
 
@@ -133,7 +134,7 @@ namespace SaveLoadRelated
 
             try
             {
-                System.IO.FileStream file = System.IO.File.Create(save_game_path); //create a file at path
+                using System.IO.FileStream file = System.IO.File.Create(save_game_path); //create a file at path
                 var serialized_byte = EncryptionHelper.SerializeToByte(SaveDataInMemory);
                 var encrypt_byte = EncryptionHelper.EncryptByteToByte(serialized_byte, false); // no encryption for now
                 file.Write(encrypt_byte, 0, encrypt_byte.Length);
@@ -154,7 +155,7 @@ namespace SaveLoadRelated
 
             try
             {
-                System.IO.FileStream file = System.IO.File.Create(save_game_path); //create a file at path
+                using System.IO.FileStream file = System.IO.File.Create(save_game_path); //create a file at path
                 var encrypt_byte = EncryptionHelper.EncryptByteToByte(EncryptionHelper.SerializeToByte(SavedPrefDataInMemory), false); // no encryption for now
                 file.Write(encrypt_byte, 0, encrypt_byte.Length);
                 file.Close(); // close file
@@ -182,7 +183,7 @@ namespace SaveLoadRelated
                 try
                 {
                     // open file
-                    System.IO.FileStream file = System.IO.File.Open(game_data_path, System.IO.FileMode.Open); // open a file at path                    
+                    using System.IO.FileStream file = System.IO.File.Open(game_data_path, System.IO.FileMode.Open); // open a file at path                    
                     int expected_size = (int)file.Length;  // get data amount.
                     byte[] encrypt_byte = new byte[expected_size]; // use byte method to save data.
                     var num_bytes_loaded = file.Read(encrypt_byte, 0, expected_size); // read data from file
@@ -226,7 +227,7 @@ namespace SaveLoadRelated
                 try
                 {
                     // open file
-                    System.IO.FileStream file = System.IO.File.Open(game_data_path, System.IO.FileMode.Open); // open a file at path                    
+                    using System.IO.FileStream file = System.IO.File.Open(game_data_path, System.IO.FileMode.Open); // open a file at path                    
                     int expected_size = (int)file.Length;  // get data amount.
                     byte[] encrypt_byte = new byte[expected_size]; // use byte method to save data.
                     var num_bytes_loaded = file.Read(encrypt_byte, 0, expected_size); // read data from file

@@ -257,6 +257,8 @@ namespace DlgRelated
             int _Choice = UnityEngine.Random.Range(1, _ButtSpotCounts + 1);     // butt-code starts from 1
             state_card.MyButtSpotCode = (byte)_Choice;
             FillInAnimIdAndBias(state_card, picked_spot, _IsDirecSynced);
+            if (state_card.GlobalAnimId == -1)
+                return;
             _FurnitureObj.SetOccupiedByNpcAnim(true);
             if (NpcGlobalManagerV2.Instance.LogNpcAnimRelatedMessage)
             {
@@ -295,6 +297,8 @@ namespace DlgRelated
             state_card.AnimSortingOrder = _StaticAnimSpot.AnimSortingOrder;
             _StaticAnimSpot.IsOccupied = true;
             FillInAnimIdAndBias(state_card, picked_spot);
+            if (state_card.GlobalAnimId == -1)
+                _StaticAnimSpot.IsOccupied = false;
             if (state_card.NpcId == 1 && NpcGlobalManagerV2.Instance.LogNpcAnimRelatedMessage)
             {
                 Debug.Log("npc:" + state_card.NpcId + " picked static-spot. id:" +

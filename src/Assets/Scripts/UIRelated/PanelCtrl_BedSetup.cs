@@ -467,16 +467,19 @@ namespace UIRelated
         {
             foreach (InventorySlot each_slot in curPillowSlotList)
             {
+                each_slot.onSlotImageClickedHandler_NonDecoMode -= OnSlotClicked_Pillow;
                 each_slot.onSlotImageClickedHandler_NonDecoMode += OnSlotClicked_Pillow;
             }
 
             foreach (InventorySlot each_slot in curQuiltSlotList)
             {
+                each_slot.onSlotImageClickedHandler_NonDecoMode -= OnSlotClicked_Quilt;
                 each_slot.onSlotImageClickedHandler_NonDecoMode += OnSlotClicked_Quilt;
             }
 
             foreach (InventorySlot each_slot in curFlagSlotList)
             {
+                each_slot.onSlotImageClickedHandler_NonDecoMode -= OnSlotClicked_Flag;
                 each_slot.onSlotImageClickedHandler_NonDecoMode += OnSlotClicked_Flag;
             }
         }

@@ -37,7 +37,7 @@ namespace LightRelated
 
         void UpdateMyLight()
         {
-            if (SunLightSystem.Instance.DisplayedTimeSection == TimeSectionCode.Night)
+            if (SunLightSystem.Instance != null && SunLightSystem.Instance.DisplayedTimeSection == TimeSectionCode.Night)
             {
                 myLight.SetActive(true);
             }

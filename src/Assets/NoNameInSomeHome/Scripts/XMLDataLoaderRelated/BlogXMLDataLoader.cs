@@ -72,12 +72,19 @@ namespace XMLDataLoaderRelated
             }
 
             XmlNode root = myXMLDocument.SelectSingleNode("BlogList");
+            if (root == null)
+            {
+                return -4;
+            }
 
             foreach (XmlNode node in root.ChildNodes)
             {
                 SingleBlogXML curItem = new SingleBlogXML();
 
-                XmlElement element = (XmlElement)node;
+                if (!(node is XmlElement element))
+                {
+                    continue;
+                }
 
                 // 讀取單項資料
                 curItem.BlogName = element.GetAttribute("BlogName");
@@ -110,7 +117,10 @@ namespace XMLDataLoaderRelated
                     curItem.BlogSenList.Add(curSen);
                 }
 
-                myBlogXMLSet.Add(curItem.BlogID, curItem);
+                if (!myBlogXMLSet.TryAdd(curItem.BlogID, curItem))
+                {
+                    Debug.LogError("Error: blog-ID " + curItem.BlogID + " is taken already, blog name: " + curItem.BlogName);
+                }
             }
 
             return myBlogXMLSet.Count;

@@ -154,7 +154,7 @@ namespace InventoryRelated
             {
                 int paper_item_id = saved_paper_states[i];
                 if (paper_item_id == 0)
-                    break;
+                    continue;
 
                 staticSurfPapers[i].ReplaceMyCurSurfPaperWith(paper_item_id, true);
                 Debug.Log("surf-ctrl " + staticSurfPapers[i].name + " recovered with item-" + paper_item_id);

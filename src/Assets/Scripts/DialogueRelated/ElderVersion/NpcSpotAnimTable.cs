@@ -42,6 +42,12 @@ namespace NPCScheduleRelated
             }
 
 
+            if (attempt_spots_idx.Count == 0)
+            {
+                used_spot_id = -1; need_negtive_sign = false; anim_bias_z = 0f; anim_sorting_order = 0;
+                return -1;
+            }
+
             // find a random spot, this spot is determined in this table
             int spot_idx = attempt_spots_idx[Random.Range(0, attempt_spots_idx.Count)];
             used_spot_id = Spots[spot_idx].SpotId;

@@ -146,7 +146,7 @@ namespace DlgRelated
             foreach(int obj_id in cur_furniture_spot_candidList)
             {
                 Vector2Int curfurniture_direc = HomeDecoManager.Instance.FindMovObjByGlobalId(obj_id).FacingDirec;
-                if(CheckIfSupportsDirec(curfurniture_direc))
+                if(!isSyncedWtihFurnitureDirec || CheckIfSupportsDirec(curfurniture_direc))
                 {
                     pickable_global_id_list.Add(obj_id);
                 }

@@ -101,6 +101,12 @@ namespace TitleRelated
                         Debug.Log("登录取消");
                     }
                 }
+                else
+                {
+                    system_message = string.Format("encounter exception:{0}", e.Message);
+                    Debug.Log(system_message);
+                    UpdateSystemMessage(system_message);
+                }
             }
 
 

@@ -40,7 +40,7 @@ namespace TitleRelated
 
         private void CheckVersionAndTurnOnReminderIfNecessary()
         {
-            if(!ServerDataManager.Instance.HasSyncedWithServer)
+            if(ServerDataManager.Instance == null || !ServerDataManager.Instance.HasSyncedWithServer)
             {
                 return;
             }

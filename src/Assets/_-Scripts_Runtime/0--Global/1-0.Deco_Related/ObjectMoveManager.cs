@@ -126,7 +126,7 @@ namespace CustomDecorationRelated {
             Vector2 deltaAcc = Input.GetTouch(0).deltaPosition;
 
             scrAccDeltaPos +=deltaAcc;
-            Vector2 dest = scrObjPosAtFirstMove+scrAccDeltaPos+deltaAcc;
+            Vector2 dest = scrObjPosAtFirstMove+scrAccDeltaPos;
 
             // move visually
             Vector3 worldPos = Camera.main.ScreenToWorldPoint(new Vector3(dest.x, dest.y, 10f));

@@ -13,6 +13,9 @@ namespace CustomDecorationRelated {
             base.Start();
             UIRelated.MainUIManager.Instance.onDecoModeChangedHandler += OnDecoModeChanged;
         }
+        void OnDestroy() {
+            if (UIRelated.MainUIManager.Instance != null) UIRelated.MainUIManager.Instance.onDecoModeChangedHandler -= OnDecoModeChanged;
+        }
         protected override void InitMyStates() {
             if (hasInitialized) { //prevent the second time invocation, the child cls could also invoke this fucntion first.
                 return;

@@ -137,7 +137,7 @@ namespace DlgRelated{
         private void UpdateTyping(){
             // frame-based iteration. jump out once not the case.
             this.curFrameForTyping++;
-            if(curFrameForTyping >= framesPerTypingUpdate - 1){
+            if(curFrameForTyping >= framesPerTypingUpdate){
                 curFrameForTyping = 0;
             } else { return; }
 
@@ -145,7 +145,7 @@ namespace DlgRelated{
             if(this.myTypingPhase == TypingPhase.Typing){
                 // typing sound frequency control - done here
                 this.curFrameForTypingSound++;
-                if(curFrameForTypingSound >= typingSoundFreqDivider - 1){
+                if(curFrameForTypingSound >= typingSoundFreqDivider){
                     SoundEfxManager.Instance.PlaySoundEfx(8, typingSoundVolume);
                     curFrameForTypingSound = 0;
                 }
