@@ -220,7 +220,7 @@ namespace Host
         {
             int nth = buttonName.Contains('#') ? int.Parse(buttonName.Substring(buttonName.IndexOf('#') + 1)) : 1;
             string name = buttonName.Split('#')[0];
-            return Visible<Button>().Where(b => b.gameObject.name == name && b.IsInteractable() && !Hidden(b.transform)).Skip(nth - 1).FirstOrDefault();
+            return ShownButtons().Where(b => b.gameObject.name == name).Skip(nth - 1).FirstOrDefault();
         }
 
         /// <summary>The finger presses a UI button (such as a bag slot), holds it there and lifts.</summary>
@@ -281,6 +281,9 @@ namespace Host
 
         static IEnumerable<T> Visible<T>() where T : Component =>
             UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled));
+
+        /// <summary>The buttons a player can press, as show lists and numbers them and click finds them.</summary>
+        static IEnumerable<Button> ShownButtons() => Visible<Button>().Where(b => b.IsInteractable() && !Hidden(b.transform));
 
         /// <summary>The main game's state as the screen shows it: sub-scene, camera, coins, open panels, map marker, world objects.</summary>
         static void ShowMainGame(StringBuilder sb)
@@ -399,7 +402,7 @@ namespace Host
                 foreach (Transform spawned in recorder.transform)
                     sb.AppendLine($"  spawned {spawned.gameObject.name} [{spawned.GetComponent<SpriteRenderer>().sprite?.name}]: points {string.Join(" ", spawned.GetComponent<PolygonCollider2D>().points.Select(p => p.ToString()))}");
             }
-            foreach (var group in Visible<Button>().Where(b => b.IsInteractable() && !Hidden(b.transform)).GroupBy(b => b.gameObject.name))
+            foreach (var group in ShownButtons().GroupBy(b => b.gameObject.name))
             {
                 int n = 0;
                 foreach (Button b in group)
