@@ -16,19 +16,19 @@ public static class TimeActionIdx
     {
         switch (idx)
         {
-            case 0:
+            case FirstLaunchTimeInHistory:
                 return "FirstLaunchTimeInHistory";
-            case 1:
+            case LastCoinCollectionTime:
                 return "LastCoinCollectionTime";
-            case 2:
+            case LastXdayUpdateTime:
                 return "LastXdayUpdateTime";
-            case 3:
+            case LastBeachRetailerRefreshTime:
                 return "LastBeachRetailerRefreshTime";
-            case 4:
+            case LastParkAdPlayedTime:
                 return "LastParkAdPlayedTime";
-            case 5:
+            case LastDroneAdPlayedTime:
                 return "LastDroneAdPlayedTime";
-            case 6:
+            case LastNpcAnimUpdateTime:
                 return "LastNpcAnimUpdateTime";   
             default:
                 return "undefined";
@@ -119,23 +119,23 @@ public class GameTimer : MonoBehaviour
         int new_section = -1;
         if (cur_hour >= 0 && cur_hour <= 5)
         {
-            new_section = 0;
+            new_section = LightRelated.TimeSectionCode.Night;
         }
         else if (cur_hour >= 20 && cur_hour <= 23)
         {
-            new_section = 0;
+            new_section = LightRelated.TimeSectionCode.Night;
         }
         else if (cur_hour >= 6 && cur_hour <= 7)
         {
-            new_section = 1;
+            new_section = LightRelated.TimeSectionCode.Sunrise;
         }
         else if (cur_hour >= 8 && cur_hour <= 17)
         {
-            new_section = 2;
+            new_section = LightRelated.TimeSectionCode.Daytime;
         }
         else if (cur_hour >= 18 && cur_hour <= 19)
         {
-            new_section = 3;
+            new_section = LightRelated.TimeSectionCode.Sunset;
         }
 
         if (CurTimeSection != new_section)
@@ -195,27 +195,27 @@ public class GameTimer : MonoBehaviour
     #region item refresh
     public bool CheckIfNeedToRefresh(int time_action_idx, int[] time_to_refresh, bool refresh_time_is_min = false)
     {
-        DateTime last_rfmt_time = GetLastActionTime(time_action_idx);
+        DateTime last_refresh_time = GetLastActionTime(time_action_idx);
         DateTime cur_time = SystemTimeNow;
-        Debug.Log("checking if needed to refresh type(" + time_action_idx + ", "+ TimeActionIdx.GetActionTypeName(time_action_idx) + ") last fresh time" + last_rfmt_time.ToString() + ", now" + cur_time.ToString());
+        Debug.Log("checking if needed to refresh type(" + time_action_idx + ", "+ TimeActionIdx.GetActionTypeName(time_action_idx) + ") last fresh time" + last_refresh_time.ToString() + ", now" + cur_time.ToString());
 
-        if (last_rfmt_time.Date != cur_time.Date)
+        if (last_refresh_time.Date != cur_time.Date)
         {
             Debug.Log("if needed?: true (different day).");
             return true;
         }
 
-        int last_rfmt_hour = last_rfmt_time.Hour;
-        int cur_rfmt_hour = cur_time.Hour;
+        int last_refresh_hour = last_refresh_time.Hour;
+        int cur_refresh_hour = cur_time.Hour;
 
-        if (refresh_time_is_min && last_rfmt_hour != cur_rfmt_hour)
+        if (refresh_time_is_min && last_refresh_hour != cur_refresh_hour)
         {
             Debug.Log("if needed?: true (requiring min and is different hour).");
             return true;
         }
 
-        int last_check_time = refresh_time_is_min ? last_rfmt_time.Minute : last_rfmt_hour;
-        int cur_check_time = refresh_time_is_min ? cur_time.Minute : cur_rfmt_hour;
+        int last_check_time = refresh_time_is_min ? last_refresh_time.Minute : last_refresh_hour;
+        int cur_check_time = refresh_time_is_min ? cur_time.Minute : cur_refresh_hour;
         int last_time_refresh_idx = FindTimeSpanSectionForRefresh(last_check_time, time_to_refresh);
         int cur_time_refresh_idx = FindTimeSpanSectionForRefresh(cur_check_time, time_to_refresh);
 

@@ -67,7 +67,7 @@ public class PlayerDataManager : MonoBehaviour
         }
 
         AddCoin(-1 * item_price);
-        SoundRelated.SoundEfxManager.Instance.PlaySoundEfx((int)SoundRelated.SoundEfxCode.BuyItem);
+        SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.BuyItem);
         return true;
     }
 
@@ -78,7 +78,7 @@ public class PlayerDataManager : MonoBehaviour
 
         Debug.Log("coin changed from " + cache_pre_val + " to " + playerCoin);
 
-        SoundRelated.SoundEfxManager.Instance.PlaySoundEfx((int)SoundRelated.SoundEfxCode.CoinNumChanging);
+        SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.CoinNumChanging);
 
         onPlayerCoinChangeHandler?.Invoke(this, EventArgs.Empty);
     }

@@ -55,16 +55,16 @@ namespace AdRelated
 
             IsReadyToPlayAd = false;
 
-            myAdInitializer.onInitDoneHandler += new EventHandler(OnInitializerDone);
-            myAdInitializer.onInitFailedHandler += new EventHandler(OnInitializerFailed);
+            myAdInitializer.onInitDoneHandler += OnInitializerDone;
+            myAdInitializer.onInitFailedHandler += OnInitializerFailed;
         }
 
         private void OnDestroy()
         {
             if (myAdInitializer != null)
             {
-                myAdInitializer.onInitDoneHandler -= new EventHandler(OnInitializerDone);
-                myAdInitializer.onInitFailedHandler -= new EventHandler(OnInitializerFailed);
+                myAdInitializer.onInitDoneHandler -= OnInitializerDone;
+                myAdInitializer.onInitFailedHandler -= OnInitializerFailed;
             }
         }
 
@@ -73,7 +73,7 @@ namespace AdRelated
         {
             MainManager.Instance.FreezeEverything();
             panelAdLoadPage.OnMyUIButtonClicked();
-            panelAdLoadPage.onPanelFadeOutAnimDoneHandler += new EventHandler(OnLoadingPageClosed);
+            panelAdLoadPage.onPanelFadeOutAnimDoneHandler += OnLoadingPageClosed;
 
             if (myAdInitializer.IsInitDone)
             {
@@ -149,7 +149,7 @@ namespace AdRelated
 
         private void OnLoadingPageClosed(object sender, EventArgs e)
         {
-            panelAdLoadPage.onPanelFadeOutAnimDoneHandler -= new EventHandler(OnLoadingPageClosed);
+            panelAdLoadPage.onPanelFadeOutAnimDoneHandler -= OnLoadingPageClosed;
             ShowAdIfLoaded();
         }
 
@@ -232,7 +232,7 @@ namespace AdRelated
             }
             else
             {
-                ServerDataManager.Instance.onServerDataSyncedHandler += new EventHandler(AdsManagerRespondForServerDataSynced);
+                ServerDataManager.Instance.onServerDataSyncedHandler += AdsManagerRespondForServerDataSynced;
 
                 if (NetworkClient.Instance.CurConnectionState == NetworkConnectionStatus.Disconnected)
                 {
@@ -243,7 +243,7 @@ namespace AdRelated
 
         private void AdsManagerRespondForServerDataSynced(object sender, EventArgs e)
         {
-            ServerDataManager.Instance.onServerDataSyncedHandler -= new EventHandler(AdsManagerRespondForServerDataSynced);
+            ServerDataManager.Instance.onServerDataSyncedHandler -= AdsManagerRespondForServerDataSynced;
 
             NetworkClient.Instance.SendReportAdPlayed();
             if (NetworkClient.Instance.DisconnectWhenReceivedServerTime)

@@ -39,12 +39,12 @@ namespace AdRelated
         {
             for (int i = 0; i < AdNpcIds.Length; i++)
             {
-                NPCListManager.Instance.FindNpcById(AdNpcIds[i]).onExtraConditionsBeingCheckedHandler += new EventHandler(OnNPCPresenceExtraConditionsBeingChecked);
+                NPCListManager.Instance.FindNpcById(AdNpcIds[i]).onExtraConditionsBeingCheckedHandler += OnNPCPresenceExtraConditionsBeingChecked;
             }
 
             if (SceneSwitchSensor.Instance != null)
             {
-                SceneSwitchSensor.Instance.onSceneSwitchFullyMaskedHandler += new EventHandler(OnSceneSwitchFullyMasked);
+                SceneSwitchSensor.Instance.onSceneSwitchFullyMaskedHandler += OnSceneSwitchFullyMasked;
             }
 
             base.Start();
@@ -62,13 +62,13 @@ namespace AdRelated
                         continue;
                     }
 
-                    reffered_npc.onExtraConditionsBeingCheckedHandler -= new EventHandler(OnNPCPresenceExtraConditionsBeingChecked);
+                    reffered_npc.onExtraConditionsBeingCheckedHandler -= OnNPCPresenceExtraConditionsBeingChecked;
                 }                
             }
 
             if (SceneSwitchSensor.Instance != null)
             {
-                SceneSwitchSensor.Instance.onSceneSwitchFullyMaskedHandler -= new EventHandler(OnSceneSwitchFullyMasked);
+                SceneSwitchSensor.Instance.onSceneSwitchFullyMaskedHandler -= OnSceneSwitchFullyMasked;
             }
 
             if (RewardedAdsManager.Instance != null)
@@ -172,11 +172,11 @@ namespace AdRelated
             switch (myAttachedEvent.EventState)
             {
                 case (int)EventStateRangeAdvTalk.ShowingBubbleDlg:
-                    RewardedAdsManager.Instance.onAdsShowDoneHandler += new EventHandler(OnAdShowDone);
-                    RewardedAdsManager.Instance.onAdsShowFailedHandler += new EventHandler(OnAdShowFailed);
+                    RewardedAdsManager.Instance.onAdsShowDoneHandler += OnAdShowDone;
+                    RewardedAdsManager.Instance.onAdsShowFailedHandler += OnAdShowFailed;
 
-                    RewardedAdsManager.Instance.onAdLoadFailedHandler += new EventHandler(OnAdFailedToInitOrFailedToLoad);
-                    RewardedAdsManager.Instance.onAdInitFailedHandler += new EventHandler(OnAdFailedToInitOrFailedToLoad);
+                    RewardedAdsManager.Instance.onAdLoadFailedHandler += OnAdFailedToInitOrFailedToLoad;
+                    RewardedAdsManager.Instance.onAdInitFailedHandler += OnAdFailedToInitOrFailedToLoad;
 
                     myAttachedEvent.SetThisEventStatus((int)EventStateRangeAdvTalk.LoadingAdDuringBubbleDlgShowing);
                     RewardedAdsManager.Instance.LoadAndPresentAd();
@@ -285,11 +285,11 @@ namespace AdRelated
 
         private void UnsubscribeToAdEvent()
         {
-            RewardedAdsManager.Instance.onAdsShowDoneHandler -= new EventHandler(OnAdShowDone);
-            RewardedAdsManager.Instance.onAdsShowFailedHandler -= new EventHandler(OnAdShowFailed);
+            RewardedAdsManager.Instance.onAdsShowDoneHandler -= OnAdShowDone;
+            RewardedAdsManager.Instance.onAdsShowFailedHandler -= OnAdShowFailed;
 
-            RewardedAdsManager.Instance.onAdLoadFailedHandler -= new EventHandler(OnAdFailedToInitOrFailedToLoad);
-            RewardedAdsManager.Instance.onAdInitFailedHandler -= new EventHandler(OnAdFailedToInitOrFailedToLoad);
+            RewardedAdsManager.Instance.onAdLoadFailedHandler -= OnAdFailedToInitOrFailedToLoad;
+            RewardedAdsManager.Instance.onAdInitFailedHandler -= OnAdFailedToInitOrFailedToLoad;
         }
     }
 }

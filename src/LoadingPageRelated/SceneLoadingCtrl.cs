@@ -34,7 +34,7 @@ namespace LoadingPageRelated
         {
             yield return null; // 确保加个Idle前摇
 
-            AsyncOperation asyncOp = SceneManager.LoadSceneAsync(1);
+            AsyncOperation asyncOp = SceneManager.LoadSceneAsync((int)SceneLevel.MainGame);
             asyncOp.allowSceneActivation = false; //关键, Always prevent automatically activation since we need custom LOADING page.
 
             while (!asyncOp.isDone)

@@ -9,7 +9,7 @@ namespace NetworkOperatingMessage
 
         public NetMsg()
         {
-            OP = 0;// Net_Null
+            OP = NetOP.None;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace NetworkOperatingMessage
     {
         public Net_ReportProfile()
         {
-            OP = 2;// Net_ReportProfile
+            OP = NetOP.ReportPlayerProfile;
         }
 
         public string TaptapUername;
@@ -20,7 +20,7 @@ namespace NetworkOperatingMessage
     {
         public Net_ReportAdPlayed()
         {
-            OP = 3;
+            OP = NetOP.ReportAdPlayed;
         }
 
         public string TaptapUername;
@@ -33,7 +33,7 @@ namespace NetworkOperatingMessage
     {
         public Net_RequestServerTime()
         {
-            OP = 4;// Net_RequestServerTime
+            OP = NetOP.RequestServerTime;
         }
 
         public string TaptapUername;

@@ -7,7 +7,7 @@ namespace NetworkOperatingMessage
     {
         public Net_SyncTime()
         {
-            OP = 1;
+            OP = NetOP.SyncTimeAndVersion;
         }
 
         //message to be delivered from server

@@ -212,7 +212,7 @@ namespace NetworkRelated
         {
             switch (msg.OP)
             {
-                case (byte)NetOP.SyncTimeAndVersion:
+                case NetOP.SyncTimeAndVersion:
                     Debug.Log("received server msg. cnnid:" + cnnId + ", recHostId:" + recHostId);
                     OnSyncTimeReceived(msg);
                     break;

@@ -60,7 +60,7 @@ namespace OpenCGRelated
         public void PlayNextSlide()
         {
             btnNextSlide.SetActive(false);
-            SoundEfxManager.Instance.PlaySoundEfx(0, 1f);
+            SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.OpenWindow, 1f);
             if (curSlideID < mySlideList.Length - 1)
             {
                 mySlideList[curSlideID].FadeOut();
@@ -75,7 +75,7 @@ namespace OpenCGRelated
         public void OnConfirmBtnClicked()
         {
             btnConfirm.SetActive(false);
-            SoundEfxManager.Instance.PlaySoundEfx(0, 1f);
+            SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.OpenWindow, 1f);
             GameManagerBtwScenes.Instance.LoadToScene(SceneLevel.LoadingPage);
         }
 

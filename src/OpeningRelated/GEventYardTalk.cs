@@ -63,7 +63,7 @@ namespace OpeningRelated {
                 case 3:
                     DlgRelated.NPCListManager.Instance.HideNpc(4, false);
                     transFog.gameObject.SetActive(true);
-                    SoundEfxManager.Instance.PlaySoundEfx(12, 1f);
+                    SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.FogPoof, 1f);
 
                     foreach(var item in itemBambooGifts) {
                         PlayerDataManager.Instance.AddOneItemToInventory(item);

@@ -28,7 +28,7 @@ namespace SaveLoadRelated {
 
         public GameSaveData()
         {
-            this.lastActionTimes = new DateTime[7];
+            this.lastActionTimes = new DateTime[TimeActionIdx.MaxTimeActionCount];
         }
 
         public void InitSaveData(int eventLength)
@@ -39,7 +39,7 @@ namespace SaveLoadRelated {
 
         private void InitActionTime()
         {
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < TimeActionIdx.MaxTimeActionCount; i++)
             {
                 this.lastActionTimes[i] = DateTime.MinValue;
             }

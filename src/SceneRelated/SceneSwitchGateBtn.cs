@@ -22,7 +22,7 @@ namespace SceneRelated
 
             this.onIamClickedHandler?.Invoke(this, EventArgs.Empty);
 
-            SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(7, 1f);
+            SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.OpenGate, 1f);
             MainManager.Instance.RequestSceneSwitch(this.myTargetSubscene.MySubsceneID);
         }
     }

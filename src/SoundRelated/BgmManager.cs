@@ -37,10 +37,10 @@ namespace SoundRelated
             {
                 if(cur_hour < StartHour || cur_hour > EndHour) { return false; }
 
-                float conversion_ratio_for_hour_to_mins = 0.01667f;
-                float my_start_time = StartHour + conversion_ratio_for_hour_to_mins * StartMin;
-                float my_end_time = EndHour + conversion_ratio_for_hour_to_mins * EndMin;
-                float other_cur_time = cur_hour + conversion_ratio_for_hour_to_mins * cur_min;
+                float conversion_ratio_for_mins_to_hour = 0.01667f;
+                float my_start_time = StartHour + conversion_ratio_for_mins_to_hour * StartMin;
+                float my_end_time = EndHour + conversion_ratio_for_mins_to_hour * EndMin;
+                float other_cur_time = cur_hour + conversion_ratio_for_mins_to_hour * cur_min;
 
                 if (other_cur_time < my_start_time || other_cur_time > my_end_time) { return false; }
 

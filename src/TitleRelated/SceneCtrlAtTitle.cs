@@ -57,7 +57,7 @@ namespace TitleRelated
 
         public void StartMaskingAndLoadToMainGame()
         {
-            SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(9, 1f);
+            SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.StartGame, 1f);
 
             maskingProgress = 0f;
             myWorkPhase = WorkPhase.MaskingForSceneLoading;
@@ -69,10 +69,10 @@ namespace TitleRelated
             toSet.a = attempt_a;
             screenMask.color = toSet;
 
-            bool isHigherThanMin = attempt_a == 0f;
-            if(screenMask.gameObject.activeInHierarchy == isHigherThanMin)
+            bool isFullyTransparent = attempt_a == 0f;
+            if(screenMask.gameObject.activeInHierarchy == isFullyTransparent)
             {
-                screenMask.gameObject.SetActive(!isHigherThanMin);
+                screenMask.gameObject.SetActive(!isFullyTransparent);
             }
         }
     }

@@ -110,10 +110,10 @@ namespace XMLDataLoaderRelated
                     curItem.BlogID = -1;
                 }
 
-                XmlNodeList backgrounds = node.ChildNodes;
-                for (int i = 0; i < backgrounds.Count; i++)
+                XmlNodeList sentenceNodes = node.ChildNodes;
+                for (int i = 0; i < sentenceNodes.Count; i++)
                 {
-                    string curSen = backgrounds.Item(i).InnerText;
+                    string curSen = sentenceNodes.Item(i).InnerText;
                     curItem.BlogSenList.Add(curSen);
                 }
 

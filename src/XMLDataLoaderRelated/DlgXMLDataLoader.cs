@@ -44,9 +44,9 @@ namespace XMLDataLoaderRelated
 
                 if (!(xNode_event is XmlElement xmlElem_event)) continue;
 
-                new_event.eventName = xmlElem_event.GetAttribute("DirectorName").ToString();
+                new_event.eventName = xmlElem_event.GetAttribute("DirectorName");
 
-                String read_ID = xmlElem_event.GetAttribute("DirectorID").ToString();
+                String read_ID = xmlElem_event.GetAttribute("DirectorID");
                 if(read_ID!=String.Empty)
                 {
                     try
@@ -73,7 +73,7 @@ namespace XMLDataLoaderRelated
                     DlgEventSingleSentence singleSentence = new DlgEventSingleSentence();
                     if (!(xNode_sentence is XmlElement xmlElem_sentence)) continue;
 
-                    read_ID = xmlElem_sentence.GetAttribute("SentenceID").ToString();
+                    read_ID = xmlElem_sentence.GetAttribute("SentenceID");
                     try
                     {
                         singleSentence.phaseID = XmlConvert.ToInt16(read_ID);
@@ -84,10 +84,10 @@ namespace XMLDataLoaderRelated
                         singleSentence.phaseID = (-1);
                     }
                      
-                    read_ID = xmlElem_sentence.GetAttribute("speakerName").ToString();
+                    read_ID = xmlElem_sentence.GetAttribute("speakerName");
                     singleSentence.speakerName = read_ID;
 
-                    read_ID = xmlElem_sentence.GetAttribute("speakerID").ToString();
+                    read_ID = xmlElem_sentence.GetAttribute("speakerID");
                     try
                     {
                         singleSentence.speakerID = XmlConvert.ToInt16(read_ID);
@@ -99,7 +99,7 @@ namespace XMLDataLoaderRelated
                     }
 
 
-                    read_ID = xmlElem_sentence.GetAttribute("EventState").ToString();
+                    read_ID = xmlElem_sentence.GetAttribute("EventState");
                     if (read_ID != String.Empty)
                     {
                         try
@@ -118,7 +118,7 @@ namespace XMLDataLoaderRelated
                         singleSentence.hasEvent = false;
                     }
 
-                    read_ID = xmlElem_sentence.GetAttribute("emotionID").ToString();
+                    read_ID = xmlElem_sentence.GetAttribute("emotionID");
                     if(read_ID!=String.Empty)
                     {
                         try
@@ -139,12 +139,12 @@ namespace XMLDataLoaderRelated
 
 
 
-                    read_ID = xmlElem_sentence.GetAttribute("audioID").ToString();
+                    read_ID = xmlElem_sentence.GetAttribute("audioID");
                     if(read_ID!=String.Empty)
                     {
                         try
                         {
-                            singleSentence.audioID = XmlConvert.ToInt16(read_ID);;
+                            singleSentence.audioID = XmlConvert.ToInt16(read_ID);
                         }
                         catch
                         {
@@ -157,7 +157,7 @@ namespace XMLDataLoaderRelated
                         singleSentence.audioID = (-1);
                     }
 
-                    read_ID = xmlElem_sentence.GetAttribute("EventID").ToString();
+                    read_ID = xmlElem_sentence.GetAttribute("EventID");
                     if(read_ID!=String.Empty)
                     {
                         try
