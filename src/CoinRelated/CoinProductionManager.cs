@@ -101,10 +101,9 @@ namespace CoinRelated
             if (UIRelated.MainUIManager.Instance.IsDecoModeOn)
                 return;
 
-            int coin_id = (int)TimeActionIdx.LastCoinCollectionTime;
             // if new coin spawned, reset this time of action so that it can start a new cycle of time counting
             // at last.
-            if (GameTimer.Instance.CheckIfCoolDownIsFinished(coin_id, this.CoolDownTimeInSec))
+            if (GameTimer.Instance.CheckIfCoolDownIsFinished(TimeActionIdx.LastCoinCollectionTime, this.CoolDownTimeInSec))
             {
                 this.myWaitTimeReminderInScene.SetEnableCoinWaitngTimeReminderText(false);
                 this.myWaitTimeReminderOnMap.SetIsCoinReady(true, true);
@@ -164,8 +163,7 @@ namespace CoinRelated
         #region helper methods
         void UpdateWaitTimeReminder()
         {
-            int coin_id = (int)TimeActionIdx.LastCoinCollectionTime;
-            System.DateTime start_time = GameTimer.Instance.GetLastActionTime(coin_id);
+            System.DateTime start_time = GameTimer.Instance.GetLastActionTime(TimeActionIdx.LastCoinCollectionTime);
             System.TimeSpan coinCooldown = new System.TimeSpan(0, 0, CoolDownTimeInSec);
             System.DateTime current_time = GameTimer.Instance.SystemTimeNow;
             
@@ -218,15 +216,14 @@ namespace CoinRelated
             PlayerDataManager.Instance.AddCoin(this.CurCoinObj.AmountOfCoins, this.coinSpawnPos);
 
             // play coin-collection sound-efx.
-            SoundEfxManager.Instance.PlaySoundEfx((int)SoundEfxCode.CollectCoin);
+            SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.CollectCoin);
 
             // destory current coin-pack
             Destroy(this.CurCoinObj.gameObject);
             this.CurCoinObj = null;
 
-            int coin_id = (int)TimeActionIdx.LastCoinCollectionTime;
             // refresh current time as last time action to record.
-            GameTimer.Instance.UpdateLastActionTimeAndSaveIt(coin_id);
+            GameTimer.Instance.UpdateLastActionTimeAndSaveIt(TimeActionIdx.LastCoinCollectionTime);
             
             // reset work phase so we can check next time. 
             this.myWorkPhase = WorkPhase.WaitingForNextCoin;

@@ -91,7 +91,7 @@ namespace CustomDecorationRelated
 
         public bool GetButtSpotPos(CarryGridType butt_type, out Vector2 butt_pos)
         {
-            List<LogicTile> myLogisTileList= myCarrierTileSetCtrl.GetAllLogicTiles();
+            List<LogicTile> myLogicTileList= myCarrierTileSetCtrl.GetAllLogicTiles();
             butt_pos = Vector2.zero;
 
             Vector2 posSum = Vector2.zero;
@@ -100,7 +100,7 @@ namespace CustomDecorationRelated
             //find UpLeft-most, which usually has only one
             int minXOfButt = 999, minYOfButt = 999;
 
-            foreach(var ltile in myLogisTileList)
+            foreach(var ltile in myLogicTileList)
             {
                 if(ltile.carryGridType == butt_type)
                 {

@@ -57,24 +57,24 @@ namespace CustomDecorationRelated
 
         void DisplayHour(int cur_hour, int cur_minute,bool is_facing_right)
         {
-            int hrHandForMin = cur_hour % 12;
+            int hourOnDial = cur_hour % 12;
 
-            float zValue = -30f *hrHandForMin + -30f * ((float)cur_minute /60f);
+            float zValue = -30f *hourOnDial + -30f * (cur_minute /60f);
 
             if(is_facing_right)
             {
-                if(hrHandForMin < 3)
+                if(hourOnDial < 3)
                 {
                     zValue *= 0.6667f;
                 }
                 else
                 {
-                    if(hrHandForMin < 6)
+                    if(hourOnDial < 6)
                     {
                         zValue *= 1.3333f;
                         zValue += 60;
                     }
-                    else if(hrHandForMin < 9)
+                    else if(hourOnDial < 9)
                     {
                         zValue *= 0.6667f;
                         zValue -= 60;
@@ -89,18 +89,18 @@ namespace CustomDecorationRelated
             }
             else
             {
-                if(hrHandForMin < 3)
+                if(hourOnDial < 3)
                 {
                     zValue *= 1.3333f;
                 }
                 else
                 {
-                    if(hrHandForMin < 6)
+                    if(hourOnDial < 6)
                     {
                         zValue *= 0.6667f;
                         zValue -= 60f;
                     }
-                    else if(hrHandForMin<9)
+                    else if(hourOnDial<9)
                     {
                         zValue *= 1.3333f;
                         zValue += 60f;

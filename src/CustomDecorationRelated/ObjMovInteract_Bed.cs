@@ -23,12 +23,12 @@ namespace CustomDecorationRelated {
             hasInitialized = true;
 
             MyStates = new int[4];
-            int pillow_id; int frontbed_id; int backbed_id;
+            int pillow_id; int quilt_id; int flag_id;
             scrBeddingTable.GetDefaultBeddingItemIdsFromBedItem(
-                    MyMovObj.LinkedItem, out pillow_id, out frontbed_id, out backbed_id);
+                    MyMovObj.LinkedItem, out pillow_id, out quilt_id, out flag_id);
             MyStates[0] = pillow_id;
-            MyStates[1] = frontbed_id;
-            MyStates[2] = backbed_id;
+            MyStates[1] = quilt_id;
+            MyStates[2] = flag_id;
             MyStates[3] = -1; //for npc occupation state
 
             //init for curBeddingObjs 

@@ -23,8 +23,7 @@ namespace CustomDecorationRelated {
             this.lightAssem.SetActive(IsTVOn);
             this.tvAnimCtrl.gameObject.SetActive(IsTVOn);
             if (IsTVOn) {
-                int temp_idx = MyState; 
-                tvAnimCtrl.UpdateCurAnimId(temp_idx);
+                tvAnimCtrl.UpdateCurAnimId(MyState);
             }
         }
 

@@ -113,13 +113,13 @@ namespace CustomDecorationRelated {
             float facing_sign_x = tobe_left_wall_forward ? 1 : -1;
             this.transform.localScale = new Vector3(facing_sign_x, 1, 1);
             if (this.myEndCtrls.Length > 1) {
-                int tobe_disable_idx = tobe_left_wall_forward ? 0 : 1;
-                int tobe_enable_idx = tobe_left_wall_forward ? 1 : 0;
-                if (!this.myEndCtrls[tobe_disable_idx].IsMyEndCtrlActive) {
-                    this.myEndCtrls[tobe_disable_idx].SetEnable(true);
+                int tobe_enable_idx = tobe_left_wall_forward ? 0 : 1;
+                int tobe_disable_idx = tobe_left_wall_forward ? 1 : 0;
+                if (!this.myEndCtrls[tobe_enable_idx].IsMyEndCtrlActive) {
+                    this.myEndCtrls[tobe_enable_idx].SetEnable(true);
                 }
-                if (this.myEndCtrls[tobe_enable_idx].IsMyEndCtrlActive) {
-                    this.myEndCtrls[tobe_enable_idx].SetEnable(false);
+                if (this.myEndCtrls[tobe_disable_idx].IsMyEndCtrlActive) {
+                    this.myEndCtrls[tobe_disable_idx].SetEnable(false);
                 }
             }
         }

@@ -173,7 +173,7 @@ namespace CustomDecorationRelated
             }
 
             bool isInDecoMode = UIRelated.MainUIManager.Instance.IsDecoModeOn;
-            bool isMine = this.gameObject.activeSelf;
+            bool isMyselfActive = this.gameObject.activeSelf;
 
             if (isOutterCtrlAlwaysActive)
             {
@@ -181,7 +181,7 @@ namespace CustomDecorationRelated
             }
             else
             {
-                myUpperPartOutterCtrl.SetActive(isMine && !isInDecoMode);
+                myUpperPartOutterCtrl.SetActive(isMyselfActive && !isInDecoMode);
             }
 
             if (myUpperPartInnerCtrl != null)

@@ -134,7 +134,7 @@ namespace CustomDecorationRelated
 
         void AttemptToFirstMoveCurSurfSample()
         {
-            scrObjPosAtFirstMove = (Vector2)Camera.main.WorldToScreenPoint(this.CurSurfSample.transform.position);
+            scrObjPosAtFirstMove = Camera.main.WorldToScreenPoint(this.CurSurfSample.transform.position);
             scrAccDeltaPos = Vector2.zero;
             preValidAttemptSurf = null;
             curValidAttemptSurf = null;
@@ -171,7 +171,7 @@ namespace CustomDecorationRelated
             Ray my_ray = Camera.main.ScreenPointToRay(scr_obj_pos);
 
             LayerMask layer_to_check = GetLinkedLayerMaskBasedOnItem(CurSurfSample.LinkedItem);
-            RaycastHit2D result = Physics2D.GetRayIntersection(my_ray, 30, (int) layer_to_check);
+            RaycastHit2D result = Physics2D.GetRayIntersection(my_ray, 30, layer_to_check);
 
             CurSurfSample.OnlyMoveXYTo(world_pos);
 
@@ -270,7 +270,7 @@ namespace CustomDecorationRelated
         {
             SpineAnimCtrl_Fog fog = Instantiate(sampleFogAnim, transform);
             fog.transform.position = fog_pos;
-            SoundEfxManager.Instance.PlaySoundEfx(12, 1f);
+            SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.FogPoof, 1f);
         }
 
 
@@ -290,7 +290,7 @@ namespace CustomDecorationRelated
             Vector3 world_pos = Camera.main.ScreenToWorldPoint(new Vector3(pos.x, pos.y, 10));
             
             Transform parent = HomeDecoManager.Instance.GetObjStoreParentForCurSubscene();
-            SurfSampleAtScene new_surf = (SurfSampleAtScene) Instantiate(surfSampleAtScene, parent);
+            SurfSampleAtScene new_surf = Instantiate(surfSampleAtScene, parent);
 
             CurSurfSample = new_surf;
             CurSurfSample.SetMyItem(selected_item);

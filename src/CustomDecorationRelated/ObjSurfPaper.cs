@@ -58,8 +58,8 @@ namespace CustomDecorationRelated
             if (!curSurfPaperElem.CheckIfSupportsItemID(tempItem.ItemID))
             {
                 Destroy(curSurfPaperElem.gameObject);
-                SurfPaperElem newSei= ItemPoolManager.Instance.GetOneSurfPaperElemByItemID(tempItem.ItemID);
-                curSurfPaperElem = Instantiate(newSei, myDisplayHolder);
+                SurfPaperElem newSurfPaperElem= ItemPoolManager.Instance.GetOneSurfPaperElemByItemID(tempItem.ItemID);
+                curSurfPaperElem = Instantiate(newSurfPaperElem, myDisplayHolder);
             }
 
             curSurfPaperElem.SetLinkedItem(tempItem, isFirstFloor);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -83,8 +82,8 @@ namespace CustomDecorationRelated
                 return;
             }
 
-            int new_sort_otr = CurPosTile.MySetHolder.GetSortingOrderForMovObjBasedOnMyTileType(this);
-            myDisplayCtrl.SetMySortingOrder(new_sort_otr, "Scene", true);
+            int new_sort_order = CurPosTile.MySetHolder.GetSortingOrderForMovObjBasedOnMyTileType(this);
+            myDisplayCtrl.SetMySortingOrder(new_sort_order, "Scene", true);
 
             if (LinkedItem.IsWallFurniture)
             {
@@ -168,16 +167,16 @@ namespace CustomDecorationRelated
         public void SetMyOccupationState(bool attempt_to_place, TileContainer focused_tile = null)
         {
             TileContainer tiles_to_handle = attempt_to_place ? focused_tile : CurPosTile;
-            TileSetHolder carry_behaviour = tiles_to_handle.MySetHolder;
+            TileSetHolder tile_set_holder = tiles_to_handle.MySetHolder;
             List<LogicTile> all_logic_tiles = myLogicTileSetCtrl.GetAllLogicTiles();
             foreach (LogicTile _logic_tile in all_logic_tiles)
             {
                 Vector2Int local_coord_tobe_modified = _logic_tile.GetCurLocalTileCoord();
                 Vector2Int global_coord_target_tile = local_coord_tobe_modified + tiles_to_handle.TileCoord;
-                TileContainer tile_container = carry_behaviour.GetTileByTileCoord(global_coord_target_tile, true);
+                TileContainer tile_container = tile_set_holder.GetTileByTileCoord(global_coord_target_tile, true);
                 if (tile_container == null)
                 {
-                    UnityEngine.Debug.LogError("no tile for " + global_coord_target_tile + " in holder " + carry_behaviour.name + ", " + local_coord_tobe_modified + " in obj " + name + " when setting is-occupied to " + attempt_to_place);
+                    UnityEngine.Debug.LogError("no tile for " + global_coord_target_tile + " in holder " + tile_set_holder.name + ", " + local_coord_tobe_modified + " in obj " + name + " when setting is-occupied to " + attempt_to_place);
                 }
                 else
                 {
@@ -211,7 +210,7 @@ namespace CustomDecorationRelated
         {
 
             List<LogicTile> obj_logic_tiles = myLogicTileSetCtrl.GetAllLogicTiles();
-            TileSetHolder carry_behaviour = focused_tile.MySetHolder;
+            TileSetHolder tile_set_holder = focused_tile.MySetHolder;
 
             foreach (LogicTile _logic_tile in obj_logic_tiles)
             {
@@ -220,11 +219,11 @@ namespace CustomDecorationRelated
                     : _logic_tile.GetCurLocalTileCoord();
 
                 Vector2Int target_tile_coordinate = local_coord_tobe_placed + focused_tile.TileCoord;
-                TileContainer tile_container = carry_behaviour.GetTileByTileCoord(target_tile_coordinate, false);
+                TileContainer tile_container = tile_set_holder.GetTileByTileCoord(target_tile_coordinate, false);
 
                 if (tile_container == null) ///unity's override "==" on UnityEngine.Object can capture a null-reference-pointer, and return true as if it is null!
                 {
-                    Debug.Log("placable check failed. reason: out of bound at " + target_tile_coordinate + " of " + carry_behaviour.name 
+                    Debug.Log("placable check failed. reason: out of bound at " + target_tile_coordinate + " of " + tile_set_holder.name 
                         + ", local " + local_coord_tobe_placed 
                         + " of cur-obj " + name);
                     return false;
@@ -239,10 +238,10 @@ namespace CustomDecorationRelated
                 }
 
                 CarryGridType test_grid_type = _logic_tile.carryGridType;
-                CarryGridType carrier_type = carry_behaviour.GetCarryGridTypeBasedOnTileCoord(target_tile_coordinate);
+                CarryGridType carrier_type = tile_set_holder.GetCarryGridTypeBasedOnTileCoord(target_tile_coordinate);
                 if (!ObjectMoveManager.Instance.CheckIfTestGridTypeCanBeCarriedByCarrierGridType(test_grid_type, carrier_type))
                 {
-                    Debug.Log("placable check failed. reason: carrier type (" + carrier_type + ") cant carry test type (" + test_grid_type + ") at " + target_tile_coordinate + " of holder " + carry_behaviour.name 
+                    Debug.Log("placable check failed. reason: carrier type (" + carrier_type + ") cant carry test type (" + test_grid_type + ") at " + target_tile_coordinate + " of holder " + tile_set_holder.name 
                         + ", " + local_coord_tobe_placed 
                         + " of cur-obj " + name);
                     return false;
@@ -300,8 +299,7 @@ namespace CustomDecorationRelated
                 safty += 1;
                 if (safty > 4)
                 {
-                    string attempt_to_record = "cannot rotate to desired direc:" + direc + ", cur-direc:" + FacingDirec;
-                    Debug.LogError(attempt_to_record);
+                    Debug.LogError("cannot rotate to desired direc:" + direc + ", cur-direc:" + FacingDirec);
                     break;
                 }
             }
@@ -544,8 +542,8 @@ namespace CustomDecorationRelated
             }
 
 
-            int new_sort_otr = attempt_tile.MySetHolder.GetSortingOrderForMovObjBasedOnMyTileType(this);
-            myDisplayCtrl.SetMySortingOrder(new_sort_otr, "Scene", false);
+            int new_sort_order = attempt_tile.MySetHolder.GetSortingOrderForMovObjBasedOnMyTileType(this);
+            myDisplayCtrl.SetMySortingOrder(new_sort_order, "Scene", false);
         }
 
         public int CurSortingOrder {
@@ -732,9 +730,9 @@ namespace CustomDecorationRelated
         private List<Vector2Int> GetMyAugmentedFarEdgeGlobalTileCoords()
         {
             Vector2Int cur_tile_coord = CurPosTile.TileCoord;
-            bool on_axis_x = !TileUtilities.IsOnAxisX(FacingDirec);
-            int max_x = on_axis_x ? FieldMaxY : FieldMaxX;
-            int max_y = on_axis_x ? FieldMaxX : FieldMaxY;
+            bool not_on_axis_x = !TileUtilities.IsOnAxisX(FacingDirec);
+            int max_x = not_on_axis_x ? FieldMaxY : FieldMaxX;
+            int max_y = not_on_axis_x ? FieldMaxX : FieldMaxY;
             return TileUtilities.GetAugmentedEdgeForArea(cur_tile_coord, max_x, max_y);
         }
 

@@ -122,7 +122,6 @@ namespace CustomDecorationRelated {
         void AttemptingToMoveCurActiveObjInTheScene() {
             uiAtSceneCtrl.SetEnableBtn(false, null);
 
-            Vector2 scrPos = Input.GetTouch(0).position;
             Vector2 deltaAcc = Input.GetTouch(0).deltaPosition;
 
             scrAccDeltaPos +=deltaAcc;
@@ -312,13 +311,13 @@ namespace CustomDecorationRelated {
             Vector2 scrPos = Input.GetTouch(0).position;
             Vector3 worldPos = Camera.main.ScreenToWorldPoint(new Vector3(scrPos.x, scrPos.y, 10f));
 
-            ObjectMovable newstCur = InventoryRelated.ItemPoolManager.Instance.GetOneMovableObjectByID(selected_item.ItemID);
-            Transform objStorePa = InventoryRelated.HomeDecoManager.Instance.GetObjStoreParentForCurSubscene();
-            ObjectMovable newRightInst= Instantiate(newstCur,objStorePa);
-            newRightInst.Init();
-            newRightInst.SetSortingProperties(null, true);
+            ObjectMovable movObjPrefab = InventoryRelated.ItemPoolManager.Instance.GetOneMovableObjectByID(selected_item.ItemID);
+            Transform objStoreParent = InventoryRelated.HomeDecoManager.Instance.GetObjStoreParentForCurSubscene();
+            ObjectMovable newMovObj= Instantiate(movObjPrefab,objStoreParent);
+            newMovObj.Init();
+            newMovObj.SetSortingProperties(null, true);
             
-            CurActiveObj = newRightInst;
+            CurActiveObj = newMovObj;
             CurActiveObj.VisuallyMoveTo(worldPos, false, false, true);
 
             myWorkPhase = WorkPhase.DecoModeOn_ObjBeingMovedAboveInventoryPanel;
@@ -343,9 +342,9 @@ namespace CustomDecorationRelated {
         }
 
         void SpawnFogAnimAtPos(Vector3 fog_pos) {
-            var work = Instantiate(sampleFogAnim,transform);
-            work.transform.position=fog_pos;
-            SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(12, 1f);
+            var fog = Instantiate(sampleFogAnim,transform);
+            fog.transform.position=fog_pos;
+            SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.FogPoof, 1f);
         }
     }
 }

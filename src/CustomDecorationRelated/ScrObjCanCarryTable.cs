@@ -14,9 +14,9 @@ namespace CustomDecorationRelated
 
             public bool CheckIfIcanCarry(CarryGridType test_type)
             {
-                foreach (var grad in canCarryTypeList)
+                foreach (var carry_type in canCarryTypeList)
                 {
-                    if (grad == test_type)
+                    if (carry_type == test_type)
                     {
                         return true;
                     }

@@ -48,34 +48,34 @@ namespace CustomDecorationRelated
         public static byte DirecVecToCode(Vector2Int direc)
         {
             if (direc == RightInside)
-                return (byte)0;
+                return 0;
 
             if (direc == RightOutside)
-                return (byte)1;
+                return 1;
 
             if (direc == LeftInside)
-                return (byte)2;
+                return 2;
 
             if (direc == LeftOutside)
-                return (byte)3;
+                return 3;
 
-            return (byte)4;
+            return 4;
         }
 
         public static Vector2Int DirecCodeToVec(byte direc_code)
         {
             switch (direc_code)
             {
-                case (byte)0:
+                case 0:
                     return RightInside;
 
-                case (byte)1:
+                case 1:
                     return RightOutside;
 
-                case (byte)2:
+                case 2:
                     return LeftInside;
 
-                case (byte)3:
+                case 3:
                     return LeftOutside;
 
                 default:
@@ -144,7 +144,7 @@ namespace CustomDecorationRelated
         public static float GetHeightBiasIfDesiredToPlaceOn(TileContainer target_tile,
             float y_c, float y_p = 0)
         {
-            float hb = 0;
+            float height_bias = 0;
 
             if (target_tile.IsCarrierTile)
             {
@@ -152,16 +152,16 @@ namespace CustomDecorationRelated
                 ObjectMovable carrier = target_tile.MyCarrierMovObj;
 
                 float local_origin_to_carrier_mesh_center_bias_in_y = carrier.LocalOrignToGraphicCenterBiasInY;
-                float carrer_eight_bias = target_tile.MySetHolder.MyLocalHeightBias;
-                float z_carrie_can_be_tobe = carrier.CurZvalue;
+                float carrier_height_bias = target_tile.MySetHolder.MyLocalHeightBias;
+                float carrier_z_value = carrier.CurZvalue;
 
                 float abs_y = (target_tile.TileCoord.x + target_tile.TileCoord.y) * HorizontalTileSizeY * 0.5f;
 
-                hb = abs_y + y_c - local_origin_to_carrier_mesh_center_bias_in_y + y_p
-                        + carrer_eight_bias + z_carrie_can_be_tobe - (abs_y + y_c) * 0.01f + 0.035f;
+                height_bias = abs_y + y_c - local_origin_to_carrier_mesh_center_bias_in_y + y_p
+                        + carrier_height_bias + carrier_z_value - (abs_y + y_c) * 0.01f + 0.035f;
             }
 
-            return hb;
+            return height_bias;
         }
 
         public static List<Vector2Int> GetAugmentedEdgeForArea(Vector2Int origin_global_tile_coord, 

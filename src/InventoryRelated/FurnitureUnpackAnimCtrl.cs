@@ -56,8 +56,8 @@ namespace InventoryRelated
             myAssociatedFurniture.OnUnpackAnimDone();
             Destroy(gameObject);
 
-            SoundEfxManager.Instance.PlaySoundEfx(12, 1);
-            SoundEfxManager.Instance.PlaySoundEfx(10, 1);
+            SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.FogPoof, 1);
+            SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.OnUnpackDone, 1);
         }
 
         private void LaunchAnim()
@@ -69,7 +69,7 @@ namespace InventoryRelated
             Invoke("OnSpineAnimDone", 0.7f);
             myAssociatedFurniture.OnUnpackAnimStart();
 
-            SoundEfxManager.Instance.PlaySoundEfx(11, 1);
+            SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.Unpacking, 1);
         }
 
         public void OnClick()

@@ -343,8 +343,7 @@ namespace InventoryRelated
 
         public ObjMovableForGameSave ExportLaptopForGameSave()
         {
-            ObjMovableForGameSave data = new ObjMovableForGameSave(tuanLaptop);
-            return data;
+            return new ObjMovableForGameSave(tuanLaptop);
         }
 
         public ObjMovableForGameSave[] ExportMovObjListForGameSave()

@@ -76,14 +76,13 @@ namespace InventoryRelated
 			}
 			if (itemElem.ItemCount > 1)
 			{
-				itemCounter.SetActive(value: true);
+				itemCounter.SetActive(true);
 				int itemCount = itemElem.ItemCount;
-				string text = ((itemCount > 99) ? "99+" : itemCount.ToString());
-				itemCountTxt.text = text;
+				itemCountTxt.text = (itemCount > 99) ? "99+" : itemCount.ToString();
 			}
 			else if (itemElem.ItemCount == 1)
 			{
-				itemCounter.SetActive(value: false);
+				itemCounter.SetActive(false);
 			}
 			else
 			{
@@ -100,7 +99,7 @@ namespace InventoryRelated
 			itemImage.enabled = false;
 			isDeterminingDecoSelection = false;
 			SetGrayOutItemImage(tobe_grayed: false);
-			itemCounter.SetActive(value: false);
+			itemCounter.SetActive(false);
 			myBtn.interactable = false;
 			if (myBtnAC.gameObject.activeInHierarchy)
 			{
@@ -167,12 +166,12 @@ namespace InventoryRelated
 		private bool CheckIfOutOfBound()
 		{
 			Touch touch = Input.GetTouch(0);
-			Vector2 vector = touch.position - firstClickedScrPos;
-			if (vector.x > boundForDecoScrollInPiexel || vector.x < 0f - boundForDecoScrollInPiexel)
+			Vector2 offset = touch.position - firstClickedScrPos;
+			if (offset.x > boundForDecoScrollInPiexel || offset.x < -boundForDecoScrollInPiexel)
 			{
 				return true;
 			}
-			if (vector.y > boundForDecoScrollInPiexel || vector.y < 0f - boundForDecoScrollInPiexel)
+			if (offset.y > boundForDecoScrollInPiexel || offset.y < -boundForDecoScrollInPiexel)
 			{
 				return true;
 			}

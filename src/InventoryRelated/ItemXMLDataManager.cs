@@ -52,7 +52,7 @@ namespace InventoryRelated
 
             // attach to the language change
             if (LocalizationManager.Instance != null) {
-                LocalizationManager.Instance.onLanguageChangeHandler += OnLanguageChangeReloadDlgXml;
+                LocalizationManager.Instance.onLanguageChangeHandler += OnLanguageChangeReloadItemXml;
             }
         }
 
@@ -60,12 +60,12 @@ namespace InventoryRelated
         void OnDestroy()
         {
             if (LocalizationManager.Instance != null) {
-                LocalizationManager.Instance.onLanguageChangeHandler -= OnLanguageChangeReloadDlgXml;
+                LocalizationManager.Instance.onLanguageChangeHandler -= OnLanguageChangeReloadItemXml;
             }
         }
         
 
-        void OnLanguageChangeReloadDlgXml(object sender, EventArgs e)
+        void OnLanguageChangeReloadItemXml(object sender, EventArgs e)
         {
             UnityEngine.Debug.Log("Language changed detected. re-loading xml");
         }

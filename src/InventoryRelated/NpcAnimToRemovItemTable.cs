@@ -33,18 +33,18 @@ namespace InventoryRelated
 
         public List<Item> FindItemsToRemoveWhenGivenAnimIsActivated(int global_anim_id)
         {
-            List<Item> empty_list = new List<Item>();
+            List<Item> items_to_remove = new List<Item>();
 
             foreach (AnimToItemNode item_node in myNodes)
             {
                 if (item_node.globalAnimId == global_anim_id)
                 {
-                    empty_list = item_node.GetItemsToRemoveForThisAnim();
+                    items_to_remove = item_node.GetItemsToRemoveForThisAnim();
                     break;
                 }
             }
 
-            return empty_list;
+            return items_to_remove;
         }
     }
 

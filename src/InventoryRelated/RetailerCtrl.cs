@@ -122,7 +122,7 @@ namespace InventoryRelated
         goodsSpots[i].soldOutTags.SetActive(!is_spawned);
         myItemsState[i].SetThisEventStatus(send_in_item_id);
       }
-      GameTimer.Instance.UpdateLastActionTimeAndSaveIt((int)timeActionType);
+      GameTimer.Instance.UpdateLastActionTimeAndSaveIt(timeActionType);
       hasRecoveredSpawnedItems = true;
     }
 
@@ -215,7 +215,7 @@ namespace InventoryRelated
 
     private bool CheckIfNeededToRefresh()
     {
-      return GameTimer.Instance.CheckIfNeedToRefresh((int)timeActionType, timeToRefreshItems);
+      return GameTimer.Instance.CheckIfNeedToRefresh(timeActionType, timeToRefreshItems);
     }
 
     private void ClearAllExistingItemObjs()
@@ -232,8 +232,8 @@ namespace InventoryRelated
     private bool SpawnOneItem(Item item, int pos_idx)
     {
       GoodsForSaleAtScene goods = Instantiate(sampleGoodsAtScene, this.transform);
-      const int interact_sphere = 120;
-      bool is_spawned = goods.Initialize(item, goodsSpots[pos_idx].SpotPos, interact_sphere);
+      const int goods_sorting_order = 120;
+      bool is_spawned = goods.Initialize(item, goodsSpots[pos_idx].SpotPos, goods_sorting_order);
       if (!is_spawned)
       {
         Debug.LogError("cannot spawn " + item.name + " at spot (" + pos_idx.ToString() + "). leaving this spot empty.");

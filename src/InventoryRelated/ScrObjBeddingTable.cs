@@ -75,8 +75,7 @@ namespace InventoryRelated
 
 		private BeddingTableNode FindTableNode(Item bed_item)
 		{
-			BeddingTableNode[] array = myTableNodes;
-			foreach (BeddingTableNode beddingTableNode in array)
+			foreach (BeddingTableNode beddingTableNode in myTableNodes)
 			{
 				if (beddingTableNode.Bed.ItemID == bed_item.ItemID)
 				{
