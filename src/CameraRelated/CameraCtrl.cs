@@ -82,14 +82,14 @@ namespace CameraRelated
 
         public virtual void Update()
         {
-            bool temp_flag = false;
+            bool are_bounds_flipped = false;
 
             if (xBoundLeft > xBoundRight)
             {
-                temp_flag = true;
+                are_bounds_flipped = true;
             }
 
-            if (canScroll && (!temp_flag) )
+            if (canScroll && (!are_bounds_flipped) )
             {
 
                 #region touch-input-detection
@@ -144,11 +144,11 @@ namespace CameraRelated
                             Vector2 temp_pix_del = tempPixelPos - lastPixelPos;
                             lastPixelPos = tempPixelPos;
 
-                            float n_last_w_pix = Camera.main.ScreenToWorldPoint(
+                            float prev_world_x = Camera.main.ScreenToWorldPoint(
                                      new Vector3(tempPixelPos.x - temp_pix_del.x, tempPixelPos.y - temp_pix_del.y, distanceCamWorld)
                                      ).x;
 
-                            lastWorldXspeed = (lastHitWorldXpos - n_last_w_pix) / temp_del_time;
+                            lastWorldXspeed = (lastHitWorldXpos - prev_world_x) / temp_del_time;
 
                             float temp_pix_speed = temp_pix_del.x / temp_del_time;
 
@@ -215,11 +215,11 @@ namespace CameraRelated
 
                             lastHitWorldXpos = temp_vec.x;
 
-                            float n_last_w_pix = Camera.main.ScreenToWorldPoint(
+                            float prev_world_x = Camera.main.ScreenToWorldPoint(
                                      new Vector3(temp_pos.x - temp_pix_del.x, temp_pos.y - temp_pix_del.y, distanceCamWorld)
                                      ).x;
 
-                            float adhoc_wspeed = ( lastHitWorldXpos - n_last_w_pix) / temp_del_time;
+                            float adhoc_wspeed = ( lastHitWorldXpos - prev_world_x) / temp_del_time;
 
                             float temp_wspeed = (0.5f * (adhoc_wspeed + lastWorldXspeed)) ;
 
@@ -236,7 +236,7 @@ namespace CameraRelated
                                 firstHitPixelPos = temp_start_pos.x;
                                 firstHitWorldXpos = temp_vec_start_pos.x;
 
-                                lastHitWorldXpos = temp_vec_start_pos.x; ;
+                                lastHitWorldXpos = temp_vec_start_pos.x;
                                 lastPixelPos = temp_start_pos;
 
 
@@ -264,7 +264,7 @@ namespace CameraRelated
 
                             float temp_adjusted_speed = -1f * temp_wspeed*residualSpeedScaleFactor;
 
-                            if (temp_travel_pix < smallSwipeBound*((float)Screen.width)) // small-swipe that has very little movement
+                            if (temp_travel_pix < smallSwipeBound*Screen.width) // small-swipe that has very little movement
                             {
                                  residualSpeedAfterFingerLeavingScreen = 
                                     Mathf.Clamp(temp_adjusted_speed, -1f * boundSmallSwipeSpeed, boundSmallSwipeSpeed);
@@ -365,13 +365,13 @@ namespace CameraRelated
 
         protected void ReturnToBoundWithFingerLeft()
         {
-            float temp_sv_x = transform.localPosition.x;
+            float cur_x = transform.localPosition.x;
 
-            if(temp_sv_x > xBoundRight)
+            if(cur_x > xBoundRight)
             {
                 newPos.x = xBoundRight - 0.05f;
             }
-            else if (temp_sv_x < xBoundLeft)
+            else if (cur_x < xBoundLeft)
             {
                 newPos.x = xBoundLeft + 0.05f;
             }
@@ -382,8 +382,8 @@ namespace CameraRelated
 
         protected bool CheckIfIsOutsideBound()
         {
-            float temp_sv_x = transform.localPosition.x;
-            if ((temp_sv_x < xBoundRight) && (temp_sv_x > xBoundLeft))
+            float cur_x = transform.localPosition.x;
+            if ((cur_x < xBoundRight) && (cur_x > xBoundLeft))
             {
                 return false;
             }

@@ -39,7 +39,6 @@ namespace FastProtoCodes {
             BlogContentElem[] temp_elem_array = new BlogContentElem[temp_list_count];
 
             for (int k = 0; k < temp_list_count; k++) {
-                temp_elem_array[k] = new BlogContentElem();
                 temp_elem_array[k] = blog_elem_list[k];
             }
             blog_so.myElems = temp_elem_array;

@@ -52,8 +52,7 @@ namespace FastProtoCodes
 
         public void LoadContentFromBlogXMLDataManager()
         { 
-            var temp_str = BlogRelated.BlogXMLDataManager.Instance.GetBlogSentenceById(BlogId, contentId);
-            SetTextContent(temp_str);
+            SetTextContent(BlogRelated.BlogXMLDataManager.Instance.GetBlogSentenceById(BlogId, contentId));
         }
 
     }

@@ -23,7 +23,7 @@ namespace FastProtoCodes {
             this.myLocalizableTextList = new List<BlogLocalizableText>();
             List<int> sorting_order_list = new List<int>();
             foreach (BlogContentElem temp_elem in blog_so.myElems) {
-                if (temp_elem.myElemType == (int)BlogContentElemType.BlogEntityContainer) {
+                if (temp_elem.myElemType == BlogContentElemType.BlogEntityContainer) {
                     RectTransform my_rect_trans = GetComponent<RectTransform>();
                     temp_elem.ExportRectDataToRectTransform(my_rect_trans);
                 } else {
@@ -48,7 +48,7 @@ namespace FastProtoCodes {
                     myInstantiatedElems.Add(temp_elem);
                     int elem_type = temp_elem.myElemType;
                     switch (elem_type) {
-                        case (int)BlogContentElemType.LocalizableText:
+                        case BlogContentElemType.LocalizableText:
                             GameObject instantiated_obj = Instantiate(sampleLocalizableText, this.transform);
                             BlogLocalizableText temp_text_ctrl = instantiated_obj.GetComponent<BlogLocalizableText>();
                             temp_text_ctrl.contentId = temp_elem.myLocalizableText.contentId;
@@ -60,12 +60,12 @@ namespace FastProtoCodes {
 
                             AssignCommonProperties(instantiated_obj, temp_elem);
                             return;
-                        case (int)BlogContentElemType.Image:
+                        case BlogContentElemType.Image:
                             GameObject temp_image_obj = Instantiate(sampleImage, this.transform);
                             temp_image_obj.GetComponent<Image>().sprite = temp_elem.mySprite;
                             AssignCommonProperties(temp_image_obj, temp_elem);
                             return;
-                        case (int)BlogContentElemType.DateCtrl:
+                        case BlogContentElemType.DateCtrl:
                             GameObject temp_datectrl_obj = Instantiate(sampleDateCtrl, this.transform);
                             AssignCommonProperties(temp_datectrl_obj, temp_elem);
                             myDateCtrl = temp_datectrl_obj.GetComponent<BlogDateCtrl>();

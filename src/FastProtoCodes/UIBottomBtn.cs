@@ -9,8 +9,7 @@ namespace FastProtoCodes
 
         public void OnBottomBtnClicked()
         {
-            bool temp_b = !btnControlledWindow.activeSelf;
-            btnControlledWindow.SetActive(temp_b);
+            btnControlledWindow.SetActive(!btnControlledWindow.activeSelf);
         }
     }
 }

@@ -55,9 +55,9 @@ namespace LightRelated
             }
 
             int displayedTimeSection = SunLightSystem.Instance.DisplayedTimeSection;
-            foreach (var l_ts_mode in presenceSchedule)
+            foreach (var scheduled_mode in presenceSchedule)
             {
-                if (GetTimeSectionCode(l_ts_mode) == displayedTimeSection)
+                if (GetTimeSectionCode(scheduled_mode) == displayedTimeSection)
                 {
                     return true;
                 }

@@ -34,25 +34,25 @@ namespace TouchRelated
             RaycastHit2D hit;
 
             // Translate Input Screen Position to Raycast Position
-            Vector2 temp_v = Input.GetTouch(touch_idx).position;
+            Vector2 touch_pos = Input.GetTouch(touch_idx).position;
 
-            Vector3 temp_near_vec = Camera.main.ScreenToWorldPoint(new Vector3(temp_v.x, temp_v.y, 50f));
+            Vector3 touch_world_pos = Camera.main.ScreenToWorldPoint(new Vector3(touch_pos.x, touch_pos.y, 50f));
 
             // Create a ray on touch x and y positions
             Ray ray;
             // From camera
             if (CanOnlyInteractWithMovableObjects)
             {
-                ray = new Ray(temp_near_vec, Vector3.back);
+                ray = new Ray(touch_world_pos, Vector3.back);
             }
             else
             {
-                ray = Camera.main.ScreenPointToRay(temp_v);
+                ray = Camera.main.ScreenPointToRay(touch_pos);
             }
 
-            LayerMask temp_layer = CanOnlyInteractWithMovableObjects ? movObjLayer : defaultInteractableLayer;
+            LayerMask layer_to_check = CanOnlyInteractWithMovableObjects ? movObjLayer : defaultInteractableLayer;
             // Hit detection based on ray's position and XY direction
-            hit = Physics2D.GetRayIntersection(ray, 100f, temp_layer);
+            hit = Physics2D.GetRayIntersection(ray, 100f, layer_to_check);
 
             if (hit.collider != null)
             {

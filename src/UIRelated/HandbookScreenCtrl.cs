@@ -30,11 +30,11 @@ namespace UIRelated
 
         private void InitializeViewportSizeAndPos()
         {
-            float width = Screen.height;
-            float height = Screen.width;
+            float width = Screen.width;
+            float height = Screen.height;
 
-            float scale_h = (640f * (float)width / (float)height - verticalHalfMargin * 2f) / (float)desiredRatioH;
-            float scale_w = (640f - horizontalHalfMargin * 2f) / (float)desiredRatioW;
+            float scale_h = (640f * height / width - verticalHalfMargin * 2f) / desiredRatioH;
+            float scale_w = (640f - horizontalHalfMargin * 2f) / desiredRatioW;
             float scale_actual = Mathf.Min(scale_h, scale_w);
 
             float actual_w = desiredRatioW * scale_actual;

@@ -93,7 +93,7 @@ namespace UIRelated
         {
             myWorkPhase = is_turning_on ? WorkPhase.TurningOnDecoMode : WorkPhase.TurningOffDecoMode;
             myMaskCtrl.StartMasking_ClearMaskedClear();
-            SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(0);
+            SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.OpenWindow);
         }
 
         

@@ -36,10 +36,10 @@ namespace UIRelated
 
 		public void StartFadeInOutAnim(bool to_be_visible)
 		{
-			string text = ((!to_be_visible) ? "FadeOut" : "FadeIn");
-			string text2 = ((!to_be_visible) ? "FadeIn" : "FadeOut");
-			myAnimCtrl.ResetTrigger(text2);
-			myAnimCtrl.SetTrigger(text);
+			string trigger_to_set = ((!to_be_visible) ? "FadeOut" : "FadeIn");
+			string trigger_to_reset = ((!to_be_visible) ? "FadeIn" : "FadeOut");
+			myAnimCtrl.ResetTrigger(trigger_to_reset);
+			myAnimCtrl.SetTrigger(trigger_to_set);
 			myWorkPhase = WorkPhase.InTransition;
 			if (!to_be_visible)
 			{

@@ -108,7 +108,7 @@ namespace UIRelated
             bool is_valid_request = MainManager.Instance.RequestSceneSwitch(target_sub_id);
             if (is_valid_request)
             {
-                SoundEfxManager.Instance.PlaySoundEfx((int)SoundEfxCode.OpenGate);
+                SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.OpenGate);
 
                 TurnOffAllPanelsExceptTheSpecifiedMode(MainPanelType.CloseAllAndResume);
             }
@@ -121,7 +121,7 @@ namespace UIRelated
 
             if (has_sound_efx)
             {
-                SoundEfxManager.Instance.PlaySoundEfx((int)SoundEfxCode.CloseWindow);
+                SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.CloseWindow);
             }
         }
 
@@ -140,7 +140,7 @@ namespace UIRelated
         private void OnBuyFailedNotEnoughMoney()
         {
             OnCertainPanelButtonIsClicked(MainPanelType.InsufficientFund, false);
-            SoundEfxManager.Instance.PlaySoundEfx((int)SoundEfxCode.InsufficientFund);
+            SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.InsufficientFund);
         }
 
         private void OnCertainPanelButtonIsClicked(MainPanelType target_panel_type, bool is_target_panel_on)
@@ -149,7 +149,7 @@ namespace UIRelated
             if (is_target_panel_on)
             {
                 TurnOffAllPanelsExceptTheSpecifiedMode(MainPanelType.CloseAllAndResume);
-                SoundEfxManager.Instance.PlaySoundEfx((int)SoundEfxCode.CloseWindow);
+                SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.CloseWindow);
                 return;
             }
 
@@ -166,7 +166,7 @@ namespace UIRelated
             myBackgroundBtn.SetActive(true);
             MainManager.Instance.FreezeForMainUIAction();
 
-            SoundEfxManager.Instance.PlaySoundEfx((int)SoundEfxCode.OpenWindow);
+            SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.OpenWindow);
         }
 
         private void TurnOffAllPanelsExceptTheSpecifiedMode(MainPanelType panel_type)
