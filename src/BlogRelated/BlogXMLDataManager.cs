@@ -65,19 +65,19 @@ namespace BlogRelated
 
         public string GetBlogSentenceById(int blog_id, int sen_id)
         {
-            var temp_xml_str = myBlogXmlLoader.GetBlogXMLDataById(blog_id);
+            var blog_xml = myBlogXmlLoader.GetBlogXMLDataById(blog_id);
 
-            if (temp_xml_str == null)
+            if (blog_xml == null)
             {
                 return ("error_canot_find_Blog(" + blog_id.ToString() + ")");
             }
 
-            if (temp_xml_str.BlogSenList.Count <= sen_id)
+            if (blog_xml.BlogSenList.Count <= sen_id)
             {
                 return ("error_canot_find_BlogSen(" + blog_id.ToString() + ")-(" + sen_id.ToString() + ")");
             }
 
-            return (temp_xml_str.BlogSenList[sen_id]);
+            return (blog_xml.BlogSenList[sen_id]);
         }
 
 

@@ -19,7 +19,7 @@ namespace CharacterTalkRelated
 
             if (GameTimer.Instance != null)
             {
-                GameTimer.Instance.onXdayChangedHandler += new EventHandler(OnXdayChanged);
+                GameTimer.Instance.onXdayChangedHandler += OnXdayChanged;
             }
 
             CheckAndProceedToNextPhaseOfAwakening();
@@ -31,7 +31,7 @@ namespace CharacterTalkRelated
 
             if (GameTimer.Instance != null)
             {
-                GameTimer.Instance.onXdayChangedHandler -= new EventHandler(OnXdayChanged);
+                GameTimer.Instance.onXdayChangedHandler -= OnXdayChanged;
             }
             
         }

@@ -116,10 +116,9 @@ namespace CharacterTalkRelated{
             // once x-days have passed, we have to reset the event.
             int my_status = myAttachedEvent.EventState;
             if(my_status == 1 || my_status == 2){
-                int my_status_before = my_status;
                 int last_xday = eventXdayWhenRecomendedSauce.EventState;
                 if(GameTimer.Instance.XdayInGame > last_xday){
-                    myAttachedEvent.SetThisEventStatus(my_status_before + 2);
+                    myAttachedEvent.SetThisEventStatus(my_status + 2);
                 }
             }
         }

@@ -113,7 +113,7 @@ namespace DlgRelated
                 }
                 if (myClickDetector.IsClickAction)
                 {
-                    SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(5);
+                    SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.DlgClick);
                     if (myAssistant.CheckIfCurSentenceIsTheEndOfTheTalk())
                     {
                         myDlgManager.OnBubbleTalkDone();
@@ -154,9 +154,9 @@ namespace DlgRelated
         {
             MyWorkPhase = WorkPhase.DecisionPoint;
             // bit slow but must do so such that the previous dlg can be done presenting
-            Invoke("TEST_SetupDecisionPoint", 0.8f);
+            Invoke("PresentDecisionPoint", 0.8f);
         }
-        void TEST_SetupDecisionPoint()
+        void PresentDecisionPoint()
         {
             var _ChoiceSenList = myAssistant.FindAllChoiceSentencesAtCurrentDecisionPoint();
             myDlgManager.SetupDecisionPoint(_ChoiceSenList, this);

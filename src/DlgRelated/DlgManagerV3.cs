@@ -103,7 +103,7 @@ namespace DlgRelated
         {
             directorWaitingForDecision.OnOneChoiceIsSelected(sen_id);
 
-            SoundEfxManager.Instance.PlaySoundEfx(0, 1f);
+            SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.OpenWindow, 1f);
         }
         #endregion
 

@@ -75,10 +75,7 @@ namespace DlgRelated
             mySortedTalkPhaseIdxList = new int[count];
             for (int i = 0; i < count; i++)
             {
-                var around_phase = unsortedList[i];
-                int around_id = around_phase.PhaseId;
-                int around_priLvl = around_phase.PriorityLevel;
-                mySortedTalkPhaseIdxList[i] = around_id;
+                mySortedTalkPhaseIdxList[i] = unsortedList[i].PhaseId;
             }
         }
 
@@ -266,9 +263,7 @@ namespace DlgRelated
 
             // sentence id for one sentence
             int one_sen_id = CurTalkSeq.SenIds[CurIndexInCurTalkSeq];
-            SingleSentence ret_sen = GetSingleSentenceFromLoadedContent(one_sen_id);
-
-            return ret_sen;
+            return GetSingleSentenceFromLoadedContent(one_sen_id);
         }
 
         public void LinearlyProceedToNextSentence()

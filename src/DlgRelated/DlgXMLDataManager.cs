@@ -62,8 +62,7 @@ namespace DlgRelated
 
         public XMLDataLoaderRelated.DlgEvent LoadDlgOfTheSpecifiedDirector(int director_id)
         {
-            var match_one = dlgXMLDataLoader.dlgEventList.Find(x => x.eventID == director_id);
-            return match_one;
+            return dlgXMLDataLoader.dlgEventList.Find(x => x.eventID == director_id);
         }
     }
 }

@@ -48,9 +48,9 @@ namespace DlgRelated
         {
             Debug.Log("spawning a NPC...");
 
-            var refThz = Instantiate(npcSample, transform);
-            refThz.GetComponent<PolygonCollider2D>().points = npcDataToBeRecorded.MyColliderPoints;
-            refThz.GetComponent<SpriteRenderer>().sprite = npcDataToBeRecorded.MySpriteInScene;
+            var spawnedNpc = Instantiate(npcSample, transform);
+            spawnedNpc.GetComponent<PolygonCollider2D>().points = npcDataToBeRecorded.MyColliderPoints;
+            spawnedNpc.GetComponent<SpriteRenderer>().sprite = npcDataToBeRecorded.MySpriteInScene;
         }
     }
 }

@@ -71,8 +71,8 @@ namespace DlgRelated
             // pass z-pos separately
             var _OnlyXYpos = _XYpos;
             _OnlyXYpos.z = 0f;
-            float _ZisBias = _XYpos.z;
-            _Npc.AssignAnimationAndPosition(_AnimId, _OnlyXYpos, _NeedNegative, _ZisBias, _SortingOrder);
+            float _BiasZ = _XYpos.z;
+            _Npc.AssignAnimationAndPosition(_AnimId, _OnlyXYpos, _NeedNegative, _BiasZ, _SortingOrder);
         }
         // ** 2021.11.8 comment: 把npc消失后留下一个雾气的动画特效，测试是否能作为普通动画
         public void HideNpc(int npc_id, bool disappear_with_fog = false)
@@ -88,7 +88,7 @@ namespace DlgRelated
             {
                 var _Fog = Instantiate(sampleNpcFog, transFogHolder);
                 _Fog.transform.position = _Npc.transform.position;
-                SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(12);
+                SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.FogPoof);
             }
         }
         public void ActivateNpcOnlyVisually(int npc_id)

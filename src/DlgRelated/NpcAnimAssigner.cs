@@ -43,9 +43,7 @@ namespace DlgRelated
                     int count = certain_cond_pieces.Count;
                     int cur_target_inx = Random.Range(0, count);
 
-                    var cur_target = certain_cond_pieces[cur_target_inx];
-
-                    return cur_target;
+                    return certain_cond_pieces[cur_target_inx];
                 }
                 else
                 {
@@ -58,9 +56,7 @@ namespace DlgRelated
                         int count = weak_cond_pieces.Count;
                         int cur_target_inx = Random.Range(0, count);
 
-                        var cur_target = weak_cond_pieces[cur_target_inx];
-
-                        return cur_target;
+                        return weak_cond_pieces[cur_target_inx];
                     }
                     else
                         return null;
@@ -70,7 +66,7 @@ namespace DlgRelated
             List<NpcAnimPiece> FindAllPiecesWithCertainCondMetForSubscene(
                 int subscene_id, bool include_item_cosuming_anim, bool is_weak_cond = true)
             {
-                List<NpcAnimPiece> spot_list = new List<NpcAnimPiece>();
+                List<NpcAnimPiece> piece_list = new List<NpcAnimPiece>();
                 foreach (var one_piece in myAnimPieces)
                 {
                     if (
@@ -78,11 +74,11 @@ namespace DlgRelated
                         && !(one_piece.CheckIfWillCauseItemConsumption() && !include_item_cosuming_anim)
                        )
                     {
-                        spot_list.Add(one_piece);
+                        piece_list.Add(one_piece);
                     }
                 }
 
-                return spot_list;
+                return piece_list;
             }
         }
 

@@ -224,14 +224,14 @@ namespace DlgRelated
         {
             state_card.MySpotType = NpcAnimSpot.SpotType.Furniture;
             var _TestRequiredBedding = myCondition.RequiredBeddingItem;
-            var _Gid = picked_spot.RandomlyPickOneAvailableFurnitureSpot(state_card.SubsceneId, _TestRequiredBedding);
-            if (_Gid == -1)
+            var _FurnitureGlobalId = picked_spot.RandomlyPickOneAvailableFurnitureSpot(state_card.SubsceneId, _TestRequiredBedding);
+            if (_FurnitureGlobalId == -1)
             {
                 state_card.GlobalAnimId = -1;
                 return;
             }
-            state_card.xGlobalId = _Gid;
-            var _FurnitureObj = InventoryRelated.HomeDecoManager.Instance.FindMovObjByGlobalId(_Gid);
+            state_card.xGlobalId = _FurnitureGlobalId;
+            var _FurnitureObj = InventoryRelated.HomeDecoManager.Instance.FindMovObjByGlobalId(_FurnitureGlobalId);
             // 2022.10.19 update: setup anim-sorting-order for furniture-scored spots
             state_card.AnimSortingOrder = _FurnitureObj.CurSortingOrder;
             bool _IsDirecSynced = picked_spot.isSyncedWtihFurnitureDirec;
@@ -271,21 +271,21 @@ namespace DlgRelated
         private void FillInDetailOfStateCard_FloorSpot(NpcStateCardV2 state_card, NpcAnimSpot picked_spot)
         {
             state_card.MySpotType = NpcAnimSpot.SpotType.FloorTile;
-            var _TcObj = picked_spot.RandomlyPickOneAvailableFloorSpot(state_card.SubsceneId, this.fieldTileSize);
-            if (_TcObj == null)
+            var _PickedTile = picked_spot.RandomlyPickOneAvailableFloorSpot(state_card.SubsceneId, this.fieldTileSize);
+            if (_PickedTile == null)
             {
                 state_card.GlobalAnimId = -1;
                 return;
             }
-            state_card.xGlobalId = _TcObj.MySetHolder.MyGlobalId;
-            state_card.MyTileCoord = _TcObj.TileCoord;
+            state_card.xGlobalId = _PickedTile.MySetHolder.MyGlobalId;
+            state_card.MyTileCoord = _PickedTile.TileCoord;
             state_card.MyFieldSize = this.fieldTileSize;
-            state_card.AnimSortingOrder = _TcObj.MySetHolder.GetSortingOrderForMovObjBasedOnMyTileType();
+            state_card.AnimSortingOrder = _PickedTile.MySetHolder.GetSortingOrderForMovObjBasedOnMyTileType();
             FillInAnimIdAndBias(state_card, picked_spot);
             if (state_card.NpcId == 1 && NpcGlobalManagerV2.Instance.LogNpcAnimRelatedMessage)
             {
-                Debug.Log("npc-" + state_card.NpcId + " picked floor-spot, tile-set" + _TcObj.MySetHolder.MyGlobalId +
-                ", " + _TcObj.TileCoord +
+                Debug.Log("npc-" + state_card.NpcId + " picked floor-spot, tile-set" + _PickedTile.MySetHolder.MyGlobalId +
+                ", " + _PickedTile.TileCoord +
                 ", subscene-" + state_card.SubsceneId + ". anim-piece: " + this.name);
             }
         }
@@ -358,11 +358,11 @@ namespace DlgRelated
         //  this scriptable-object)
         private DirecNode FindDirecNode(DirecNode.DirecMode attempt_direc)
         {
-            foreach (var _NodeAlt in direcNodes)
+            foreach (var _Node in direcNodes)
             {
-                if (_NodeAlt.facingDirec == attempt_direc)
+                if (_Node.facingDirec == attempt_direc)
                 {
-                    return _NodeAlt;
+                    return _Node;
                 }
             }
             Debug.LogError("anim-piece " + this.name + " does not support direc: " + attempt_direc);

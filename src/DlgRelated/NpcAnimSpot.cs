@@ -43,12 +43,12 @@ namespace DlgRelated
                 return false;
             }
 
-            NpcStaticAnimSpot candidYspot = NpcAnimAssigner.Instance.FindStaticAnimSpotById(staticSpotGlobalId);
+            NpcStaticAnimSpot candidateSpot = NpcAnimAssigner.Instance.FindStaticAnimSpotById(staticSpotGlobalId);
 
-            if (candidYspot.MySubsceneId != subscene_id)
+            if (candidateSpot.MySubsceneId != subscene_id)
                 return false;
 
-            if (candidYspot.IsOccupied)
+            if (candidateSpot.IsOccupied)
                 return false;
 
             return true;
@@ -190,8 +190,8 @@ namespace DlgRelated
 
         public NpcAnimPiece.DirecNode.DirecMode RandomlyPickOneUsableDirec()
         {
-            int rand_clue = Random.Range(0, usableDirecs.Length);
-            return usableDirecs[rand_clue];
+            int picked_idx = Random.Range(0, usableDirecs.Length);
+            return usableDirecs[picked_idx];
         }
 
         private bool CheckIfSupportsDirec(Vector2Int direc)

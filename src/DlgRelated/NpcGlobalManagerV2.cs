@@ -40,11 +40,11 @@ namespace DlgRelated
             if (!GameManagerBtwScenes.Instance.CheckIfOpeningTutorialIsDone())
                 return;
 
-            bool b = BlogRelated.BlogActivationManager.Instance.NeedToActivateXdayBlogAtNextCheck;
-            Debug.Log("global-manager checking to refresh npc states. has-xday?" + b + ", force-refresh?" + _needForceRefresh);
-            DetermineToRefreshNpcAnimState(_needForceRefresh, !b);
+            bool has_xday_blog = BlogRelated.BlogActivationManager.Instance.NeedToActivateXdayBlogAtNextCheck;
+            Debug.Log("global-manager checking to refresh npc states. has-xday?" + has_xday_blog + ", force-refresh?" + _needForceRefresh);
+            DetermineToRefreshNpcAnimState(_needForceRefresh, !has_xday_blog);
 
-            if (b)
+            if (has_xday_blog)
                 _needForceRefresh = true;
 
             ActivateNpcOnlyAtCurrentSubscene();
@@ -109,7 +109,7 @@ namespace DlgRelated
                 NPCListManager.Instance.AssignAnimationToSpecifiedNpcBasedOnStateCard(s_card);
 
                 //item-consuming related (npc-1: tuanzi)
-                if (s_card.NpcId == 1)
+                if (s_card.NpcId == (int)VirtualNpcDepot.Person.Tuanzi)
                     ConsumeFoodItemWhenRelevantAnimPlayed(s_card.GlobalAnimId);
             }
         }
@@ -119,7 +119,7 @@ namespace DlgRelated
         {
             NPCListManager.Instance.DisableAllNPCsVisually();
 
-            NpcStateCardV2 tuanzi_state_card = FindStateCard(1, cur_subscene_id);
+            NpcStateCardV2 tuanzi_state_card = FindStateCard((int)VirtualNpcDepot.Person.Tuanzi, cur_subscene_id);
             NPCListManager.Instance.AssignAnimationToSpecifiedNpcBasedOnStateCard(tuanzi_state_card);
         }
 
@@ -137,7 +137,7 @@ namespace DlgRelated
             //we only need to care about "Furniture", since scene-obj cannot be moved/removed and there's
             //no other type of anim occupation.
             int c_scene_id = MainManager.Instance.CurActiveSubsceneId;
-            NpcStateCardV2 tuanzi_state_card = FindStateCard(1, c_scene_id);
+            NpcStateCardV2 tuanzi_state_card = FindStateCard((int)VirtualNpcDepot.Person.Tuanzi, c_scene_id);
             if (tuanzi_state_card.MySpotType != NpcAnimSpot.SpotType.Furniture)
                 return;
 
@@ -156,7 +156,7 @@ namespace DlgRelated
             foreach (NpcStateCardV2 each_state_card in npcStateCardList)
             {
                 //all attributes are reset EXCEPT tuanzi's scene-info
-                if (each_state_card.NpcId != 1)
+                if (each_state_card.NpcId != (int)VirtualNpcDepot.Person.Tuanzi)
                     each_state_card.SubsceneId = -1;
                 each_state_card.GlobalAnimId = -1;
             }
@@ -216,7 +216,7 @@ namespace DlgRelated
         private NpcStateCardV2 FindStateCard(int npc_id, int subscene_id = -1)
         {
             NpcStateCardV2 result_card;
-            if (npc_id == 1)
+            if (npc_id == (int)VirtualNpcDepot.Person.Tuanzi)
                 result_card = npcStateCardList.Find(x => (x.NpcId == npc_id && x.SubsceneId == subscene_id));
             else
                 result_card = npcStateCardList.Find(x => (x.NpcId == npc_id));
@@ -251,7 +251,7 @@ namespace DlgRelated
             //the first npc card is tuanzi, whose attr. is kinda different from others,
             //(can be at any of the 4 sub-scenes)
             for (int i = 0; i < total_subscene_count; i++)
-                init_cards[i] = new NpcStateCardV2(1, i);
+                init_cards[i] = new NpcStateCardV2((int)VirtualNpcDepot.Person.Tuanzi, i);
 
             //the remaining npcs share base setups
             for (int i = total_subscene_count; i < total_initial_npc_count; i++)

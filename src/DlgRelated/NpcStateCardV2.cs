@@ -41,12 +41,12 @@ namespace DlgRelated
         {
             get
             {
-                if(this.MyButtSpotCode==(byte)1)
+                if(this.MyButtSpotCode==1)
                 {
                     return CarryGridType.Up_Butt_1;
                 }
                 
-                if(this.MyButtSpotCode==(byte)2)
+                if(this.MyButtSpotCode==2)
                 {
                     return CarryGridType.Up_Butt_2;
                 }

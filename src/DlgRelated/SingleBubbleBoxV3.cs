@@ -146,7 +146,7 @@ namespace DlgRelated{
                 // typing sound frequency control - done here
                 this.curFrameForTypingSound++;
                 if(curFrameForTypingSound >= typingSoundFreqDivider){
-                    SoundEfxManager.Instance.PlaySoundEfx(8, typingSoundVolume);
+                    SoundEfxManager.Instance.PlaySoundEfx(SoundEfxCode.DlgTyping, typingSoundVolume);
                     curFrameForTypingSound = 0;
                 }
 
@@ -283,73 +283,71 @@ namespace DlgRelated{
             float quoted_width_for_name = this.horiWarpWidthNameTag;
             if(this.horiWarpWidthNameTag > content_pixel_width_name){ quoted_width_for_name = content_pixel_width_name; }
 
-            Vector2 rect_min = text_rect.offsetMin;
-            Vector2 rect_max = text_rect.offsetMax;
             text_rect.sizeDelta = new Vector2(quoted_width, text_rect.sizeDelta.y);
 
             name_rect.sizeDelta = new Vector2(quoted_width_for_name, name_box_r.sizeDelta.y);
 
             // height and width of the object after _horizontal layout group_ additional process --> Outer parent UI component: [horizontal layout group]
             float u = this.presetFontSize;
-            HorizontalLayoutGroup lgrp = this.bubbleLayoutGroup; // a bit faster
-            lgrp.padding.left = Mathf.FloorToInt(1f*u);
-            lgrp.padding.right = Mathf.FloorToInt(1f*u);
-            lgrp.padding.top = Mathf.FloorToInt(0.5f*u);
-            lgrp.padding.bottom = Mathf.FloorToInt(0.5f*u);
-            float my_total_wid_padding = lgrp.padding.horizontal; // width padding
-            float my_total_hei_padding = lgrp.padding.vertical; // height padding
+            HorizontalLayoutGroup bubble_layout = this.bubbleLayoutGroup; // a bit faster
+            bubble_layout.padding.left = Mathf.FloorToInt(1f*u);
+            bubble_layout.padding.right = Mathf.FloorToInt(1f*u);
+            bubble_layout.padding.top = Mathf.FloorToInt(0.5f*u);
+            bubble_layout.padding.bottom = Mathf.FloorToInt(0.5f*u);
+            float my_total_wid_padding = bubble_layout.padding.horizontal; // width padding
+            float my_total_hei_padding = bubble_layout.padding.vertical; // height padding
             float my_total_width = quoted_width + my_total_wid_padding;
-            float my_tota_height = text_rect.sizeDelta.y + my_total_hei_padding;
+            float my_total_height = text_rect.sizeDelta.y + my_total_hei_padding;
 
             // name tage
-            HorizontalLayoutGroup lgrpn = this.nameLayoutGroup;
-            float my_total_wid_padding_name = lgrpn.padding.horizontal;
-            float my_total_hei_padding_name = lgrpn.padding.vertical;
+            HorizontalLayoutGroup name_layout = this.nameLayoutGroup;
+            float my_total_wid_padding_name = name_layout.padding.horizontal;
+            float my_total_hei_padding_name = name_layout.padding.vertical;
             float my_total_width_name = quoted_width_for_name + my_total_wid_padding_name;
-            float my_tota_height_name = name_rect.sizeDelta.y + my_total_hei_padding_name;
+            float my_total_height_name = name_rect.sizeDelta.y + my_total_hei_padding_name;
 
             
             Vector3 temp_nametag_localpos = new Vector3(
                 -1f*my_total_width*0.5f + my_total_width_name*0.5f + nameTageBias.x,
-                 1f*my_tota_height*0.5f + my_tota_height_name*0.5f + nameTageBias.y,
+                 1f*my_total_height*0.5f + my_total_height_name*0.5f + nameTageBias.y,
                  0
             );
             name_box_r.localPosition = temp_nametag_localpos;
 
             // set anchored position
-            float sq = this.transform.localScale.x; // 
-            Vector3 anc_rel = myAnchorPos;
-            Vector3 bias = new Vector3(my_total_width*sq*0.5f, -my_tota_height*0.5f*sq);
+            float scale_x = this.transform.localScale.x; // 
+            Vector3 anchor_pos = myAnchorPos;
+            Vector3 bias = new Vector3(my_total_width*scale_x*0.5f, -my_total_height*0.5f*scale_x);
             if(myAnchorMode == BubbleAnchorMode.RefAnchorAtUpperRight){
-                bias = new Vector3(my_total_width*sq*-0.5f, -my_tota_height*0.5f*sq);
+                bias = new Vector3(my_total_width*scale_x*-0.5f, -my_total_height*0.5f*scale_x);
             } else if(myAnchorMode == BubbleAnchorMode.RefAnchorLowerLeft){
-                bias = new Vector3(my_total_width*sq*0.5f, my_tota_height*0.5f*sq);
+                bias = new Vector3(my_total_width*scale_x*0.5f, my_total_height*0.5f*scale_x);
             } else if(myAnchorMode == BubbleAnchorMode.RefAnchorLowerRight){
-                bias = new Vector3(my_total_width*sq*-0.5f, my_tota_height*0.5f*sq);
+                bias = new Vector3(my_total_width*scale_x*-0.5f, my_total_height*0.5f*scale_x);
             }
             // this position is the anchored position(root position), which is different with the \scene-anchored position
-            transform.position = anc_rel + bias;
+            transform.position = anchor_pos + bias;
 
             // make it fit
             bool _too_left = false;
-            UnityEngine.Vector2 left_end = transform.position - my_total_width * sq * 0.5f * Vector3.right;
+            UnityEngine.Vector2 left_end = transform.position - my_total_width * scale_x * 0.5f * Vector3.right;
             Vector2 left_end_screen_pos = Camera.main.WorldToScreenPoint(left_end);
             if(left_end_screen_pos.x < 0){
                 _too_left = true;
                 Vector2 sc_10px_from_origin = Vector2.right * 10f; // 10 pixels right-ward to the origin
                 Vector2 world_pos_of_right_ward_10px = Camera.main.ScreenToWorldPoint(sc_10px_from_origin);
-                float overt = world_pos_of_right_ward_10px.x - left_end.x;
-                transform.position += Vector3.right * overt;
+                float overflow = world_pos_of_right_ward_10px.x - left_end.x;
+                transform.position += Vector3.right * overflow;
             }
 
             if(!_too_left){
-                Vector2 right_end = transform.position + my_total_width * sq * 0.5f * Vector3.right; // transform.position is already the outer-most pos
+                Vector2 right_end = transform.position + my_total_width * scale_x * 0.5f * Vector3.right; // transform.position is already the outer-most pos
                 Vector2 right_end_screen_pos = Camera.main.WorldToScreenPoint(right_end);
                 if(right_end_screen_pos.x > Screen.width){
                     Vector2 sc_10px_to_right_end = Vector2.right * (Screen.width - 10);
                     Vector2 world_pos_of_10px_to_right_end = Camera.main.ScreenToWorldPoint(sc_10px_to_right_end);
-                    float overt = world_pos_of_10px_to_right_end.x - right_end.x;
-                    transform.position += Vector3.right * overt;
+                    float overflow = world_pos_of_10px_to_right_end.x - right_end.x;
+                    transform.position += Vector3.right * overflow;
                 }
             }
 
@@ -362,7 +360,6 @@ namespace DlgRelated{
 
         private float CalculateContentWidthInDisplay(Text content){
             int total_wid = 0;
-            var my_rfont = content.font; // reference to my font 
             foreach(var c in content.text.ToCharArray()){
                 // estimated char width
                 if(c < 256){

@@ -226,11 +226,9 @@ namespace DlgRelated_ElderVersion
 
 
             // by table-query 
-            bool table_check = GameTimer.Instance.CheckIfNeedToRefresh(
+            return GameTimer.Instance.CheckIfNeedToRefresh(
                 TimeActionIdx.LastNpcAnimUpdateTime,
                 timeToRefreshNpcAnimInMinute, true);
-
-            return table_check;
 
         }
 

@@ -165,13 +165,13 @@ namespace MiniGameRelated
 
                         FirstOpenCard = null;
                         SecondOpenCard = null;
-                        SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(10, 1f);
+                        SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.OnUnpackDone, 1f);
                     }
                     else
                     {
                         FirstOpenCard.Flip();
                         SecondOpenCard.Flip();
-                        SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(6, 1f);
+                        SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.InsufficientFund, 1f);
                     }
                 }
             }
@@ -233,23 +233,23 @@ namespace MiniGameRelated
         private void RandomAssignCardID()
         {
             int cardNum = myCardList.Length;
-            int[] pioneer = new int[cardNum];
+            int[] shuffledIndices = new int[cardNum];
             for (int i = 0; i < cardNum; i++)
-                pioneer[i] = i;
+                shuffledIndices[i] = i;
 
             for (int i = 0; i < cardNum; i++)
             {
                 int tempIndex = Random.Range(i, cardNum);
-                int tempElement = pioneer[tempIndex];
-                int currentElement = pioneer[i];
+                int tempElement = shuffledIndices[tempIndex];
+                int currentElement = shuffledIndices[i];
 
-                pioneer[i] = tempElement;
-                pioneer[tempIndex] = currentElement;
+                shuffledIndices[i] = tempElement;
+                shuffledIndices[tempIndex] = currentElement;
             }
 
             for (int i = 0; i < cardNum; i++)
             {
-                int cardID = Mathf.RoundToInt(pioneer[i] *0.5f - 0.25f );
+                int cardID = Mathf.RoundToInt(shuffledIndices[i] *0.5f - 0.25f );
                 myCardList[i].myFrontID = cardID;
                 myCardList[i].myFrontImg.sprite = myCardImageList[cardID];
             }
@@ -283,14 +283,12 @@ namespace MiniGameRelated
             FreezeAllCards();
             myGamePhase = GamePhase.Ended;
             txtEndGame.text = gameEndText;
-            myMiniGameManager.ShowReward(CalFinalReward(), 60);
+            myMiniGameManager.ShowReward(CalFinalReward(), (int)totalGameTimeMax);
         }
 
         private void ShowTimer(float time_float)
         {
-            int timeInteger = (int)time_float;
-            string timeString = timeInteger.ToString();
-            myTimerText.text = timeString;
+            myTimerText.text = ((int)time_float).ToString();
         }
 
         private void ShowTextOnTimer(string text_to_show)

@@ -75,7 +75,7 @@ namespace MiniGameRelated
 
                 if (hasFlipSound)
                 {
-                    SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(14, 1f);
+                    SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.OpenSecondaryWindow, 1f);
                 }
 
                 onCardStartingFlippingToFrontHandler?.Invoke(this, System.EventArgs.Empty);

@@ -80,7 +80,7 @@ namespace MiniGameRelated
 
             flipGameCtrl.InitGame();
 
-            SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(0, 1f);
+            SoundRelated.SoundEfxManager.Instance.PlaySoundEfx(SoundRelated.SoundEfxCode.OpenWindow, 1f);
         }
 
         public void ShowReward(int reward, int time_used)

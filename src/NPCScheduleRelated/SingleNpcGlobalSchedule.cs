@@ -7,10 +7,10 @@ namespace NPCScheduleRelated{
         public SingleTimeFrameSchedule[] timeFrames;
 
         public int FindWhereIamForTheGivenTime(int cur_hour){
-            foreach(SingleTimeFrameSchedule tscd in timeFrames){
-                var start_end_inclusive = tscd.StartEndHourInclusive; // let us access it a bit faster.
+            foreach(SingleTimeFrameSchedule time_frame in timeFrames){
+                var start_end_inclusive = time_frame.StartEndHourInclusive; // let us access it a bit faster.
                 if(cur_hour >= start_end_inclusive.x && cur_hour <= start_end_inclusive.y){
-                    return tscd.SubsceneId;
+                    return time_frame.SubsceneId;
                 }
             }
 
