@@ -16,8 +16,8 @@ namespace LoadingPageRelated
         void Start()
         {
             Item item = ItemPoolManager.Instance.GenerateOneRandomRetailerProduct(null, false);
-            bool asAlwaysShowDetailForTestBothDevAndGame = false;
-            panelItemDetail.SmartlySwitchOnOrOffItemDetailPanel(item, asAlwaysShowDetailForTestBothDevAndGame);
+            bool useSoundEfx = false;
+            panelItemDetail.SmartlySwitchOnOrOffItemDetailPanel(item, useSoundEfx);
 
             myLoadingCtrl.StartLoadingProcess();
         }
